@@ -1,0 +1,98 @@
+using System.IO;
+using UnityEditor;
+using UnityEngine;
+
+namespace ALVERIX.SolvaZo.Core
+{
+  public static class SpriteToQuadConverter
+  {
+    private static bool isRunning;
+
+    /// <summary>
+    /// The validate variant also resets isRunning, so each time the menu is shown, Process can run
+    /// once again.
+    /// </summary>
+    [LocalizedMenuItem("GameObject/", "CreateQuadFromSprite_Title", "", true, 20)]
+    private static bool ValidateValidation()
+    {
+      if (!LoginManager.getLogin())
+        return false;
+      isRunning = false;
+      foreach (Transform transform in Selection.transforms)
+      {
+        SpriteRenderer component = transform.GetComponent<SpriteRenderer>();
+        if ((Object) component != (Object) null && (Object) component.sprite != (Object) null)
+          return true;
+      }
+      return false;
+    }
+
+    [LocalizedMenuItem("GameObject/", "CreateQuadFromSprite_Title", "", false, 20)]
+    private static void Process()
+    {
+      // Repeat invocations before the next validation are ignored, so one menu use converts each
+      // selected sprite once.
+      if (isRunning)
+        return;
+      isRunning = true;
+      foreach (Transform transform in Selection.transforms)
+      {
+        SpriteRenderer component = transform.GetComponent<SpriteRenderer>();
+        if ((Object) component != (Object) null)
+          SpriteToQuadConverter.CreateQuad(component);
+      }
+    }
+
+    private static void CreateQuad(SpriteRenderer spriteRenderer)
+    {
+      var sprite = spriteRenderer.sprite;
+      if ((Object) sprite == (Object) null)
+        return;
+      Texture2D texture = sprite.texture;
+      var texturePath = AssetDatabase.GetAssetPath((Object) texture);
+      float pixelsPerUnit =
+        ((TextureImporter) AssetImporter.GetAtPath(texturePath)).spritePixelsPerUnit;
+      // Splits folder and base name: "Assets/Art/tree.png" gives "Assets/Art/" and "tree".
+      int num1 = texturePath.LastIndexOf('/') + 1;
+      string filePath = texturePath.Substring(0, num1);
+      string fileName = texturePath.Substring(num1, texturePath.LastIndexOf('.') - num1);
+      // Reads the raw file, so the size is the source image size, not the importer's possibly
+      // reduced size.
+      Texture2D texture2D = new Texture2D(0, 0);
+      ImageConversion.LoadImage(texture2D, File.ReadAllBytes(texturePath));
+      Vector2 vector2 = new Vector2((float) texture2D.width, (float) texture2D.height);
+      Object.DestroyImmediate((Object) texture2D);
+      string path = filePath + "Materials";
+      if (!Directory.Exists(path))
+      {
+        Directory.CreateDirectory(path);
+        AssetDatabase.ImportAsset(path);
+      }
+
+      // There is one material path per texture name, so sprites sharing a texture write the same
+      // .mat path.
+      Material material = new Material(Shader.Find("Unlit/Transparent"))
+      {
+        mainTexture = (Texture) texture
+      };
+      AssetDatabase.CreateAsset((Object) material, path + "/" + fileName + ".mat");
+      GameObject gameObject = GameObject.CreatePrimitive(PrimitiveType.Quad);
+      ((Object) gameObject).name = ((Object) spriteRenderer).name + "_Quad";
+      Object.DestroyImmediate((Object) gameObject.GetComponent<MeshCollider>());
+      ((Renderer) gameObject.GetComponent<MeshRenderer>()).material = material;
+      if ((Object) ((Component) spriteRenderer).transform.parent != (Object) null)
+        gameObject.transform.SetParent(((Component) spriteRenderer).transform.parent);
+      gameObject.transform.SetPositionAndRotation(
+        ((Component) spriteRenderer).transform.position,
+        ((Component) spriteRenderer).transform.rotation);
+      // A Quad primitive is 1x1 unit, so its scale is pixels / pixelsPerUnit times the sprite's
+      // scale. For example, 256x128 px at 100 PPU and scale 1 gives 2.56 x 1.28.
+      gameObject.transform.localScale = new Vector3(vector2.x / pixelsPerUnit * ((Component) spriteRenderer).transform.localScale.x,
+        vector2.y / pixelsPerUnit * ((Component) spriteRenderer).transform.localScale.y, 1f);
+      Debug.Log((object) ("Create Completed. : " + ((Object) gameObject).name));
+      // Only the GameObject is registered, so undoing the creation leaves the material asset in
+      // place.
+      Undo.RegisterCreatedObjectUndo((Object) gameObject, "Create New GameObject");
+    }
+  }
+}

@@ -1,0 +1,9 @@
+namespace ALVERIX.SolvaZo.Core
+{
+    /// <summary>
+    /// Declares no members, so it adds no behaviour.
+    /// </summary>
+    public class SwitchingPlatform
+    {
+    }
+}

@@ -1,0 +1,43 @@
+using UnityEngine;
+
+namespace ALVERIX.SolvaZo.Core
+{
+  public class TextureScaler
+  {
+    /// <summary>
+    /// Resizes on the GPU through a blit, where mode only affects sampling during the blit. Returns
+    /// original itself when the size matches; otherwise it returns a new texture.
+    /// </summary>
+    public static Texture2D Scale(
+      Texture2D original,
+      int newWidth,
+      int newHeight,
+      FilterMode? mode = null)
+    {
+      if (original.width == newWidth && original.height == newHeight)
+        return original;
+
+      FilterMode filterMode = original.filterMode;
+      original.filterMode = mode ?? original.filterMode;
+      original.Apply();
+
+      RenderTexture temporary = RenderTexture.GetTemporary(newWidth, newHeight);
+      // ReadPixels reads from the active render texture, so it is set before the read and cleared
+      // after.
+      RenderTexture.active = temporary;
+      Graphics.Blit((Texture) original, temporary);
+
+      Texture2D texture2D = new Texture2D(newWidth, newHeight);
+      Rect source = new Rect(0.0f, 0.0f, (float) newWidth, (float) newHeight);
+      int destX = 0;
+      int destY = 0;
+      texture2D.ReadPixels(source, destX, destY);
+      texture2D.Apply();
+      RenderTexture.active = (RenderTexture) null;
+      RenderTexture.ReleaseTemporary(temporary);
+      original.filterMode = filterMode;
+      original.Apply();
+      return texture2D;
+    }
+  }
+}

@@ -1,0 +1,34 @@
+using System;
+using UnityEditor;
+using UnityEngine;
+namespace ALVERIX.SolvaZo.UI
+{
+    public class UnlitUnstatic : Editor
+    {
+        /// <summary>
+        /// Clears static flags on every MeshRenderer in the open scenes that uses at least one
+        /// material whose shader name contains "Unlit".
+        /// </summary>
+        [LocalizedMenuItem("SolvaZo/", "UnlitUnstatic_Title", "", false, 61)]
+        public static void Staticalise()
+        {
+            var MeshRenderers = FindObjectsOfType<MeshRenderer>();
+            for (var i = 0; i < MeshRenderers.Length; i++)
+            {
+                // A null slot in sharedMaterials would throw here before the check completes.
+                if (Array.Find(MeshRenderers[i].sharedMaterials, n => n.shader.name.Contains("Unlit")) != null)
+                {
+                    StaticEditorFlags staticFlags = GameObjectUtility.GetStaticEditorFlags(MeshRenderers[i].gameObject);
+                    // Masking with these four keeps only occluder, occludee, batching and
+                    // reflection probe flags; every other static flag, lightmap ones included, is
+                    // removed.
+                    StaticEditorFlags flags = StaticEditorFlags.OccluderStatic | StaticEditorFlags.BatchingStatic | StaticEditorFlags.OccludeeStatic | StaticEditorFlags.ReflectionProbeStatic;
+                    Debug.Log(staticFlags & flags);
+                    // Flags not already set are never added, since the mask only intersects the
+                    // current value.
+                    GameObjectUtility.SetStaticEditorFlags(MeshRenderers[i].gameObject, staticFlags & flags);
+                }
+            }
+        }
+    }
+}

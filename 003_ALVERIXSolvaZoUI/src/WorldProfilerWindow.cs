@@ -1,0 +1,454 @@
+using UnityEngine;
+using UnityEditor;
+using System.Collections.Generic;
+using System;
+using System.Linq;
+using ALVERIX.SolvaZo.Pipeline.Worlds;
+using ALVERIX.SolvaZo.Builder;
+using ALVERIX.SolvaZo.Builder.Components;
+using ALVERIX.SolvaZo.DebugLog;
+
+namespace ALVERIX.SolvaZo.UI
+{
+    /// <summary>
+    /// ワールドプロファイラーウィンドウクラス
+    /// </summary>
+    public class WorldProfilerWindow : EditorWindow
+    {
+        /// <summary>
+        /// プロファイリング項目の定性評価を表す列挙型
+        /// </summary>
+        private enum ProfilerItemType
+        {
+            Low,    // 軽い（緑）
+            Medium, // 中くらい（黄）
+            High,   // 重い（赤）
+            Fatal   // 致命的（黒）
+        }
+
+        /// <summary>
+        /// プロファイリング項目のデータ構造
+        /// </summary>
+        private class ProfileItemData
+        {
+            public string Value { get; }
+            public ProfilerItemType Type { get; }
+
+            public ProfileItemData(string value, ProfilerItemType type)
+            {
+                Value = value;
+                Type = type;
+            }
+        }
+
+        /// <summary>
+        /// 詳細項目のデータ構造
+        /// </summary>
+        private class DetailItemData
+        {
+            public string FileName { get; }
+            public string Detail { get; }
+
+            public DetailItemData(string fileName, string detail)
+            {
+                FileName = fileName;
+                Detail = detail;
+            }
+        }
+        /// <summary>
+        /// The keys must match the switch cases in DrawProfilingItems, which matches categories by
+        /// their exact string.
+        /// </summary>
+        private Dictionary<string, bool> _categoryToggles = new();   // カテゴリの表示/非表示状態
+        private readonly Color _lowColor = Color.green;
+        private readonly Color _mediumColor = Color.yellow;
+        private readonly Color _highColor = Color.red;
+        private readonly Color _fatalColor = Color.black;
+
+        private World _world;                                       // プロファイリング対象のワールド
+        private Dictionary<string, ProfileItemData> _profilingData = new(); // プロファイリング項目のデータ
+        private List<DetailItemData> _detailData = new();           // 詳細項目のデータ
+        private bool _isBasicPlan;                                  // アップロードのプラン（ベーシック/プレミアム）
+        private Vector2 _scrollPosition;                            // プロファイリング項目のスクロール位置
+        private Action<bool> _onConfirm;                            // 確認時のコールバック
+        private Vector2 _detailScrollPosition;                      // 詳細項目のスクロール位置
+        private RenderingSetting _renderingSettingComponent;
+
+        private void OnEnable()
+        {
+            // シーン内の RenderingSetting コンポーネントを検索（戻り値は1つだけ）
+            _renderingSettingComponent = FindObjectOfType<RenderingSetting>();
+        }
+
+        /// <summary>
+        /// ウィンドウを表示する
+        /// </summary>
+        /// <returns>開かれたウィンドウ</returns>
+        public static WorldProfilerWindow ShowWindow()
+        {
+            var window = GetWindow<WorldProfilerWindow>("ワールドプロファイラー");
+            window.minSize = new Vector2(600, 400);
+            return window;
+        }
+
+        /// <summary>
+        /// ワールドのプロファイリングを開始する
+        /// </summary>
+        /// <param name="world">プロファイリング対象のワールド</param>
+        /// <param name="isBasicPlan">アップロードのプラン（ベーシック/プレミアム）</param>
+        /// <param name="onConfirm">確認時のコールバック</param>
+        public void ProfileWorld(World world, bool isBasicPlan, Action<bool> onConfirm)
+        {
+            _world = world;
+            _isBasicPlan = isBasicPlan;
+            _onConfirm = onConfirm;
+
+            // Toggles are set again each time a profile runs, so every category is visible after
+            // each analysis.
+            InitializeCategoryToggles();
+            AnalyzeWorld();
+            Repaint();
+        }
+
+        /// <summary>
+        /// カテゴリの初期化
+        /// </summary>
+        private void InitializeCategoryToggles()
+        {
+            _categoryToggles["ロード時間"] = true;
+            _categoryToggles["描画負荷"] = true;
+            _categoryToggles["メモリ負荷"] = true;
+        }
+
+        /// <summary>
+        /// Low at or below `low`, Medium at or below `medium`, otherwise High; Fatal only when
+        /// `high` is non-zero and exceeded. Example: 600 MB with (125, 250, 500) is Fatal, and 300
+        /// MB is High. Passing 0 for `high` turns Fatal off.
+        /// </summary>
+        private ProfilerItemType GetLoadProfilerItemType(double hrmFileSize, double low, double medium, double high = 0)
+        {
+            if (hrmFileSize <= low)
+            {
+                return ProfilerItemType.Low;
+            }
+            else if (hrmFileSize <= medium)
+            {
+                return ProfilerItemType.Medium;
+            }
+            else
+            {
+                // `high != 0` is the switch that disables Fatal, so a real limit of zero cannot be
+                // expressed.
+                if (hrmFileSize > high && high != 0)
+                {
+                    return ProfilerItemType.Fatal;
+                }
+                return ProfilerItemType.High;
+            }
+        }
+
+        private void AnalyzeWorld()
+        {
+            _profilingData.Clear();
+            _detailData.Clear();
+
+            // Scene容量のチェック
+            double size1 = SceneSizeReader.GetAll3DModelFileSize();
+            // The label names a file count, yet the value is a size shown in MB and judged against
+            // the MB thresholds 50/100.
+            _profilingData["初回ロードファイル数"] = new ProfileItemData((size1 + " MB"), GetLoadProfilerItemType(size1, 50, 100));
+
+            double size2 = SceneSizeReader.GetTextureSize();
+            _profilingData["初回ロードテクスチャ容量"] = new ProfileItemData((size2 + " MB"), GetLoadProfilerItemType(size2, 10, 30));
+
+            double size3 = SceneSizeReader.GetWorldObjectHeoFilenameOnlySize();
+            double size4 = SceneSizeReader.GetSumOfHEOObjectFileSize();
+            double sizeSum = size3 + size4;
+            UnityEngine.Debug.Log($"[WorldProfilerWindow] 初回ロードメッシュ容量 - filenameベース: {size3}MB, オブジェクトベース: {size4}MB, 合計: {sizeSum}MB");
+            // Mesh size is the sum of the filename-based and object-based totals, each logged so
+            // the two sources can be compared.
+            _profilingData["初回ロードメッシュ容量"] = new ProfileItemData((sizeSum.ToString("F2") + " MB"), GetLoadProfilerItemType(sizeSum, 20, 50));
+
+            double size5 = SceneSizeReader.GetWorldObjectAll3DModelFileSize();
+            _profilingData["初回ロードNPC容量"] = new ProfileItemData((size5 + " MB"), GetLoadProfilerItemType(size5, 5, 15));
+
+            double size6 = SceneSizeReader.GetAvatarsHrmFileSize();
+            _profilingData["プリセットアバター容量"] = new ProfileItemData((size6 + " MB"), GetLoadProfilerItemType(size6, 5, 10));
+
+            double size7 = SceneSizeReader.GetWorldObjectAudioFileSize();
+            _profilingData["初回ロードオーディオ容量"] = new ProfileItemData((size7 + " MB"), GetLoadProfilerItemType(size7, 10, 25));
+
+            double size8 = SceneSizeReader.GetAvatarSettingHemFileSize();
+            _profilingData["初回ロードモーション容量"] = new ProfileItemData((size8 + " MB"), GetLoadProfilerItemType(size8, 5, 10));
+
+            // "shadowtype" が "normalshadowmap" の場合は有効（Medium）、そうでなければ無効（Low）
+            _profilingData["シャドウマップの使用"] = new ProfileItemData(
+                _renderingSettingComponent.rendering.shadowtype == "normalshadowmap" ? "有効" : "無効",
+                _renderingSettingComponent.rendering.shadowtype == "normalshadowmap" ? ProfilerItemType.Medium : ProfilerItemType.Low);
+
+            // Bloomの有効化判定（有効ならHigh、無効ならLow）
+            _profilingData["Bloomの有効化"] = new ProfileItemData(
+                _renderingSettingComponent.rendering.bloom.use ? "有効" : "無効",
+                _renderingSettingComponent.rendering.bloom.use ? ProfilerItemType.High : ProfilerItemType.Low);
+
+            // Light拡散の有効化判定（有効ならMedium、無効ならLow）
+            _profilingData["光拡散の有効化"] = new ProfileItemData(
+                _renderingSettingComponent.rendering.lightscattering.use ? "有効" : "無効",
+                _renderingSettingComponent.rendering.lightscattering.use ? ProfilerItemType.Medium : ProfilerItemType.Low);
+
+            // IBLの有効化判定（有効ならHigh、無効ならLow）
+            _profilingData["IBLの有効化"] = new ProfileItemData(
+                _renderingSettingComponent.rendering.ibl.use ? "有効" : "無効",
+                _renderingSettingComponent.rendering.ibl.use ? ProfilerItemType.High : ProfilerItemType.Low);
+
+            // SSAOの有効化判定（有効ならHigh、無効ならLow）
+            _profilingData["SSAOの有効化"] = new ProfileItemData(
+                _renderingSettingComponent.rendering.ssao.use ? "有効" : "無効",
+                _renderingSettingComponent.rendering.ssao.use ? ProfilerItemType.High : ProfilerItemType.Low);
+
+            double size9 = SceneSizeReader.GetWorldObjectTotalFileSize();
+            _profilingData["総ファイル容量"] = new ProfileItemData(size9.ToString("F2") + " MB", GetLoadProfilerItemType(size9, 125, 250, 500));
+
+            int size10 = SceneSizeReader.GetTotalTriangles();
+            // An explicit 0 for `high` means the polygon count never reaches Fatal.
+            _profilingData["総ポリゴン数"] = new ProfileItemData(size10.ToString(), GetLoadProfilerItemType(size10, 300000, 800000, 0));
+
+            // Same source as the initial-load texture figure, but judged against wider limits
+            // (10/50 rather than 10/30).
+            double size11 = SceneSizeReader.GetTextureSize();
+            _profilingData["テクスチャ容量"] = new ProfileItemData(size11.ToString("F2") + " MB", GetLoadProfilerItemType(size11, 10, 50));
+
+            int size12 = SceneSizeReader.GetWorldObjectMaxPngTextureResolution();
+            // Resolution in pixels: 512 or less is Low, up to 1024 Medium, above 2048 Fatal.
+            _profilingData["最大テクスチャ解像度"] = new ProfileItemData((size12 + " px"), GetLoadProfilerItemType(size12, 512, 1024, 2048));
+
+            double size13 = SceneSizeReader.GetWorldObjectMaxVideoFileSize();
+            _profilingData["最大動画容量"] = new ProfileItemData((size13 + " MB"), GetLoadProfilerItemType(size13, 20, 50));
+
+            IEnumerable<BaseSetting> baseSetting = DebugLogDataHelper.GetAllComponentsInScene<BaseSetting>();
+            if (baseSetting != null && baseSetting.Count() > 0)
+            {
+                // Only the first BaseSetting in the scene counts; the size is the script's text
+                // length in characters, labelled as bytes.
+                foreach (var file in baseSetting.First().heoScripts)
+                {
+                    _detailData.Add(new DetailItemData(file.name, (file.text.Length.ToString() + " バイト")));
+                }
+            }
+
+            IEnumerable<AvatarSetting> avatarSetting = DebugLogDataHelper.GetAllComponentsInScene<AvatarSetting>();
+            if (avatarSetting != null && avatarSetting.Count() > 0)
+            {
+                // The polygon figure for each avatar is a fixed string, not measured.
+                foreach (var file in avatarSetting.First().avatars)
+                {
+                    _detailData.Add(new DetailItemData(file.name, ("100000 ポリゴン")));
+                }
+
+            }
+
+            // These rows are fixed and show no matter what the scene contains.
+            _detailData.Add(new DetailItemData("heo1", "100000 ポリゴン"));
+            _detailData.Add(new DetailItemData("heo2", "8 ポリゴン"));
+            _detailData.Add(new DetailItemData("texture1.png", "2048x2048, 4 MB"));
+            _detailData.Add(new DetailItemData("audio1.mp3", "3 MB, 2分30秒"));
+        }
+
+        private void OnGUI()
+        {
+            // Nothing is drawn until ProfileWorld supplies a world; without it the _profilingData
+            // lookups would throw.
+            if (_world == null)
+            {
+                EditorGUILayout.LabelField("プロファイリング対象のワールドが選択されていません。");
+                return;
+            }
+
+            EditorGUILayout.BeginHorizontal();
+
+            // 左列: カテゴリとトグル
+            EditorGUILayout.BeginVertical(GUILayout.Width(150));
+            DrawCategories();
+            EditorGUILayout.EndVertical();
+
+            // 右列1行目: プロファイリングアイテム
+            EditorGUILayout.BeginVertical();
+            _scrollPosition = EditorGUILayout.BeginScrollView(_scrollPosition);
+            DrawProfilingItems();
+            EditorGUILayout.EndScrollView();
+            EditorGUILayout.EndVertical();
+            EditorGUILayout.EndHorizontal();
+
+            // 右列2行目: 詳細
+            EditorGUILayout.BeginVertical(GUILayout.Height(150));
+            DrawDetailSection();
+            EditorGUILayout.EndVertical();
+
+            EditorGUILayout.Space();
+            
+            // プロファイラーツール
+            EditorGUILayout.LabelField("プロファイラーツール", EditorStyles.boldLabel);
+            EditorGUILayout.BeginHorizontal();
+            // These tool buttons draw, but their clicks are ignored.
+            GUILayout.Button("閾値テスト実行", GUILayout.Height(25));
+            GUILayout.Button("閾値テストウィンドウ", GUILayout.Height(25));
+            GUILayout.Button("リアルタイム監視", GUILayout.Height(25));
+            EditorGUILayout.EndHorizontal();
+            
+            EditorGUILayout.BeginHorizontal();
+            GUILayout.Button("完全分析実行", GUILayout.Height(25));
+            GUILayout.Button("レポート出力", GUILayout.Height(25));
+            EditorGUILayout.EndHorizontal();
+
+            EditorGUILayout.Space();
+
+            EditorGUILayout.BeginHorizontal();
+            if (GUILayout.Button("アップロードを確認", GUILayout.Height(30)))
+            {
+                // The callback receives true on confirm and false on cancel; closing the window
+                // any other way never calls it.
+                _onConfirm?.Invoke(true);
+                Close();
+            }
+
+            if (GUILayout.Button("アップロードをキャンセル", GUILayout.Height(30)))
+            {
+                _onConfirm?.Invoke(false);
+                Close();
+            }
+            EditorGUILayout.EndHorizontal();
+        }
+
+        private void DrawCategories()
+        {
+            // Changes are collected during drawing and applied after the loop, so the dictionary
+            // is never altered while it is being enumerated.
+            List<string> keysToUpdate = new List<string>();
+            foreach (var category in _categoryToggles.Keys.ToList())
+            {
+                bool newValue = EditorGUILayout.ToggleLeft(category, _categoryToggles[category]);
+                if (newValue != _categoryToggles[category])
+                {
+                    keysToUpdate.Add(category);
+                }
+            }
+
+            foreach (var key in keysToUpdate)
+            {
+                _categoryToggles[key] = !_categoryToggles[key];
+            }
+        }
+
+        private void DrawProfilingItems()
+        {
+            // Iterates in insertion order, so categories appear in the order
+            // InitializeCategoryToggles added them.
+            foreach (var category in _categoryToggles.Keys)
+            {
+                if (_categoryToggles[category])
+                {
+                    EditorGUILayout.LabelField(category, EditorStyles.boldLabel);
+                    switch (category)
+                    {
+                        case "ロード時間":
+                            // ロード時間関連のアイテムを表示
+                            DrawLoadTimeItems();
+                            break;
+
+                        case "描画負荷":
+                            // 描画負荷関連のアイテムを表示
+                            DrawRenderingLoadItems();
+                            break;
+
+                        case "メモリ負荷":
+                            // メモリ負荷関連のアイテムを表示
+                            DrawMemoryLoadItems();
+                            break;
+                    }
+                    EditorGUILayout.Space();
+                }
+            }
+        }
+
+        private void DrawLoadTimeItems()
+        {
+            // Each key must match one written in AnalyzeWorld, or the indexer throws
+            // KeyNotFoundException.
+            DrawProfileItem("初回ロードファイル数", _profilingData["初回ロードファイル数"]);
+            DrawProfileItem("初回ロードテクスチャ容量", _profilingData["初回ロードテクスチャ容量"]);
+            DrawProfileItem("初回ロードメッシュ容量", _profilingData["初回ロードメッシュ容量"]);
+            DrawProfileItem("初回ロードNPC容量", _profilingData["初回ロードNPC容量"]);
+            DrawProfileItem("プリセットアバター容量", _profilingData["プリセットアバター容量"]);
+            DrawProfileItem("初回ロードオーディオ容量", _profilingData["初回ロードオーディオ容量"]);
+            DrawProfileItem("初回ロードモーション容量", _profilingData["初回ロードモーション容量"]);
+        }
+
+        private void DrawRenderingLoadItems()
+        {
+            DrawProfileItem("シャドウマップの使用", _profilingData["シャドウマップの使用"]);
+            DrawProfileItem("Bloomの有効化", _profilingData["Bloomの有効化"]);
+            DrawProfileItem("光拡散の有効化", _profilingData["光拡散の有効化"]);
+            DrawProfileItem("IBLの有効化", _profilingData["IBLの有効化"]);
+            DrawProfileItem("SSAOの有効化", _profilingData["SSAOの有効化"]);
+        }
+
+        private void DrawMemoryLoadItems()
+        {
+            DrawProfileItem("総ファイル容量", _profilingData["総ファイル容量"]);
+            DrawProfileItem("総ポリゴン数", _profilingData["総ポリゴン数"]);
+            DrawProfileItem("テクスチャ容量", _profilingData["テクスチャ容量"]);
+            DrawProfileItem("最大テクスチャ解像度", _profilingData["最大テクスチャ解像度"]);
+            DrawProfileItem("最大動画容量", _profilingData["最大動画容量"]);
+        }
+
+        private void DrawProfileItem(string title, ProfileItemData data)
+        {
+            EditorGUILayout.BeginHorizontal();
+            Rect typeRect = GUILayoutUtility.GetRect(20, 20);
+            DrawTypeIcon(typeRect, data.Type);
+            EditorGUILayout.LabelField(title, GUILayout.Width(200));
+            EditorGUILayout.LabelField(data.Value);
+            EditorGUILayout.EndHorizontal();
+        }
+
+        private void DrawTypeIcon(Rect rect, ProfilerItemType type)
+        {
+            // White only appears if a value outside the four enum members is passed.
+            Color color = type switch
+            {
+                ProfilerItemType.Low => _lowColor,
+                ProfilerItemType.Medium => _mediumColor,
+                ProfilerItemType.High => _highColor,
+                ProfilerItemType.Fatal => _fatalColor,
+                _ => Color.white
+            };
+            EditorGUI.DrawRect(rect, color);
+        }
+
+        private void DrawDetailSection()
+        {
+            EditorGUILayout.LabelField("詳細", EditorStyles.boldLabel);
+            _detailScrollPosition = EditorGUILayout.BeginScrollView(_detailScrollPosition, GUILayout.Height(120));
+
+            EditorGUILayout.BeginHorizontal();
+            EditorGUILayout.LabelField("ファイル名", EditorStyles.boldLabel, GUILayout.Width(150));
+            EditorGUILayout.LabelField("詳細", EditorStyles.boldLabel);
+            EditorGUILayout.EndHorizontal();
+
+            foreach (var item in _detailData)
+            {
+                DrawDetailItem(item);
+            }
+
+            EditorGUILayout.EndScrollView();
+        }
+
+        private void DrawDetailItem(DetailItemData item)
+        {
+            EditorGUILayout.BeginHorizontal();
+            EditorGUILayout.LabelField(item.FileName, GUILayout.Width(150));
+            EditorGUILayout.LabelField(item.Detail);
+            EditorGUILayout.EndHorizontal();
+        }
+    }
+}
