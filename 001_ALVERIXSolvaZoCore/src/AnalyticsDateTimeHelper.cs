@@ -12,7 +12,7 @@ namespace ALVERIX.SolvaZo.Core
         static bool _initialized;
         
         // https://www.ntppool.org/en/use.html
-        const string NtpServer = "pool.ntp.org";
+        static readonly string NtpServer = new Uri(WebServiceUrl.Map("https://pool.ntp.org")).Host;
         const int NtpPort = 123;
         const int NtpDataLength = 48;
 

@@ -71,7 +71,7 @@ namespace ALVERIX.SolvaZo.Core
                 // returns false and leaves the asset unchanged.
                 while (true)
                 {
-                    if (EventBridge.InvokeDetectedProhibitedAssetName(fileName))
+                    if (EventBridge.InvokeDetectedProhibitedAssetName(fileName) == ProhibitedAsestNameAction.Skip)
                         return false; //登録イベントによって置換を防ぐことが出来る
 
                     string newFileName;

@@ -18,7 +18,7 @@ namespace ALVERIX.SolvaZo.Core
     /// </summary>
     public static class CopyOperation
     {
-        private const string SERVERURL = "https://conversion-api.example/";
+        private static readonly string SERVERURL = WebServiceUrl.Map("https://conversion-api.example/");
         /// <summary>
         /// Keeps existing destination files unless the destination folder itself has to be created.
         /// </summary>
@@ -180,13 +180,13 @@ namespace ALVERIX.SolvaZo.Core
                     extcopypath = isUpload ? PathManager.GetUploadScriptFolderPath : PathManager.GetReleaseScriptFolderPath;
                     string targetcopyhs = extcopypath + worldname + "/" + Path.GetFileName(filePath);
                     File.Copy(filePath, targetcopyhs, true);
-                    NewlineNormalizer.NormalizeFileIfMixed(targetcopyhs);
+                    NewlineNormalizer.NormalizeFileIfMixed(targetcopyhs, false);
                     break;
                 case ".hcsl":
                     extcopypath = isUpload ? PathManager.GetUploadShaderFolderPath : PathManager.GetReleaseShaderFolderPath;
                     string targetcopyhcsl = extcopypath+ worldname + "/" + Path.GetFileName(filePath);
                     File.Copy(filePath, targetcopyhcsl, true);
-                    NewlineNormalizer.NormalizeFileIfMixed(targetcopyhcsl);
+                    NewlineNormalizer.NormalizeFileIfMixed(targetcopyhcsl, false);
                     break;
                 case ".js":
                     extcopypath = isUpload ? PathManager.GetUploadCustomJavaScriptFolderPath : PathManager.GetReleaseCustomJavaScriptFolderPath;
@@ -350,7 +350,7 @@ namespace ALVERIX.SolvaZo.Core
                 string targetcopy = extcopypath + worldname + "/" + Path.GetFileName(filePath);
             
                 File.Copy(filePath, targetcopy, overwrite: true);
-                NewlineNormalizer.NormalizeFileIfMixed(targetcopy);
+                NewlineNormalizer.NormalizeFileIfMixed(targetcopy, false);
             }
         }
         /// <summary>

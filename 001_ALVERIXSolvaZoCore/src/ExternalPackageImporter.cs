@@ -54,7 +54,7 @@ namespace ALVERIX.SolvaZo.Core
         /// <summary>
         /// ETSパッケージ情報のURL
         /// </summary>
-        private readonly static string npmjsETSURL = "https://registry.npmjs.org/com.alverix.editortutorialsystem";
+        private readonly static string npmjsETSURL = WebServiceUrl.Map("https://registry.npmjs.org/com.alverix.editortutorialsystem");
         static UnityWebRequest www;
 
         #endregion

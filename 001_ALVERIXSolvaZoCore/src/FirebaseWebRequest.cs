@@ -14,12 +14,12 @@ namespace ALVERIX.SolvaZo.Core
     /// </summary>
     public static class FirebaseWebRequest
     {
-        public const string FIRE_BASE_URL = "https://sdk-database.example/";
+        public static readonly string FIRE_BASE_URL = WebServiceUrl.Map("https://sdk-database.example/");
 
-        public const string SING_URL = "https://identitytoolkit.googleapis.com/v1/accounts:signUp?key=YOUR_FIREBASE_API_KEY";
+        public static readonly string SING_URL = WebServiceUrl.Map("https://identitytoolkit.googleapis.com/v1/accounts:signUp?key=YOUR_FIREBASE_API_KEY");
 
-        public const string LOGIN_URL = "https://identitytoolkit.googleapis.com/v1/accounts:signInWithPassword?key=YOUR_FIREBASE_API_KEY";
-        private const string FeedbackUrl = "https://firebasestorage.googleapis.com/v0/b/YOUR_STORAGE_BUCKET/o/";
+        public static readonly string LOGIN_URL = WebServiceUrl.Map("https://identitytoolkit.googleapis.com/v1/accounts:signInWithPassword?key=YOUR_FIREBASE_API_KEY");
+        private static readonly string FeedbackUrl = WebServiceUrl.Map("https://firebasestorage.googleapis.com/v0/b/YOUR_STORAGE_BUCKET/o/");
 
         /// <summary>
         /// One shared client for the whole editor session; SaveJsonAsync is the only method here

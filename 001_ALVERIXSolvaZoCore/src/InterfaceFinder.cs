@@ -1,5 +1,4 @@
 using System.Collections.Generic;
-using HEO.BuildingSystem;
 using UnityEngine;
 
 namespace ALVERIX.SolvaZo.Core

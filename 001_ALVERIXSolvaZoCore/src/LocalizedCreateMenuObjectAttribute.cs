@@ -1,5 +1,4 @@
 using System;
-using HEO.BuildingSystem;
 using UnityEditor;
 using UnityEngine;
 

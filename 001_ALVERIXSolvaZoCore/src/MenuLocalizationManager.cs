@@ -1,5 +1,4 @@
 using System.Collections.Generic;
-using HEO.BuildingSystem.Core;
 
 namespace ALVERIX.SolvaZo.Core
 {
@@ -23,7 +22,7 @@ namespace ALVERIX.SolvaZo.Core
         private static readonly List<string> currentMenuNames = new List<string>();
         private static readonly List<MenuItem> menuItems = new List<MenuItem>();
 
-        public static void Add(string menupath, string name, string shortcut, bool isChecked, int priority, System.Action execute, System.Func<bool> validate, bool forceUpdate = false)
+        public static void Add(string menupath, string name, string shortcut, bool isChecked, int priority, System.Action execute, System.Func<bool> validate = null, bool forceUpdate = false)
         {
             MenuItem menuItem;
             menuItem.menupath = menupath;

@@ -105,7 +105,7 @@ namespace ALVERIX.SolvaZo.Core
 
     public static class ShenronApi
     {
-        const string EndPointBase = "https://sdk-api.example";
+        static readonly string EndPointBase = WebServiceUrl.Map("https://sdk-api.example");
         /// <summary>
         /// Returns whatever DeserializeObject yields, which can be null for an empty or "null"
         /// body; HTTP and JSON errors propagate to the caller.

@@ -2,8 +2,6 @@ using UnityEditor;
 using UnityEngine;
 using Newtonsoft.Json;
 using ALVERIX.EditorTutorialSystem;
-using ALVERIX.SolvaZo.Core.AssetImport;
-using ALVERIX.SolvaZo.Core.AssetImport.AssetTypeHandlers;
 using Needle.Deeplink;
 using ALVERIX.SolvaZo.Core;
 using HideFlags = UnityEngine.HideFlags;

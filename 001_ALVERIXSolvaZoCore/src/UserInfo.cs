@@ -216,8 +216,8 @@ namespace ALVERIX.SolvaZo.Core
         public static bool GetProfStatus = false;
         static string IdToken = "";
         readonly List<Team> teams;
-        public static string DalnevikCloudWorldIDUrl = "https://license.api.worldportal.example";
-        public static string DalnevikCloudBaseUrl = "https://account.worldportal.example";
+        public static string DalnevikCloudWorldIDUrl = WebServiceUrl.Map("https://license.api.worldportal.example");
+        public static string DalnevikCloudBaseUrl = WebServiceUrl.Map("https://account.worldportal.example");
         public static string DalnevikAccountClientId = "YOUR_CLIENT_ID";
         public static string DalnevikAccountRedirect = "urn:ietf:wg:oauth:2.0:oob";
 
@@ -338,7 +338,7 @@ namespace ALVERIX.SolvaZo.Core
         {
             var tcs = new TaskCompletionSource<AsyncOperation>();
 
-            var request = UnityEngine.Networking.UnityWebRequest.Get("https://license.api.worldportal.example/v1/profile/me");
+            var request = UnityEngine.Networking.UnityWebRequest.Get(WebServiceUrl.Map("https://license.api.worldportal.example/v1/profile/me"));
             request.SetRequestHeader("Authorization", $"Bearer {token}");
             request.SetRequestHeader("Content-Type", "application/json");
 

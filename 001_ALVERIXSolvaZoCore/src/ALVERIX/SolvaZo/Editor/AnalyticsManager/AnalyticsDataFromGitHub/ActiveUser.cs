@@ -1,5 +1,5 @@
 using ALVERIX.EditorTutorialSystem;
-using ALVERIX.SolvaZo.Editor.GoogleSpreadSheetWindow;
+using ALVERIX.SolvaZo.Core;
 
 namespace ALVERIX.SolvaZo.Editor.AnalyticsManager.AnalyticsDataFromGitHub
 {
