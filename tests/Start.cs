@@ -23,9 +23,14 @@ namespace SolvaZo.Tests
         }
 
         /// <summary>Boots the start on the project, runs the commands and returns all it printed.</summary>
-        public static string Run(string project, params string[] commands)
+        public static string Run(string project, params string[] commands) => RunWith(project, "http://127.0.0.1:9", commands);
+
+        /// <summary>The same, begun behind the login gate (tests/GateHost).</summary>
+        public static string RunLoggedIn(string project, params string[] commands) => RunWith(project, "http://127.0.0.1:9", commands, "GateHost.dll");
+
+        public static string RunWith(string project, string servers, string[] commands, string host = "example.dll")
         {
-            var dll = Path.Combine(AppContext.BaseDirectory, "example.dll");
+            var dll = Path.Combine(AppContext.BaseDirectory, host);
             var psi = new ProcessStartInfo("dotnet", $"exec \"{dll}\" \"{project}\"")
             {
                 RedirectStandardInput = true,
@@ -33,8 +38,8 @@ namespace SolvaZo.Tests
                 RedirectStandardError = true,
                 UseShellExecute = false,
             };
-            // Nothing listens there: no fixed server is called.
-            psi.Environment["SOLVAZO_SERVERS"] = "http://127.0.0.1:9";
+            // By default nothing listens there: no fixed server is called.
+            psi.Environment["SOLVAZO_SERVERS"] = servers;
             using var process = Process.Start(psi);
             var stderr = process.StandardError.ReadToEndAsync();
             var stdout = process.StandardOutput.ReadToEndAsync();
@@ -42,6 +47,42 @@ namespace SolvaZo.Tests
             process.StandardInput.Close();
             if (!process.WaitForExit(120000)) { process.Kill(true); throw new TimeoutException(stdout.Result); }
             return stdout.Result + stderr.Result;
+        }
+    }
+}
+
+namespace SolvaZo.Tests
+{
+    /// <summary>The web services' stand-in (stubs/Servers) on a free loopback port.</summary>
+    public sealed class Servers : IDisposable
+    {
+        readonly Process process;
+        public readonly string Url;
+
+        public Servers(string accounts = "")
+        {
+            var listener = new System.Net.Sockets.TcpListener(System.Net.IPAddress.Loopback, 0);
+            listener.Start();
+            Url = "http://127.0.0.1:" + ((System.Net.IPEndPoint)listener.LocalEndpoint).Port;
+            listener.Stop();
+            var configuration = new DirectoryInfo(AppContext.BaseDirectory.TrimEnd('/', '\\')).Parent.Name;
+            var dll = Path.Combine(Start.Root, "stubs", "Servers", "bin", configuration, "net10.0", "Servers.dll");
+            if (!File.Exists(dll)) throw new FileNotFoundException(dll);
+            process = Process.Start(new ProcessStartInfo("dotnet", $"exec \"{dll}\" --urls {Url} --Accounts \"{accounts}\"")
+            {
+                RedirectStandardOutput = true,
+                UseShellExecute = false,
+            });
+            using var started = new System.Threading.ManualResetEventSlim();
+            process.OutputDataReceived += (_, e) => { if (e.Data != null && e.Data.Contains("Application started")) started.Set(); };
+            process.BeginOutputReadLine();
+            if (!started.Wait(30000)) throw new TimeoutException("stubs/Servers did not start");
+        }
+
+        public void Dispose()
+        {
+            process.Kill(true);
+            process.Dispose();
         }
     }
 }
