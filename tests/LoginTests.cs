@@ -31,6 +31,16 @@ namespace SolvaZo.Tests
         }
 
         [Fact]
+        public void TheIntroductionWindowOpensOnceAtStartAndItsLoginButtonOpensTheLoginPage()
+        {
+            var output = Start.Run(Start.NewProject(), "click Login/ログイン", "quit");
+            var beforeClick = output.Substring(0, output.IndexOf("open "));
+            Assert.Single(beforeClick.Split('\n'), l => l.StartsWith("window \"Login\" (LoginIntroductionWindow)"));
+            Assert.Contains("image = ControlPanelTop", beforeClick);
+            Assert.Contains("open https://deeplink.worldcloud.example/?mode=token", output);
+        }
+
+        [Fact]
         public void AnUnknownAccountFailsAtTheTokenExchange()
         {
             using var servers = new Servers("held-refresh-token");
