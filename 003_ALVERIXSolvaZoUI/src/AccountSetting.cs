@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using ALVERIX.SolvaZo.Core;
 using ALVERIX.SolvaZo.Utilities;
 using System.Threading.Tasks;
-using ALVERIX.SolvaZo.Core.Dictionary;
 using UnityEditor;
 using UnityEngine;
 using System.IO;

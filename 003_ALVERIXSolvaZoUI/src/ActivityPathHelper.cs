@@ -3,6 +3,7 @@ using ALVERIX.SolvaZo.Builder.Components;
 using ALVERIX.SolvaZo.Builder.Model;
 using ALVERIX.SolvaZo.Core;using UnityEditor;
 using UnityEngine;
+using Object = UnityEngine.Object;
 
 namespace ALVERIX.SolvaZo.UI
 {

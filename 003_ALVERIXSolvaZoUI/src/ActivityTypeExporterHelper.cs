@@ -3,7 +3,6 @@ using ALVERIX.SolvaZo.Builder.Model;
 using ALVERIX.SolvaZo.UI;
 using System.IO;
 using HEOExporter;
-using HEOExporter.Common;
 using HEOExporter.HEO;
 using ALVERIX.SolvaZo.Core;using UnityEditor;
 using UnityEngine;

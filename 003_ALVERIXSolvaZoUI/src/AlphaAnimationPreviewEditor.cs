@@ -6,7 +6,7 @@ using UnityEngine.Rendering;
 namespace ALVERIX.SolvaZo.UI
 {
 	[CustomEditor(typeof(AlphaAnimationPreview))]
-	public class AlphaAnimationPreviewEditor : Editor
+	public class AlphaAnimationPreviewEditor : UnityEditor.Editor
 	{
 		private Material _oldMaterial;
 		private Material _cloneMaterial;

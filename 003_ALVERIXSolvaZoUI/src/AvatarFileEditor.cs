@@ -11,7 +11,7 @@ using UnityEngine;
 namespace ALVERIX.SolvaZo.UI {
     [CustomEditor(typeof(AvatarFile))]
     [CanEditMultipleObjects]
-    public class AvatarFileEditor : Editor {
+    public class AvatarFileEditor : UnityEditor.Editor {
         private string[] TAG_TITLES;
         int _toolSelection = 0;
 

@@ -4,7 +4,6 @@ using System.Linq;
 using ALVERIX.SolvaZo.Builder;
 using ALVERIX.SolvaZo.Builder.Components;
 using ALVERIX.SolvaZo.Core;
-using ALVERIX.SolvaZo.Exporter;
 using UnityEditor;
 using UnityEditorInternal;
 using UnityEngine;
@@ -395,7 +394,7 @@ namespace ALVERIX.SolvaZo.UI
         }
     }
     
-    public abstract class AWorldSettingEditor : Editor
+    public abstract class AWorldSettingEditor : UnityEditor.Editor
     {
         protected static readonly string LOGO_NAME = "DalnevikCloudIcon2.png";
         private readonly string BASE_URL = "https://sdk-docs.example/docs/";

@@ -11,7 +11,7 @@ using ALVERIX.SolvaZo.FileManagement;
 using ALVERIX.SolvaZo.Pipeline;
 using System.Collections.Generic;
 using System.Linq;
-using ComponentsWorldSetting = ALVERIX.SolvaZo.Builder.Components.DalnevikCloudSetting;
+using ComponentsWorldSetting = ALVERIX.SolvaZo.Builder.DalnevikCloudSetting;
 
 namespace ALVERIX.SolvaZo.UI
 {

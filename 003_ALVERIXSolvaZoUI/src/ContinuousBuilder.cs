@@ -1,4 +1,3 @@
-using ALVERIX.SolvaZo.Exporter;
 using System;
 using System.Collections.Generic;
 using UnityEditor;

@@ -28,7 +28,7 @@ namespace ALVERIX.SolvaZo.UI
 
 		/// <summary>
 		/// Returns the action chosen for a prohibited asset name. Closing the dialog or choosing No
-		/// maps to Break, which is also the default selection.
+		/// maps to Skip, which is also the default selection.
 		/// </summary>
 		private static ProhibitedAsestNameAction ShowSkippableDialog(string fileName)
 		{
@@ -68,9 +68,9 @@ namespace ALVERIX.SolvaZo.UI
 		{
 			s_map = new Dictionary<SelectionsWhenSkip, ProhibitedAsestNameAction>
 			{
-				{ SelectionsWhenSkip.Ok,		ProhibitedAsestNameAction.Select		},
-				{ SelectionsWhenSkip.Cancel,	ProhibitedAsestNameAction.Break			},
-				{ SelectionsWhenSkip.Alt,		ProhibitedAsestNameAction.Ignore		},
+				{ SelectionsWhenSkip.Ok,		ProhibitedAsestNameAction.Rename		},
+				{ SelectionsWhenSkip.Cancel,	ProhibitedAsestNameAction.Skip			},
+				{ SelectionsWhenSkip.Alt,		ProhibitedAsestNameAction.RenameAll	},
 			};
 		}
 	}

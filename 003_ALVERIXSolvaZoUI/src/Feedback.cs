@@ -9,7 +9,7 @@ namespace ALVERIX.SolvaZo.UI
     /// </summary>
     public class Feedback
     {
-        [LocalizedMenuItem("SolvaZo/", displayName: "FEEDBACK_MENUTITLE", priority: 140)]
+        [LocalizedMenuItem("SolvaZo/", name: "FEEDBACK_MENUTITLE", priority: 140)]
         private static void ShowWindow()
         {
             EditorWindow.GetWindow<FeedbackWindow>(TranslationDatabase.GetTranslation("FEEDBACK_MENUTITLE")).Show();

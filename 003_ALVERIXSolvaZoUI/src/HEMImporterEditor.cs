@@ -7,6 +7,7 @@ using ALVERIX.SolvaZo.Core;
 using ALVERIX.SolvaZo.FileManagement;
 using UnityEditor;
 using UnityEngine;
+using Object = UnityEngine.Object;
 
 namespace ALVERIX.SolvaZo.UI
 {
@@ -15,7 +16,7 @@ namespace ALVERIX.SolvaZo.UI
     /// zoom camera controls.
     /// </summary>
     [CustomEditor(typeof(HEMImporter))]
-    public class HEMImporterEditor : Editor
+    public class HEMImporterEditor : UnityEditor.Editor
     {
         private Vector3 _drag = Vector3.zero;
         

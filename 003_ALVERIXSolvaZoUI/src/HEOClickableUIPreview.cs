@@ -5,6 +5,7 @@ using ALVERIX.SolvaZo.Builder.Components;
 using ALVERIX.SolvaZo.Utilities;
 using UnityEditor;
 using UnityEngine;
+using Object = UnityEngine.Object;
 
 namespace ALVERIX.SolvaZo.UI
 {

@@ -6,7 +6,7 @@ namespace ALVERIX.SolvaZo.UI
     /// <summary>
     /// Shared helpers for the HEO inspectors.
     /// </summary>
-    public class HEOEditorCommon : Editor
+    public class HEOEditorCommon : UnityEditor.Editor
     {
         /// <summary>
         /// Draws a translated warning box. Callers return right after, so nothing else is drawn.

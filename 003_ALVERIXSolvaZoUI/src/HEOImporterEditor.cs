@@ -8,7 +8,7 @@ namespace ALVERIX.SolvaZo.UI
     /// Preview for imported model files, shown as an orbitable and pannable render.
     /// </summary>
     [CustomEditor(typeof(FileManagement.HEOImporter))]
-    public class HEOImporterEditor : Editor
+    public class HEOImporterEditor : UnityEditor.Editor
     {
         private PreviewRenderUtility _previewRenderUtility;
         private GameObject _previewInstance;

@@ -5,7 +5,7 @@ using UnityEngine;
 namespace ALVERIX.SolvaZo.UI
 {
     [CustomEditor(typeof(HEORedire))]
-    public class HEORedireEditor : Editor
+    public class HEORedireEditor : UnityEditor.Editor
     {
         private Vector3 _sourcePosition;
         private Vector3 _sourceRotation;

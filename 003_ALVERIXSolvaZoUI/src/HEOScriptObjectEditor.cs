@@ -4,7 +4,7 @@ using UnityEditor;
 namespace ALVERIX.SolvaZo.UI
 {
     [CustomEditor(typeof(HEOScriptObject))]
-    public class HEOScriptObjectEditor : Editor
+    public class HEOScriptObjectEditor : UnityEditor.Editor
     {
         /// <summary>
         /// Shows only the Text field of the object.

@@ -7,7 +7,7 @@ namespace ALVERIX.SolvaZo.UI
     /// An empty body leaves this type with Unity's default inspector.
     /// </summary>
     [CustomEditor(typeof(HEOSelectingObject))]
-    public class HEOSelectingObjectEditor : Editor
+    public class HEOSelectingObjectEditor : UnityEditor.Editor
     {
     }
 }

@@ -14,7 +14,7 @@ namespace ALVERIX.SolvaZo.UI
 {
     [CustomEditor(typeof(HEOWorldSetting))]
     [Obsolete]
-    public class HEOWorldSettingEditor : Editor
+    public class HEOWorldSettingEditor : UnityEditor.Editor
     {
         #region private member
         

@@ -11,7 +11,7 @@ namespace ALVERIX.SolvaZo.UI
     /// editor.
     /// </summary>
     [CustomEditor(typeof(HLTFImporter))]
-    public class HLTFImporterEditor : Editor
+    public class HLTFImporterEditor : UnityEditor.Editor
     {
         private PreviewRenderUtility _previewRenderUtility;
         private GameObject _previewInstance;

@@ -11,7 +11,7 @@ namespace ALVERIX.SolvaZo.UI
     /// Inspector for HRMImporter assets that shows the model in an orbit, pan and zoom preview.
     /// </summary>
     [CustomEditor(typeof(HRMImporter))]
-    public class HRMImporterEditor : Editor
+    public class HRMImporterEditor : UnityEditor.Editor
     {
         private PreviewRenderUtility _previewRenderUtility;
         private GameObject _previewInstance;

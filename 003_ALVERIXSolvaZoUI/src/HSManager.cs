@@ -20,7 +20,7 @@ namespace ALVERIX.SolvaZo.UI
     /// scene opened later is registered through the hook.
     /// </summary>
     [InitializeOnLoad]
-    public class HSManager : Editor
+    public class HSManager : UnityEditor.Editor
     {
         static HSManager()
         {

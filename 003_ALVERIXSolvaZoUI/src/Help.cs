@@ -10,7 +10,7 @@ namespace ALVERIX.SolvaZo.UI
         private static string documentURL => "https://sdk-docs.example/documents/";
 
         private static TranslationSettings settings;
-        [LocalizedMenuItem("SolvaZo/", displayName: "Help_Title", priority: 130)]
+        [LocalizedMenuItem("SolvaZo/", name: "Help_Title", priority: 130)]
         public static void CallHelpPage()
         {
             // The version comes from the package that contains this assembly.

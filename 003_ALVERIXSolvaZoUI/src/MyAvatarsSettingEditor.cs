@@ -1,6 +1,5 @@
 using ALVERIX.SolvaZo.Builder.Components;
 using ALVERIX.SolvaZo.Builder;
-using ALVERIX.SolvaZo.Chara;
 using System.Collections.Generic;
 using System.Security.Principal;
 using UnityEditor;

@@ -4,7 +4,7 @@ using ALVERIX.SolvaZo.Core;
 
 namespace ALVERIX.SolvaZo.UI
 {
-    public class OpenReleaseDirectory : Editor
+    public class OpenReleaseDirectory : UnityEditor.Editor
     {
         /// <summary>
         /// Openフォルダ(Release)ボタンサンプルメニュー作成

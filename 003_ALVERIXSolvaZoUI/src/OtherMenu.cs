@@ -6,7 +6,7 @@ using UnityEditor;
 using UnityEngine;
 
 namespace ALVERIX.SolvaZo.UI {
-    class OtherMenu : Editor {
+    class OtherMenu : UnityEditor.Editor {
         #region Motion
         /// <summary>
         /// Validator for the motion export entry; it shares the menu path and priority with

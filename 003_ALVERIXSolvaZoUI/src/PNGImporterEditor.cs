@@ -9,7 +9,7 @@ using UnityEngine.SceneManagement;
 namespace ALVERIX.SolvaZo.UI
 {
     [CustomEditor(typeof(PNGImporter))]
-    public class PNGImporterEditor : Editor
+    public class PNGImporterEditor : UnityEditor.Editor
     {
         /// <summary>
         /// Holds the image size so it can be shown in the inspector as read-only text.

@@ -19,7 +19,7 @@ namespace ALVERIX.SolvaZo.UI
     }
     
     [CustomEditor(typeof(RootSelector))]
-    public class RootSelectorEditor : Editor
+    public class RootSelectorEditor : UnityEditor.Editor
     {
         /// <summary>
         /// When the marker's inspector goes away, the marker's local transform is written back to

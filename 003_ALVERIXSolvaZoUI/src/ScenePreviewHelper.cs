@@ -1,5 +1,6 @@
 using System.Linq;
 using ALVERIX.SolvaZo.Builder.Components;
+using ALVERIX.SolvaZo.Components;
 using ALVERIX.SolvaZo.FileManagement;
 using UnityEditor;
 using UnityEditor.SceneManagement;

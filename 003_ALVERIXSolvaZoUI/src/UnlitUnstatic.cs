@@ -1,9 +1,10 @@
 using System;
+using ALVERIX.SolvaZo.Core;
 using UnityEditor;
 using UnityEngine;
 namespace ALVERIX.SolvaZo.UI
 {
-    public class UnlitUnstatic : Editor
+    public class UnlitUnstatic : UnityEditor.Editor
     {
         /// <summary>
         /// Clears static flags on every MeshRenderer in the open scenes that uses at least one

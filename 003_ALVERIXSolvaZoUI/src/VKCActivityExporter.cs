@@ -101,9 +101,9 @@ namespace ALVERIX.SolvaZo.UI
 			// Children set their file paths and collect clickables here, before PrepareItems reads
 			// their properties.
 			foreach (var exporter in GetComponentsInChildren<IExportable>())
-				exporter.SetFilePath();
+				exporter.SetFilePath(false);
 			foreach (var clickable in GetComponentsInChildren<IHavingClickable>())
-				clickable.CollectClickables();
+				clickable.CollectClickables(false);
 		}
 
 		public void CopyFile(string jsonFile, string jsonName)
@@ -119,7 +119,7 @@ namespace ALVERIX.SolvaZo.UI
 			// JsonableProperty becomes one entry, so one item can add several.
 			foreach (var item in GetComponentsInChildren<IItem>())
 			{
-				item.SetLatestInfo();
+				item.SetLatestInfo(false);
 				var properties = item.GetType().GetProperties();
 				foreach (var prop in properties)
 				{

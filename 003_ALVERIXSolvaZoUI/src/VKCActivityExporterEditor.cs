@@ -16,7 +16,7 @@ using UnityEngine;
 namespace ALVERIX.SolvaZo.UI
 {
 	[CustomEditor(typeof(VKCActivityExporter))]
-	public class VKCActivityExporterEditor : Editor
+	public class VKCActivityExporterEditor : UnityEditor.Editor
 	{
 		public static readonly float SELECT_BUTTON_WIDTH = 60;
 		public ReorderableList HeliScripts;
@@ -92,7 +92,7 @@ namespace ALVERIX.SolvaZo.UI
 				// Assets are copied before the JSON is written; the JSON must describe the object
 				// built by BuildBefore, which was called with the destination path.
 				exporter.CopyFile(jsonPath, fileName);
-				HEOJsonUtility.WriteJson(exportObj, jsonPath);
+				HEOJsonUtility.WriteJson(exportObj, jsonPath, false);
 				// With no folder given, output goes to folderPath/fileName, matching the folder
 				// created by the export button.
 				var folderName = string.IsNullOrEmpty(specifiedFolder) ? Path.Combine(folderPath, fileName) : specifiedFolder;

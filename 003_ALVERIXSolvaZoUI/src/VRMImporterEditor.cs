@@ -7,7 +7,7 @@ using UnityEngine;
 namespace ALVERIX.SolvaZo.UI
 {
     [CustomEditor(typeof(VRMImporter))]
-        public class VRMImporterEditor : Editor
+        public class VRMImporterEditor : UnityEditor.Editor
         {
             Vector3 _drag = Vector3.zero;
 

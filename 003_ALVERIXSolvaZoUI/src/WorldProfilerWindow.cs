@@ -3,7 +3,7 @@ using UnityEditor;
 using System.Collections.Generic;
 using System;
 using System.Linq;
-using ALVERIX.SolvaZo.Pipeline.Worlds;
+using static ALVERIX.SolvaZo.Pipeline.Worlds;
 using ALVERIX.SolvaZo.Builder;
 using ALVERIX.SolvaZo.Builder.Components;
 using ALVERIX.SolvaZo.DebugLog;

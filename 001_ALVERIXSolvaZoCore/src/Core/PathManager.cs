@@ -46,5 +46,74 @@ namespace ALVERIX.SolvaZo.Core
         public static string GetUploadShaderFolderPath => Upload + "data/shader/";
         public static string GetUploadCustomJavaScriptFolderPath => Upload + "data/js/";
         public static string GetUploadActivityFolderPath => Upload + "data/activity/";
+
+        public static string GetAvatarFileFolderPath => Resources + "AvatarFile/";
+        public static string GetDummyAvatarFolderPath => Resources + "DummyAvatar/";
+        public static string GetGenericMotionFolderPath => Resources + "GenericMotion/";
+        public static string GetGizmosPath => Resources + "Gizmos/";
+        public static string GetImageFolderPath => Resources + "Image/";
+        public static string GetPlayModeFolderPath => Resources + "PlayMode/";
+        public static string GetVideoFolderPath => Resources + "Video/";
+
+        /// <summary>
+        /// The avatar data folder as the world JSON names it (relative to the release root).
+        /// </summary>
+        public static string GetAvaterFolderRelativePath => "data/avatar/";
+
+        /// <summary>
+        /// The path the world JSON gives an exported asset, relative to the release root: the data
+        /// folder its extension goes to (as CopyOperation.ExportFileToReleaseFolder copies it),
+        /// then the world folder when worldName is given. HEO and HEP files keep a folder of their
+        /// own, e.g. "data/field/world/stage/stage.heo".
+        /// </summary>
+        public static string GeneratePath(UnityEngine.Object asset, string worldName = "")
+        {
+            if (asset == null) return null;
+            var file = Path.GetFileName(UnityEditor.AssetDatabase.GetAssetPath(asset));
+            var world = string.IsNullOrEmpty(worldName) ? "" : worldName + "/";
+            switch (Path.GetExtension(file).ToLower())
+            {
+                case ".heo": return "data/field/" + world + Path.GetFileNameWithoutExtension(file) + "/" + file;
+                case ".hep": return "data/particle/" + world + Path.GetFileNameWithoutExtension(file) + "/" + file;
+                case ".glb": return "data/field/" + world + file;
+                case ".vrm": return GetAvaterFolderRelativePath + file;
+                case ".hrm":
+                case ".hltf": return GetAvaterFolderRelativePath + world + file;
+                case ".hem": return "data/motion/" + world + file;
+                case ".ogg":
+                case ".wav":
+                case ".aif":
+                case ".aiff":
+                case ".mp3": return "data/sound/" + world + file;
+                case ".mp4": return "data/video/" + world + file;
+                case ".png":
+                case ".jpg": return "data/image/" + world + file;
+                case ".hs": return "data/script/" + world + file;
+                case ".hcsl": return "data/shader/" + world + file;
+                case ".js": return "data/js/" + world + file;
+                case ".json": return "data/activity/" + world + file;
+                default: return "data/" + world + file;
+            }
+        }
+
+        /// <summary>
+        /// The path of a field that is exported to HEO during the build and has no file yet.
+        /// </summary>
+        public static string GeneratePathForNotYetHEOed(string name, string worldName = "")
+        {
+            var world = string.IsNullOrEmpty(worldName) ? "" : worldName + "/";
+            return "data/field/" + world + name + "/" + name + ".heo";
+        }
+
+        /// <summary>
+        /// An image path made unique by the asset's GUID, so same-named textures do not collide:
+        /// "data/image/[world/]name_guid.png".
+        /// </summary>
+        public static string GeneratePathWithGUID(UnityEngine.Object asset, string worldName = "")
+        {
+            var assetPath = UnityEditor.AssetDatabase.GetAssetPath(asset);
+            var world = string.IsNullOrEmpty(worldName) ? "" : worldName + "/";
+            return "data/image/" + world + asset.name + "_" + UnityEditor.AssetDatabase.AssetPathToGUID(assetPath) + Path.GetExtension(assetPath);
+        }
     }
 }

@@ -38,7 +38,7 @@ namespace ALVERIX.SolvaZo.Builder
         /// Read by reflection from the editor assembly so the gizmo follows the scene view's
         /// icon-size setting.
         /// </summary>
-        private static PropertyInfo s_iconSizeProperty = typeof(Editor).Assembly.GetType("UnityEditor.AnnotationUtility")
+        private static PropertyInfo s_iconSizeProperty = typeof(UnityEditor.Editor).Assembly.GetType("UnityEditor.AnnotationUtility")
             .GetProperty("iconSize", BindingFlags.Static | BindingFlags.Public);
 
         private static float s_iconSize => (float) s_iconSizeProperty.GetValue(null, new object[] { });

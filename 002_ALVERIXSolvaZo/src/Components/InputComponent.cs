@@ -1,6 +1,6 @@
 using System.Collections.Generic;
+using ALVERIX.SolvaZo.Builder;
 using ALVERIX.SolvaZo.Builder.Components;
-using UnityEngine.Serialization;
 
 namespace ALVERIX.SolvaZo.Components
 {

@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using ALVERIX.SolvaZo.Builder.Scenes.HVCSDialog;
 using ALVERIX.SolvaZo.Core;
 using Newtonsoft.Json;
 using UnityEngine;

@@ -1,4 +1,3 @@
-using ALVERIX.SolvaZo.Utils;
 using ALVERIX.SolvaZo.Core;
 using ALVERIX.SolvaZo.Components;
 using ALVERIX.SolvaZo.FileManagement;

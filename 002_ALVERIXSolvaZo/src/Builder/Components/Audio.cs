@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using UnityEngine;
 using ALVERIX.SolvaZo.Core;
-using ALVERIX.SolvaZo.Builder.Scenes.HVCSDialog;
 using Newtonsoft.Json;
 
 namespace ALVERIX.SolvaZo.Builder.Components

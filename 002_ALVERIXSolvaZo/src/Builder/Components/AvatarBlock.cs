@@ -1,8 +1,9 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
-using ALVERIX.SolvaZo.AssetGenerator;
+using ALVERIX.SolvaZo.Builder.Model;
 using ALVERIX.SolvaZo.Core;
+using ALVERIX.SolvaZo.FileManagement;
 using Newtonsoft.Json;
 using UnityEditor;
 using UnityEngine;

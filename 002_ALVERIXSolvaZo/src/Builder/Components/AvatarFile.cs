@@ -1,8 +1,8 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
+using ALVERIX.SolvaZo.Builder.Model;
 using ALVERIX.SolvaZo.Core;
-using ALVERIX.SolvaZo.Exporter;
 using Newtonsoft.Json;
 using UnityEditor;
 using UnityEngine;

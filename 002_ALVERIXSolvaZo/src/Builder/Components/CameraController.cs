@@ -39,7 +39,7 @@ namespace ALVERIX.SolvaZo.Builder.Components
         {
             CameraObject = new GameObject( "CameraObject" );
             var camObj = CameraObject;
-            var cam = Camera.main;
+            var cam = UnityEngine.Camera.main;
             if( cam != null )
             {
                 cam.transform.SetParent( camObj.transform );
@@ -96,7 +96,7 @@ namespace ALVERIX.SolvaZo.Builder.Components
 
             _currentDistance = Mathf.Clamp( _setDistance , MinDistance , maxDistance );
 
-            float c = Mathf.Abs( Camera.main.transform.localPosition.z );
+            float c = Mathf.Abs( UnityEngine.Camera.main.transform.localPosition.z );
             float sign = Mathf.Sign( _currentDistance - c );
 
             // The camera moves out slowly but comes in almost at once, so it does not clip through
@@ -105,14 +105,14 @@ namespace ALVERIX.SolvaZo.Builder.Components
             {
                 float distance = c + sign * MouseScrollSpeed * Time.deltaTime; //snap
                 if( distance > _currentDistance ) distance = _currentDistance;
-                Camera.main.transform.localPosition = new Vector3( 0 , 0 , -distance );
+                UnityEngine.Camera.main.transform.localPosition = new Vector3( 0 , 0 , -distance );
             }
             else
             {
                 float fastSpeed = MouseScrollSpeed * 1000f;
                 float distance = c + sign * fastSpeed * Time.deltaTime;
                 if( distance < _currentDistance ) distance = _currentDistance;
-                Camera.main.transform.localPosition = new Vector3( 0 , 0 , -distance );
+                UnityEngine.Camera.main.transform.localPosition = new Vector3( 0 , 0 , -distance );
             }
         }
 

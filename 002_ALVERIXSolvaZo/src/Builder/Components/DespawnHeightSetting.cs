@@ -1,7 +1,6 @@
 using System.IO;
 using System.Runtime.CompilerServices;
 using ALVERIX.SolvaZo.Core;
-using ALVERIX.SolvaZo.Exporter;
 using UnityEditor;
 using UnityEngine;
 using UnityEngine.Scripting.APIUpdating;

@@ -33,7 +33,7 @@ namespace ALVERIX.SolvaZo.Builder.Components
             transform.position = Center;
         }
 
-        public void OnTriggerEnter( Collider other )
+        public void OnTriggerEnter( UnityEngine.Collider other )
         {
             var controller = other.gameObject.GetComponent<CharacterController>();
             if( controller == null ) return;

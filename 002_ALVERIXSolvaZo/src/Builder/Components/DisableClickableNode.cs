@@ -189,7 +189,7 @@ namespace ALVERIX.SolvaZo.Builder.Components
                         FilteredSceneObjectSelector w = (FilteredSceneObjectSelector)EditorWindow.GetWindow(typeof(FilteredSceneObjectSelector), true, TranslationDatabase.GetTranslation("HEOAction_Select"));
                         // This picker is limited to Colliders under the current target. It is
                         // shown only for HEOField targets.
-                        w.Set<Collider>((GameObject asset) =>
+                        w.Set<UnityEngine.Collider>((GameObject asset) =>
                         {
                             targetNode = asset;
                         }, target);

@@ -185,7 +185,7 @@ namespace ALVERIX.SolvaZo.Builder.Components
                     {
                         FilteredSceneObjectSelector w = (FilteredSceneObjectSelector)EditorWindow.GetWindow(typeof(FilteredSceneObjectSelector), true, TranslationDatabase.GetTranslation("HEOAction_Select"));
                         // The picker lists only Colliders under the current HEOField target.
-                        w.Set<Collider>((GameObject asset) =>
+                        w.Set<UnityEngine.Collider>((GameObject asset) =>
                         {
                             targetNode = asset;
                         }, target);

@@ -1,6 +1,5 @@
 using System;
 using ALVERIX.SolvaZo.Core;
-using ALVERIX.SolvaZo.Exporter;
 using Newtonsoft.Json;
 using UnityEditor;
 using UnityEngine;

@@ -4,7 +4,6 @@ using System.Collections.Generic;
 using UnityEngine;
 using Newtonsoft.Json;
 using ALVERIX.SolvaZo.Core;
-using ALVERIX.SolvaZo.Builder.Scenes.HVCSDialog;
 
 namespace ALVERIX.SolvaZo.Builder.Components
 {

@@ -11,8 +11,8 @@ namespace ALVERIX.SolvaZo.Builder.Components
 {
     public class FilteredObjectSelector : EditorWindow
     {
-        private List<SearchedFileInfo<Object>> _list = new List<SearchedFileInfo<Object>>();
-        private List<SearchedFileInfo<Object>> _filteredList = new List<SearchedFileInfo<Object>>();
+        private List<SearchedFileInfo<UnityEngine.Object>> _list = new List<SearchedFileInfo<UnityEngine.Object>>();
+        private List<SearchedFileInfo<UnityEngine.Object>> _filteredList = new List<SearchedFileInfo<UnityEngine.Object>>();
         private OnSelectFile _onSelectFile;
         
         /// <summary>
@@ -33,12 +33,12 @@ namespace ALVERIX.SolvaZo.Builder.Components
             var filePaths = AssetDatabase.GetAllAssetPaths();
             foreach (var path in filePaths)
             {
-                var obj = AssetDatabase.LoadAssetAtPath<Object>(path);
+                var obj = AssetDatabase.LoadAssetAtPath<UnityEngine.Object>(path);
                 if (obj != null)
                 {
                     if (filter == null || filter(path, obj))
                     {
-                        _list.Add( new SearchedFileInfo<Object>() { obj = obj, path = path});
+                        _list.Add( new SearchedFileInfo<UnityEngine.Object>() { obj = obj, path = path});
                     }
                 }
             }
@@ -63,8 +63,8 @@ namespace ALVERIX.SolvaZo.Builder.Components
             {
                 if (filter == null || filter(path))
                 {
-                    var obj = AssetDatabase.LoadAssetAtPath<Object>(path);
-                    _list.Add( new SearchedFileInfo<Object>() { obj = obj, path = path});
+                    var obj = AssetDatabase.LoadAssetAtPath<UnityEngine.Object>(path);
+                    _list.Add( new SearchedFileInfo<UnityEngine.Object>() { obj = obj, path = path});
                 }
             }
             RefreshManualFilter();
@@ -83,10 +83,10 @@ namespace ALVERIX.SolvaZo.Builder.Components
             foreach (var guid in guids) 
             {
                 var path = AssetDatabase.GUIDToAssetPath(guid);
-                var obj = AssetDatabase.LoadAssetAtPath<Object>(path);
+                var obj = AssetDatabase.LoadAssetAtPath<UnityEngine.Object>(path);
                 if(obj)
                 {
-                    _list.Add( new SearchedFileInfo<Object>() { obj = obj , path = path});
+                    _list.Add( new SearchedFileInfo<UnityEngine.Object>() { obj = obj , path = path});
                 }
             }
             RefreshManualFilter();
@@ -144,10 +144,10 @@ namespace ALVERIX.SolvaZo.Builder.Components
 	            var info = _filteredList[i];
                 using(new GUILayout.HorizontalScope())
                 {
-                    _ = EditorGUIUtility.ObjectContent(info.obj,typeof(Object));
+                    _ = EditorGUIUtility.ObjectContent(info.obj,typeof(UnityEngine.Object));
                     using(new EditorGUI.DisabledGroupScope(true))
                     {
-                        _ = EditorGUILayout.ObjectField(_filteredList[i].obj, typeof(Object), false);
+                        _ = EditorGUILayout.ObjectField(_filteredList[i].obj, typeof(UnityEngine.Object), false);
                     }
                     if(GUILayout.Button("Select", GUILayout.Width(60f)))
                     {

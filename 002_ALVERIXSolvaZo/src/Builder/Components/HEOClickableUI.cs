@@ -132,7 +132,7 @@ namespace ALVERIX.SolvaZo.Builder.Components
                 Reshow = false;
                 // Calls ForceShowPreview by reflection on this component's custom editor; if that
                 // editor has no public method with that name, method is null and Invoke throws.
-                var editor = Editor.CreateEditor(this);
+                var editor = UnityEditor.Editor.CreateEditor(this);
                 var type = editor.GetType();
                 var method = type.GetMethod("ForceShowPreview", BindingFlags.Instance | BindingFlags.Public);
                 method.Invoke(editor, null);

@@ -439,7 +439,7 @@ namespace ALVERIX.SolvaZo.Builder.Components
             {
                 // The preview is deleted through the inspector editor by name using reflection; if
                 // the method is missing, GetMethod returns null and Invoke throws.
-                var editor = Editor.CreateEditor(this);
+                var editor = UnityEditor.Editor.CreateEditor(this);
                 Type type = editor.GetType();
                 var method = type.GetMethod("DeletePreviewObject",
                                             BindingFlags.Public | BindingFlags.Instance,
@@ -453,7 +453,7 @@ namespace ALVERIX.SolvaZo.Builder.Components
 
         public void OnBuildShowPreviewObject()
         {
-            var editor = Editor.CreateEditor(this);
+            var editor = UnityEditor.Editor.CreateEditor(this);
             Type type = editor.GetType();
             // Unlike hiding, this runs even when PreviewObjectRoot is null, because it is what
             // creates the preview.

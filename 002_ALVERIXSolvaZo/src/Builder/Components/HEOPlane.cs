@@ -148,7 +148,7 @@ namespace ALVERIX.SolvaZo.Builder.Components
             // reflection; the name must match exactly or Invoke fails on a null MethodInfo.
             if (PreviewObject != null)
             {
-                var editorForCurrentTarget = Editor.CreateEditor(this);
+                var editorForCurrentTarget = UnityEditor.Editor.CreateEditor(this);
                 var editorForCurrentTargetType = editorForCurrentTarget.GetType();
                 var editorHideMethodInfo = editorForCurrentTargetType.GetMethod("PreivewHide", BindingFlags.Instance | BindingFlags.Public);
                 editorHideMethodInfo.Invoke(editorForCurrentTarget, null);
@@ -158,7 +158,7 @@ namespace ALVERIX.SolvaZo.Builder.Components
         {
             // Shows the preview again after the build through the editor's PreviewReshow method,
             // looked up by reflection with no null check.
-            var editorForCurrentTarget = Editor.CreateEditor(this);
+            var editorForCurrentTarget = UnityEditor.Editor.CreateEditor(this);
             var editorForCurrentTargetType = editorForCurrentTarget.GetType();
             var editorReShowMethodInfo = editorForCurrentTargetType.GetMethod("PreviewReshow", BindingFlags.Instance | BindingFlags.Public);
             editorReShowMethodInfo.Invoke(editorForCurrentTarget, null);
@@ -173,7 +173,7 @@ namespace ALVERIX.SolvaZo.Builder.Components
         {
             if (PreviewObject)
             {
-                Object.DestroyImmediate(PreviewObject);
+                UnityEngine.Object.DestroyImmediate(PreviewObject);
             }
         }
 

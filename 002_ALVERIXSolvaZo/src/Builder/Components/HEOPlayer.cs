@@ -110,7 +110,7 @@ namespace ALVERIX.SolvaZo.Builder.Components
         {
             // Reads the Scene view gizmo icon size through a non-public editor API so the marker
             // scales with it; 36.8 is a fixed factor applied to that value.
-            float iconSize = (float)typeof(Editor).Assembly.GetType("UnityEditor.AnnotationUtility")
+            float iconSize = (float)typeof(UnityEditor.Editor).Assembly.GetType("UnityEditor.AnnotationUtility")
             .GetProperty("iconSize", BindingFlags.Static | BindingFlags.NonPublic).GetValue(null, new object[0]) * 36.8f;
 
             GUIStyle labelStyle = new GUIStyle(GUI.skin.label)

@@ -133,7 +133,7 @@ namespace ALVERIX.SolvaZo.Builder.Components
         }
 
 
-        [HEOExporter.JsonableProperty]
+        [JsonableProperty]
         public HEOExporter.HEO.CHEOInternalDataStorage InternalDataStorage { get; set; } = new HEOExporter.HEO.CHEOInternalDataStorage();
 
         public void SetFilePath() { }
@@ -146,7 +146,7 @@ namespace ALVERIX.SolvaZo.Builder.Components
         {
             if (!ALVERIX.SolvaZo.Core.LoginManager.getLogin())
             {
-                Object.DestroyImmediate(this);
+                UnityEngine.Object.DestroyImmediate(this);
             }
         }
 

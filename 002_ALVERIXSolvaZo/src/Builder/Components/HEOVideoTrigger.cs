@@ -93,7 +93,7 @@ namespace ALVERIX.SolvaZo.Builder.Components
         {
             // Creates this component's inspector editor and calls its public DeletePreviewObject
             // method through reflection.
-            var editor=Editor.CreateEditor(this);
+            var editor=UnityEditor.Editor.CreateEditor(this);
             var type=editor.GetType();
             var method=type.GetMethod("DeletePreviewObject",System.Reflection.BindingFlags.Public|System.Reflection.BindingFlags.Instance);
             method.Invoke(editor,null);

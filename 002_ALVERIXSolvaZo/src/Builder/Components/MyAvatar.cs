@@ -1,13 +1,12 @@
 using System;
 using System.Collections.Generic;
+using ALVERIX.SolvaZo.Builder.Model;
 using ALVERIX.SolvaZo.Core;
-using ALVERIX.SolvaZo.Exporter;
 using Newtonsoft.Json;
 using UnityEditor;
 using UnityEditorInternal;
 using UnityEngine;
 using UnityEngine.Scripting.APIUpdating;
-using UnityEngine.Serialization;
 
 namespace ALVERIX.SolvaZo.Builder.Components
 {

@@ -37,7 +37,7 @@ namespace ALVERIX.SolvaZo.Builder.Components
         /// <typeparam name="T"></typeparam>
         /// <param name="name"></param>
         /// <returns></returns>
-        public static T LoadAssetAtData<T>(string name) where T : Object
+        public static T LoadAssetAtData<T>(string name) where T : UnityEngine.Object
         {
             // Example: name "Foo" resolves to Assets/PlayModeData/Foo.asset.
             var path = PLAY_MODE_DATA_PATH + @"/" + name + ".asset";
@@ -69,7 +69,7 @@ namespace ALVERIX.SolvaZo.Builder.Components
             
             // Culling is attached only when a camera is tagged MainCamera; physics is always
             // created.
-            Camera mainCamera = Camera.main;
+            UnityEngine.Camera mainCamera = UnityEngine.Camera.main;
             if (mainCamera != null)
             {
                 var runtimeOcclusionCulling = mainCamera.gameObject.AddComponent<PlayModeRuntingCulling>();

@@ -22,7 +22,7 @@ namespace ALVERIX.SolvaZo.Builder.Components
         private Vector3 _turnDire;
         
         private VRMInstance   _vrmInstance  = null;
-        private Camera        _camera = null;
+        private UnityEngine.Camera        _camera = null;
         
         public bool  UseRootMotion = false;
         public float MoveSpeed  = 5f;
@@ -54,15 +54,15 @@ namespace ALVERIX.SolvaZo.Builder.Components
         /// Lazily resolves the camera; when the scene has none, creates a camera tagged MainCamera
         /// so movement and turning always have a reference frame.
         /// </summary>
-        public Camera MainCamera
+        public UnityEngine.Camera MainCamera
         {
             get
             {
                 if (_camera == null)
                 {
-                    if (Camera.main != null)
+                    if (UnityEngine.Camera.main != null)
                     {
-                        _camera = Camera.main;
+                        _camera = UnityEngine.Camera.main;
                     }
                     else
                     {
@@ -70,7 +70,7 @@ namespace ALVERIX.SolvaZo.Builder.Components
                         {
                             tag = "MainCamera"
                         };
-                        _camera = g.AddComponent<Camera>();
+                        _camera = g.AddComponent<UnityEngine.Camera>();
                     }
                 }
                 return _camera;

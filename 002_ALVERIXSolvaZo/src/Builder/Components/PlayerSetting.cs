@@ -75,7 +75,7 @@ namespace ALVERIX.SolvaZo.Builder.Components
         /// Reads the internal AnnotationUtility.iconSize through reflection so gizmos follow the
         /// Scene view icon-size slider; if the property is not found, reading s_iconSize throws.
         /// </summary>
-        static PropertyInfo s_iconSizeProperty = typeof(Editor).Assembly.GetType("UnityEditor.AnnotationUtility").GetProperty("iconSize",
+        static PropertyInfo s_iconSizeProperty = typeof(UnityEditor.Editor).Assembly.GetType("UnityEditor.AnnotationUtility").GetProperty("iconSize",
             BindingFlags.NonPublic | BindingFlags.Static);
         static float s_iconSize => (float)s_iconSizeProperty.GetValue(null);
         
@@ -290,7 +290,7 @@ namespace ALVERIX.SolvaZo.Builder.Components
             var material = SpawnCharacter;
             material.SetPass(0);
 
-            Camera sceneCam = SceneView.lastActiveSceneView.camera;
+            UnityEngine.Camera sceneCam = SceneView.lastActiveSceneView.camera;
 
             // Billboards the character toward the Scene camera around the vertical axis only; this
             // needs an active Scene view.

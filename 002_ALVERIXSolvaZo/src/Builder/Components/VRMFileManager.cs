@@ -10,7 +10,7 @@ namespace ALVERIX.SolvaZo.Builder.Components
         /// </summary>
         public static void LoadVRM()
         {
-            var settings = Object.FindObjectOfType<AvatarSetting>();
+            var settings = UnityEngine.Object.FindObjectOfType<AvatarSetting>();
             // Throws when the scene has no AvatarSetting.
             var avatars = settings.avatars;
             if (avatars.Count == 0)

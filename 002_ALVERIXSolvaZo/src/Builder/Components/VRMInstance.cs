@@ -12,7 +12,7 @@ namespace ALVERIX.SolvaZo.Builder.Components
     /// </summary>
     public class VRMInstance : MonoBehaviour
     {
-        public Object ModeFile;
+        public UnityEngine.Object ModeFile;
         private HEOPreview      _preview;
         private GameObject      _parentObject;
         public GameObject       PreviewObject => _parentObject;
@@ -65,7 +65,7 @@ namespace ALVERIX.SolvaZo.Builder.Components
         {
             if (_parentObject != null)
             {
-                Object.Destroy(_parentObject);
+                UnityEngine.Object.Destroy(_parentObject);
             }
         }
 

@@ -1,7 +1,6 @@
 using HEOExporter;
 using ALVERIX.SolvaZo.Core;
 using ALVERIX.SolvaZo.Builder.Model;
-using ALVERIX.SolvaZo.Builder.Builder;
 using UnityEditor;
 using UnityEditor.SceneManagement;
 using UnityEngine;
@@ -261,9 +260,9 @@ namespace ALVERIX.SolvaZo.Builder.Components
                 // destroyed below.
                 setting.rendering = worldSetting.rendering.Clone();
                 // Lists are copied into new instances for the same reason.
-                setting.dummyavatars = new System.Collections.Generic.List<DummyAvatar>(worldSetting.dummyavatars);
+                setting.dummyavatars = new System.Collections.Generic.List<Model.DummyAvatar>(worldSetting.dummyavatars);
                 setting.icoFilePath = worldSetting.icoFilePath;
-                setting.avatars = new System.Collections.Generic.List<AvatarFile>(worldSetting.avatars);
+                setting.avatars = new System.Collections.Generic.List<Model.AvatarFile>(worldSetting.avatars);
                 setting.worldname = worldSetting.worldname;
                 setting.myavatar = worldSetting.myavatar;
 

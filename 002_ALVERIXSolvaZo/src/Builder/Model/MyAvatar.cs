@@ -231,7 +231,7 @@ namespace ALVERIX.SolvaZo.Builder.Model
                     var window = EditorWindow.GetWindow<FilteredObjectSelector>(true, TranslationDatabase.GetTranslation("General_Select"));
                     window.Set(
                         new FileNameFilter((string s) => { return s.EndsWith(".heo"); }),
-                        new OnSelectFile((Object asset) =>
+                        new OnSelectFile((UnityEngine.Object asset) =>
                         {
                             objects[index].heoOrHep = asset as TextAsset;
                             OnFileSelected();
@@ -247,7 +247,7 @@ namespace ALVERIX.SolvaZo.Builder.Model
                     var window = EditorWindow.GetWindow<FilteredObjectSelector>(true, TranslationDatabase.GetTranslation("General_Select"));
                     window.Set(
                         new FileNameFilter((string s) => { return s.EndsWith(".hep"); }),
-                        new OnSelectFile((Object asset) =>
+                        new OnSelectFile((UnityEngine.Object asset) =>
                         {
                             objects[index].heoOrHep = asset as TextAsset;
                             OnFileSelected();
@@ -288,7 +288,7 @@ namespace ALVERIX.SolvaZo.Builder.Model
                 var window = EditorWindow.GetWindow<FilteredObjectSelector>(true, TranslationDatabase.GetTranslation("General_Select"));
                 window.Set(
                     new FileNameFilter((string s)=> { return s.EndsWith(".hem"); }),
-                    new OnSelectFile((Object asset)=>
+                    new OnSelectFile((UnityEngine.Object asset)=>
                     {
                         motions[index].hem = asset as TextAsset;
                         OnFileSelected();

@@ -35,6 +35,22 @@ namespace UnityEngine
         public static string[] GetOSInstalledFontNames() => new string[0];
         public bool HasCharacter(char c) => true;
         public void RequestCharactersInTexture(string characters, int size = 0, FontStyle style = FontStyle.Normal) { }
+        /// <summary>No glyph atlas here: every character gets fixed-width metrics (half the size wide, the size tall) and no uvs.</summary>
+        public bool GetCharacterInfo(char ch, out CharacterInfo info)
+        {
+            var size = fontSize > 0 ? fontSize : 16;
+            info = new CharacterInfo { index = ch, size = size, advance = size / 2, minX = 0, maxX = size / 2, minY = 0, maxY = size };
+            return true;
+        }
+    }
+
+    public struct CharacterInfo
+    {
+        public int index;
+        public int size;
+        public int advance;
+        public int minX, maxX, minY, maxY;
+        public Vector2 uvBottomLeft, uvBottomRight, uvTopLeft, uvTopRight;
     }
 
     [Serializable]

@@ -1,0 +1,67 @@
+using System;
+using System.IO;
+using System.Linq;
+using ALVERIX.SolvaZo.Core;
+using UnityEngine;
+
+namespace ALVERIX.SolvaZo.Pipeline
+{
+    /// <summary>
+    /// Sizes of what a built world loads, read from the release folder (in MB, two decimals), and
+    /// the triangle count of the open scene's meshes.
+    /// </summary>
+    public static class SceneSizeReader
+    {
+        private static readonly string[] ModelExtensions = { ".heo", ".glb", ".vrm", ".hrm" };
+        private static readonly string[] TextureExtensions = { ".png", ".jpg", ".jpeg", ".ktx", ".ktx2", ".dds", ".webp" };
+
+        public static double GetAll3DModelFileSize() => SizeOf(PathManager.GetReleaseFolderPath + "data/", ModelExtensions);
+
+        public static double GetTextureSize() => SizeOf(PathManager.GetReleaseFolderPath + "data/", TextureExtensions);
+
+        public static double GetWorldObjectHeoFilenameOnlySize() => SizeOf(PathManager.GetReleaseFieldFolderPath, ".heo");
+
+        /// <summary>
+        /// HEO files of the world outside the field folder (objects, particles).
+        /// </summary>
+        public static double GetSumOfHEOObjectFileSize()
+        {
+            var field = Path.GetFullPath(PathManager.GetReleaseFieldFolderPath);
+            return ToMB(Files(PathManager.GetReleaseFolderPath + "data/", ".heo")
+                .Where(f => !Path.GetFullPath(f).StartsWith(field, StringComparison.Ordinal))
+                .Sum(f => new FileInfo(f).Length));
+        }
+
+        public static double GetWorldObjectAll3DModelFileSize() => SizeOf(PathManager.GetReleaseFolderPath + "data/", ".glb", ".vrm", ".hrm");
+
+        public static double GetAvatarsHrmFileSize() => SizeOf(PathManager.GetReleaseAvatarFolderPath);
+
+        public static double GetWorldObjectAudioFileSize() => SizeOf(PathManager.GetReleaseSoundFolderPath);
+
+        public static double GetAvatarSettingHemFileSize() => SizeOf(PathManager.GetReleaseMotionFolderPath);
+
+        public static double GetWorldObjectTotalFileSize() => SizeOf(PathManager.GetReleaseFolderPath + "data/");
+
+        public static int GetTotalTriangles()
+        {
+            var meshes = UnityEngine.Object.FindObjectsOfType<MeshFilter>().Select(x => x.sharedMesh)
+                .Concat(UnityEngine.Object.FindObjectsOfType<SkinnedMeshRenderer>().Select(x => x.sharedMesh));
+            return meshes.Where(m => m != null).Sum(m => m.triangles.Length / 3);
+        }
+
+        private static double SizeOf(string folder, params string[] extensions)
+        {
+            return ToMB(Files(folder, extensions).Sum(f => new FileInfo(f).Length));
+        }
+
+        private static string[] Files(string folder, params string[] extensions)
+        {
+            if (!Directory.Exists(folder)) return Array.Empty<string>();
+            return Directory.GetFiles(folder, "*", SearchOption.AllDirectories)
+                .Where(f => extensions.Length == 0 || extensions.Contains(Path.GetExtension(f).ToLowerInvariant()))
+                .ToArray();
+        }
+
+        private static double ToMB(long bytes) => Math.Round(bytes / (1024.0 * 1024.0), 2);
+    }
+}
