@@ -12,9 +12,34 @@ namespace ALVERIX.SolvaZo.FileManagement
     /// { "clips": [ { "name", "curves": [ { "path", "type", "property", "keys": [[time, value], ...] } ] } ] },
     /// where path is the bone's path below the animator, type the animated component
     /// ("Transform") and property the animated value ("localPosition.x").
+    /// An instance decodes a file for one model: CreateAnimator puts an Animator on the model and
+    /// keeps the file's clips in Clips until Dispose.
     /// </summary>
-    public static class DecodeHEM
+    public class DecodeHEM : IDisposable
     {
+        private readonly GameObject _root;
+
+        public List<AnimationClip> Clips { get; private set; } = new List<AnimationClip>();
+
+        public DecodeHEM(GameObject root)
+        {
+            _root = root;
+        }
+
+        public void CreateAnimator(GameObject target, string path)
+        {
+            var animator = target.GetComponent<Animator>();
+            if (animator == null) animator = target.AddComponent<Animator>();
+            Clips = GetAnimationClips(path, animator) ?? new List<AnimationClip>();
+        }
+
+        public void Dispose()
+        {
+            foreach (var clip in Clips)
+                UnityEngine.Object.DestroyImmediate(clip);
+            Clips.Clear();
+        }
+
         /// <summary>
         /// The file's clips; null when the file is missing or no HEM.
         /// </summary>

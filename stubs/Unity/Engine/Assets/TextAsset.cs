@@ -13,6 +13,7 @@ namespace UnityEngine
 
         public TextAsset() { }
         public TextAsset(string text) { data = Encoding.UTF8.GetBytes(text ?? ""); }
+        public TextAsset(ReadOnlySpan<byte> bytes) { data = bytes.ToArray(); }
 
         /// <summary>The bytes as UTF-8 (or UTF-16/32 when the file starts with that byte order mark), without the mark.</summary>
         public string text

@@ -1,0 +1,22 @@
+using System.IO;
+using UnityEditor.AssetImporters;
+using UnityEngine;
+
+namespace ALVERIX.SolvaZo.FileManagement
+{
+    /// <summary>
+    /// Imports an HRM model file (.hrm) as a TextAsset holding the file's bytes; its inspector
+    /// (HRMImporterEditor) previews the model from the file.
+    /// </summary>
+    [ScriptedImporter(1, "hrm")]
+    public class HRMImporter : ScriptedImporter
+    {
+        public override void OnImportAsset(AssetImportContext ctx)
+        {
+            var asset = new TextAsset(File.ReadAllBytes(ctx.assetPath));
+            asset.name = Path.GetFileNameWithoutExtension(ctx.assetPath);
+            ctx.AddObjectToAsset("main", asset);
+            ctx.SetMainObject(asset);
+        }
+    }
+}
