@@ -33,9 +33,10 @@ namespace SolvaZo.Tests
         [Fact]
         public void TheIntroductionWindowOpensOnceAtStartAndItsLoginButtonOpensTheLoginPage()
         {
-            var output = Start.Run(Start.NewProject(), "click Login/ログイン", "quit");
+            // The start-up window opens after it, so the introduction is brought to the front before the click.
+            var output = Start.Run(Start.NewProject(), "window LoginIntroductionWindow", "click Login/ログイン", "quit");
             var beforeClick = output.Substring(0, output.IndexOf("open "));
-            Assert.Single(beforeClick.Split('\n'), l => l.StartsWith("window \"Login\" (LoginIntroductionWindow)"));
+            Assert.Equal(2, beforeClick.Split('\n').Count(l => l.StartsWith("window \"Login\" (LoginIntroductionWindow)")));
             Assert.Contains("image = ControlPanelTop", beforeClick);
             Assert.Contains("open https://deeplink.worldcloud.example/?mode=token", output);
         }

@@ -1,5 +1,6 @@
 using System.IO;
 using System.Linq;
+using System.Reflection;
 using Xunit;
 
 namespace SolvaZo.Tests
@@ -42,6 +43,28 @@ namespace SolvaZo.Tests
             Assert.Equal(1, manifest.Split("\"name\": \"Deeplink\"").Length - 1);
             Assert.Equal(1, manifest.Split("\"name\": \"EditorTutorialSystem\"").Length - 1);
             Assert.Contains("com.needle.deeplink", manifest);
+        }
+
+        [Fact]
+        public void BehindTheGateTheMenusHoldEveryMenuItemOfTheThreePartsAndTheStartupWindowOpens()
+        {
+            var methods = new[] { "ALVERIXSolvaZoCore", "ALVERIXSolvaZo", "ALVERIXSolvaZoUI" }
+                .SelectMany(name => Assembly.Load(name).GetTypes())
+                .SelectMany(type => type.GetMethods(BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic));
+            var plain = methods.SelectMany(m => m.GetCustomAttributes<UnityEditor.MenuItem>()).Where(a => !a.validate).Select(a => a.menuItem);
+            var localized = methods.SelectMany(m => m.GetCustomAttributes<ALVERIX.SolvaZo.Core.LocalizedMenuItemAttribute>())
+                .Where(a => a.Name != "LoginSystem_Login").Select(a => a.MenuPath + a.Name);
+            var expected = plain.Concat(localized).Distinct().Count();
+
+            var output = Start.RunLoggedIn(Start.NewProject(), "menus", "quit");
+            var menus = output.Split('\n').Where(l => l.StartsWith("SolvaZo/") || l.StartsWith("GameObject/") || l.StartsWith("Assets/")).ToList();
+
+            Assert.Equal(expected, menus.Count);
+            Assert.Contains("SolvaZo/Build Only", menus);
+            Assert.Contains("GameObject/Add Essential Objects", menus);
+            Assert.DoesNotContain("SolvaZo/Login", menus);
+            Assert.DoesNotContain("No Translation Data", output);
+            Assert.Contains("window \"Control Panel\" (StartupWindow)", output);
         }
     }
 }

@@ -19,6 +19,11 @@ public class FileDeploymentConfig : ScriptableObject
     [HideInInspector] [SerializeField] public string customGUIData;
     [HideInInspector] public List<TextAsset> sceneFiles = new List<TextAsset>();
     [HideInInspector] [SerializeField] public List<TextAsset> heliscripts = new List<TextAsset>();
+    [HideInInspector] [SerializeField] public List<TextAsset> hcslFiles = new List<TextAsset>();
+    [HideInInspector] [SerializeField] public List<TextAsset> canvasFiles = new List<TextAsset>();
+    [HideInInspector] [SerializeField] public List<TextAsset> csvFiles = new List<TextAsset>();
+    [HideInInspector] [SerializeField] public List<TextAsset> tsvFiles = new List<TextAsset>();
+    [HideInInspector] [SerializeField] public List<TextAsset> txtFiles = new List<TextAsset>();
     /// <summary>
     /// Entries typed as Object accept any asset, so nothing here checks its file type.
     /// </summary>
@@ -37,6 +42,11 @@ public class FileDeploymentConfig : ScriptableObject
     /// </summary>
     [HideInInspector] [SerializeField] public bool toggleSceneFiles    = false;
     [HideInInspector] [SerializeField] public bool toggleHeliscripts   = false;
+    [HideInInspector] [SerializeField] public bool toggleHcslFiles     = false;
+    [HideInInspector] [SerializeField] public bool toggleCanvasFiles   = false;
+    [HideInInspector] [SerializeField] public bool toggleCsvFiles      = false;
+    [HideInInspector] [SerializeField] public bool toggleTsvFiles      = false;
+    [HideInInspector] [SerializeField] public bool toggleTxtFiles      = false;
     [HideInInspector] [SerializeField] public bool toggleAvatars       = false;
     [HideInInspector] [SerializeField] public bool toggleMotions       = false;
     [HideInInspector] [SerializeField] public bool toggleParticles     = false;

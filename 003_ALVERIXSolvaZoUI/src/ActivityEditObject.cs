@@ -6,6 +6,7 @@ using Newtonsoft.Json;
 using UnityEditor;
 using UnityEditorInternal;
 using UnityEngine;
+using Object = UnityEngine.Object;
 using static ALVERIX.SolvaZo.Builder.Components.MotionFieldLayout;
 using static ALVERIX.SolvaZo.Core.TranslationDatabase;
 

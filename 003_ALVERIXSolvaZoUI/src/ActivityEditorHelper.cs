@@ -6,6 +6,7 @@ using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
 using UnityEditor;
 using UnityEngine;
+using Object = UnityEngine.Object;
 
 namespace ALVERIX.SolvaZo.UI
 {
@@ -68,7 +69,7 @@ namespace ALVERIX.SolvaZo.UI
                 ActivityPathHelper.CurrentExporter = exporter;
 
                 VKCActivityExporterEditor editor =
-                    Editor.CreateEditor(exporter) as VKCActivityExporterEditor;
+                    UnityEditor.Editor.CreateEditor(exporter) as VKCActivityExporterEditor;
 
                 var path = AssetDatabase.GetAssetPath(activity.json);
                 // Root is two folders above the JSON file, e.g. "Assets/P/a/b.json" gives root

@@ -25,7 +25,7 @@ namespace ALVERIX.SolvaZo.UI
             transform.Rotate(Vector3.up * dalnevikCloudEuler[1], Space.Self);
         }
 
-        public static Vector3 FloatArrayToVector3(float[] pos)
+        public static Vector3 FloatArrayToVector3(this float[] pos)
         {
             return new Vector3(pos[0], pos[1], pos[2]);
         }
@@ -40,7 +40,7 @@ namespace ALVERIX.SolvaZo.UI
             return new Vector2(pos[0], pos[1]);
         }
 
-        public static Vector2 FloatArrayToVector2(float[] pos)
+        public static Vector2 FloatArrayToVector2(this float[] pos)
         {
             return new Vector2(pos[0], pos[1]);
         }

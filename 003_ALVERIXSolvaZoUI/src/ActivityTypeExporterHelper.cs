@@ -266,11 +266,11 @@ namespace ALVERIX.SolvaZo.UI
 
                 // A single pose motion and a motions list are exclusive, chosen by ObjectMode.
                 // Other modes copy no motion.
-                if (heoObject.ObjectMode == ObjectMode.TYPE1_MOTION)
+                if (heoObject.objectMode == ObjectMode.Pose)
                 {
                     heoObject.@object.pose = ActivityPathHelper.CopyMotion(path, heoObject.hem);
                 }
-                else if (heoObject.ObjectMode == ObjectMode.TYPE2_MOTIONS)
+                else if (heoObject.objectMode == ObjectMode.Motion)
                 {
                     foreach (var motion in heoObject.@object.motions)
                     {

@@ -7,6 +7,7 @@ using System.IO;
 using UnityEditor;
 using UnityEditorInternal;
 using UnityEngine;
+using ObjectType = ALVERIX.SolvaZo.Builder.Model.ObjectType;
 
 namespace ALVERIX.SolvaZo.UI {
     [CustomEditor(typeof(AvatarFile))]

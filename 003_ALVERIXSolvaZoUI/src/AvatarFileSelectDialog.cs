@@ -46,7 +46,7 @@ namespace ALVERIX.SolvaZo.UI
                 // window is enabled again.
                 _editors.Add(new AvatarFileFolder()
                 {
-                    AvatarEditor = Editor.CreateEditor(avatarFile) as AvatarFileEditor,
+                    AvatarEditor = UnityEditor.Editor.CreateEditor(avatarFile) as AvatarFileEditor,
                     Foldout = false
                 });
             }

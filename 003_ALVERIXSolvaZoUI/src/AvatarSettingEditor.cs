@@ -9,6 +9,7 @@ using UnityEditorInternal;
 using UnityEngine;
 using UnityEngine.SceneManagement;
 using Object = UnityEngine.Object;
+using ObjectType = ALVERIX.SolvaZo.Builder.Model.ObjectType;
 namespace ALVERIX.SolvaZo.UI
 {
     [CustomEditor(typeof(AvatarSetting))]
@@ -261,7 +262,7 @@ namespace ALVERIX.SolvaZo.UI
             var objectType = (ObjectType)objTypeProp.enumValueIndex;
             
             Rect objRect;
-            if (objectType == ObjectType.Heo)
+            if (objectType == ObjectType.heo)
             {
                 var heoProp = element.FindPropertyRelative("heoOrHep");
                 objRect = new Rect(rect.x, rightRect.yMax + EditorGUIUtility.standardVerticalSpacing, rect.width - 60, EditorGUI.GetPropertyHeight(heoProp));
@@ -287,7 +288,7 @@ namespace ALVERIX.SolvaZo.UI
                     });
                 }
             }
-            else if(objectType == ObjectType.Hep)
+            else if(objectType == ObjectType.hep)
             {
                 var hepProp = element.FindPropertyRelative("heoOrHep");
                 objRect = new Rect(rect.x, rightRect.yMax + EditorGUIUtility.standardVerticalSpacing, rect.width - 60, EditorGUI.GetPropertyHeight(hepProp));
@@ -377,7 +378,7 @@ namespace ALVERIX.SolvaZo.UI
             h += EditorGUI.GetPropertyHeight(objTypeProp);
 
             var objecttype = (ObjectType)objTypeProp.enumValueIndex;
-            if (objecttype == ObjectType.Heo || objecttype == ObjectType.Hep)
+            if (objecttype == ObjectType.heo || objecttype == ObjectType.hep)
             {
                 h += EditorGUI.GetPropertyHeight(element.FindPropertyRelative("heoOrHep"));
             }

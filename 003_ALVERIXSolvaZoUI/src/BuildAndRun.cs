@@ -9,6 +9,7 @@ using ALVERIX.SolvaZo.Builder.Components;
 using Debug = UnityEngine.Debug;
 using ALVERIX.SolvaZo.FileManagement;
 using ALVERIX.SolvaZo.Pipeline;
+using ALVERIX.SolvaZo.Components;
 using System.Collections.Generic;
 using System.Linq;
 using ComponentsWorldSetting = ALVERIX.SolvaZo.Builder.DalnevikCloudSetting;

@@ -1,4 +1,5 @@
 using ALVERIX.SolvaZo.Core;
+using ALVERIX.SolvaZo.Pipeline;
 using UnityEditor;
 using UnityEngine;
 using Debug = UnityEngine.Debug;

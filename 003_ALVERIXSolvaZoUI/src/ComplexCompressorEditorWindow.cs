@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
+using ALVERIX.SolvaZo.Builder;
 using ALVERIX.SolvaZo.Builder.Components;
 using ALVERIX.SolvaZo.Core;
 using UnityEditor;

@@ -28,7 +28,7 @@ namespace ALVERIX.SolvaZo.UI
         /// is ever found and nothing is added.
         /// </summary>
         private static readonly System.Type s_toolbarType =
-            typeof(Editor).Assembly.GetType("UnityEditor.Toolbar");
+            typeof(UnityEditor.Editor).Assembly.GetType("UnityEditor.Toolbar");
 
         private static ScriptableObject s_currentToolbar = null;
         private static VisualElement s_toolbarZone;

@@ -103,7 +103,7 @@ namespace ALVERIX.SolvaZo.UI
             }
 
             // A fresh editor whose Awake already calls Init with the stored mode.
-            DalnevikCloudSettingEditor editor = Editor.CreateEditor(setting) as DalnevikCloudSettingEditor;
+            DalnevikCloudSettingEditor editor = UnityEditor.Editor.CreateEditor(setting) as DalnevikCloudSettingEditor;
             if (editor == null)
             {
                 return;
@@ -207,19 +207,19 @@ namespace ALVERIX.SolvaZo.UI
             switch (tab)
             {
                 case AWorldSettingEditor.Tab.BaseSetting:
-                    _childEditor = Editor.CreateEditor(_baseSetting) as AWorldSettingEditor;
+                    _childEditor = UnityEditor.Editor.CreateEditor(_baseSetting) as AWorldSettingEditor;
                     break;
                 case AWorldSettingEditor.Tab.CameraSetting:
-                    _childEditor = Editor.CreateEditor(_worldCameraSetting) as AWorldSettingEditor;
+                    _childEditor = UnityEditor.Editor.CreateEditor(_worldCameraSetting) as AWorldSettingEditor;
                     break;
                 case AWorldSettingEditor.Tab.RenderingSetting:
-                    _childEditor = Editor.CreateEditor(_renderingSetting) as AWorldSettingEditor;
+                    _childEditor = UnityEditor.Editor.CreateEditor(_renderingSetting) as AWorldSettingEditor;
                     break;
                 case AWorldSettingEditor.Tab.AvatarFieldSetting:
-                    _childEditor = Editor.CreateEditor(_avatarFieldSetting) as AWorldSettingEditor;
+                    _childEditor = UnityEditor.Editor.CreateEditor(_avatarFieldSetting) as AWorldSettingEditor;
                     break;
                 case AWorldSettingEditor.Tab.MyAvatarsSetting:
-                    _childEditor = Editor.CreateEditor(_myAvatarsSetting) as AWorldSettingEditor;
+                    _childEditor = UnityEditor.Editor.CreateEditor(_myAvatarsSetting) as AWorldSettingEditor;
                     break;
             }
             // Tabs without a case leave the previous child editor in place.

@@ -4,6 +4,7 @@ namespace ALVERIX.SolvaZo.UI
     using UnityEngine;
 
     using ALVERIX.SolvaZo.Core;
+    using ALVERIX.SolvaZo.Pipeline;
 
     /// <summary>  Opens the SolvaZo Uploader window.  </summary>
     public static class DebugUploaderWindow

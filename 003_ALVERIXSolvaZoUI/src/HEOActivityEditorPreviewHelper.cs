@@ -4,7 +4,9 @@ using System.Linq;
 using System.Reflection;
 using System.Threading.Tasks;
 using ALVERIX.SolvaZo.AssetGenerator;
+using ALVERIX.SolvaZo.Builder;
 using ALVERIX.SolvaZo.Builder.Components;
+using ALVERIX.SolvaZo.Components;
 using ALVERIX.SolvaZo.FileManagement;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
@@ -384,7 +386,7 @@ namespace ALVERIX.SolvaZo.UI
 
             ((IScenePreviewHandler)heoPlane).CreateScenePreviewIfNeeded();
             // The inspector is drawn once so the editor sets up the plane preview.
-            var editor = Editor.CreateEditor(heoPlane) as HEOPlaneEditor;
+            var editor = UnityEditor.Editor.CreateEditor(heoPlane) as HEOPlaneEditor;
             editor.OnInspectorGUI();
         }
 
@@ -409,7 +411,7 @@ namespace ALVERIX.SolvaZo.UI
             heoPlane.textPlane.text = item.text;
             heoPlane.color = item.color.FloatArrayToColor();
             ((IScenePreviewHandler)heoPlane).CreateScenePreviewIfNeeded();
-            var editor = Editor.CreateEditor(heoPlane) as HEOTextPlaneEditor;
+            var editor = UnityEditor.Editor.CreateEditor(heoPlane) as HEOTextPlaneEditor;
             editor.OnInspectorGUI();
         }
         

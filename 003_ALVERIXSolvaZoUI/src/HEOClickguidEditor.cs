@@ -1,8 +1,10 @@
 using ALVERIX.SolvaZo.Builder.Components;
+using ALVERIX.SolvaZo.Components;
 using ALVERIX.SolvaZo.Core;
 using ALVERIX.SolvaZo.FileManagement;
 using UnityEditor;
 using UnityEngine;
+using Object = UnityEngine.Object;
 
 namespace ALVERIX.SolvaZo.UI
 {

@@ -3,6 +3,7 @@ using ALVERIX.SolvaZo.Core;
 using UnityEditor;
 using ALVERIX.SolvaZo.Builder.Components;
 using UnityEngine;
+using Object = UnityEngine.Object;
 
 namespace ALVERIX.SolvaZo.UI
 {
@@ -199,11 +200,11 @@ namespace ALVERIX.SolvaZo.UI
             {
                 case HEO3DItemType.Avatar:
                     heoRenderer.vrm = heoObj;
-                    heoRenderer.fileMode = HEOObject.ObjectInfo.FileMode.VRM;
+                    heoRenderer.fileMode = (int)FileModeType.vrm;
                     break;
                 default:
                     heoRenderer.heoOrVrm = heoObj;
-                    heoRenderer.fileMode = HEOObject.ObjectInfo.FileMode.HEO;
+                    heoRenderer.fileMode = (int)FileModeType.heo;
                     break;
             }
 

@@ -158,7 +158,7 @@ namespace ALVERIX.SolvaZo.UI
                 {
                     string hemAssetPath = GetRelativePath(hemPath);
                     // Human mode is set only when the HEM file is also inside the project.
-                    HEOComponent.ObjectMode = ObjectMode.Human;
+                    HEOComponent.objectMode = ObjectMode.Pose;
                     HEOComponent.hem = AssetDatabase.LoadAssetAtPath<TextAsset>(hemAssetPath);
                 }
                 // The source object is hidden so only the new item object stays visible in its

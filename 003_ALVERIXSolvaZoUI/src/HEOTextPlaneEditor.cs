@@ -188,7 +188,7 @@ namespace ALVERIX.SolvaZo.UI
             }
 
             // Alignment is worked out again from both toolbars on every draw. For example,
-            // toolbars (2,0) give Upper_Right.
+            // toolbars (2,0) give RT.
             alignment.enumValueIndex = (int)GetAlignmentFromToolbars(horizontalAlignment.intValue, verticalAlignment.intValue);
         }
 
@@ -311,23 +311,23 @@ namespace ALVERIX.SolvaZo.UI
             {
                 0 => vertical switch
                 {
-                    0 => TextAlignment.Upper_Left,
-                    1 => TextAlignment.Middle_Left,
-                    2 => TextAlignment.Lower_Left,
+                    0 => TextAlignment.LT,
+                    1 => TextAlignment.LM,
+                    2 => TextAlignment.LB,
                     _ => throw new Exception("Unexpected vertical toolbar index")
                 },
                 1 => vertical switch
                 {
-                    0 => TextAlignment.Upper_Center,
-                    1 => TextAlignment.Middle_Center,
-                    2 => TextAlignment.Lower_Center,
+                    0 => TextAlignment.CT,
+                    1 => TextAlignment.CM,
+                    2 => TextAlignment.CB,
                     _ => throw new Exception("Unexpected vertical toolbar index")
                 },
                 2 => vertical switch
                 {
-                    0 => TextAlignment.Upper_Right,
-                    1 => TextAlignment.Middle_Right,
-                    2 => TextAlignment.Lower_Right,
+                    0 => TextAlignment.RT,
+                    1 => TextAlignment.RM,
+                    2 => TextAlignment.RB,
                     _ => throw new Exception("Unexpected vertical toolbar index")
                 },
                 _ => throw new Exception("Unexpected horizontal toolbar index")

@@ -124,8 +124,8 @@ namespace ALVERIX.SolvaZo.UI
                         if(evt.button != 2){
                             // A drag across the smaller side of the rect turns the view by about
                             // 140 degrees; Shift makes it three times faster.
-                            scrollPos -= evt.delta *
-                                         (evt.shift ? 3 : 1) / Mathf.Min(position.width, position.height) * 140.0f;
+                            scrollPos -= (Vector3)(evt.delta *
+                                         (evt.shift ? 3 : 1) / Mathf.Min(position.width, position.height) * 140.0f);
                             scrollPos.y = Mathf.Clamp(scrollPos.y, -90, 90);
                             evt.Use();
                             GUI.changed = true;    

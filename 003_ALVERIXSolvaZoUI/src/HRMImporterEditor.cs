@@ -131,8 +131,8 @@ namespace ALVERIX.SolvaZo.UI
                             if(evt.button != 2){
                                 // Scaled by the smaller side of the rect so one full sweep covers
                                 // about 140 degrees whatever the size; holding Shift triples it.
-                                scrollPos -= evt.delta *
-                                             (evt.shift ? 3 : 1) / Mathf.Min(position.width, position.height) * 140.0f;
+                                scrollPos -= (Vector3)(evt.delta *
+                                             (evt.shift ? 3 : 1) / Mathf.Min(position.width, position.height) * 140.0f);
                                 scrollPos.y = Mathf.Clamp(scrollPos.y, -90, 90);
                                 evt.Use();
                                 GUI.changed = true;    

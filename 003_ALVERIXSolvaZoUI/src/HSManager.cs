@@ -5,6 +5,7 @@ using UnityEditor;
 
 using System;
  
+using ALVERIX.SolvaZo.Builder;
 using ALVERIX.SolvaZo.Builder.Components;
 using ALVERIX.SolvaZo.Core;
 using System.Security.Cryptography;

@@ -1,3 +1,4 @@
+using ALVERIX.SolvaZo.Builder;
 using ALVERIX.SolvaZo.Builder.Components;
 using ALVERIX.SolvaZo.Core;
 using System;

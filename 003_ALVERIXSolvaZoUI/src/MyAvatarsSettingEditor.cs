@@ -6,6 +6,7 @@ using UnityEditor;
 using UnityEditorInternal;
 using UnityEngine;
 using ALVERIX.SolvaZo.Core;
+using ObjectOnAvatar = ALVERIX.SolvaZo.Builder.Model.ObjectOnAvatar;
 
 namespace ALVERIX.SolvaZo.UI
 {
@@ -144,12 +145,12 @@ namespace ALVERIX.SolvaZo.UI
             var changeTargetButton2 = new Rect(targetRect.xMax + (EditorGUIUtility.standardVerticalSpacing * 2), targetRect.y, SELECT_BUTTON_WIDTH, EditorStyles.textField.lineHeight);
 
             objList[index].name = EditorGUI.TextField(texrecttmp, TranslationDatabase.GetTranslation("HEOWorldSetting_Avatars_Objects_Name"), objList[index].name);
-            objList[index].objecttype = (ALVERIX.SolvaZo.Builder.Components.ObjectType)EditorGUI.EnumPopup(texrectF, TranslationDatabase.GetTranslation("HEOWorldSetting_Avatars_Objects_ObjectType"), objList[index].objecttype);
+            objList[index].objecttype = (ALVERIX.SolvaZo.Builder.Model.ObjectType)EditorGUI.EnumPopup(texrectF, TranslationDatabase.GetTranslation("HEOWorldSetting_Avatars_Objects_ObjectType"), objList[index].objecttype);
 
-            // The object type decides which file field appears. hensei and package share heoOrHep
+            // The object type decides which file field appears. heo and hep share heoOrHep
             // but filter for .heo and .hep files. Any other type edits audioClip on the second row
             // instead.
-            if (objList[index].objecttype == ALVERIX.SolvaZo.Builder.Components.ObjectType.hensei)
+            if (objList[index].objecttype == ALVERIX.SolvaZo.Builder.Model.ObjectType.heo)
             {
                 objList[index].heoOrHep = EditorGUI.ObjectField(texrect, TranslationDatabase.GetTranslation("HEOWorldSetting_Avatars_Objects_File"), objList[index].heoOrHep, typeof(TextAsset), false) as TextAsset;
                 if (VKCEditorUIHelper.ChangelessButton(changeTargetButton))
@@ -164,7 +165,7 @@ namespace ALVERIX.SolvaZo.UI
                     });
                 }
             }
-            else if (objList[index].objecttype == ALVERIX.SolvaZo.Builder.Components.ObjectType.package)
+            else if (objList[index].objecttype == ALVERIX.SolvaZo.Builder.Model.ObjectType.hep)
             {
                 objList[index].heoOrHep = EditorGUI.ObjectField(texrect, TranslationDatabase.GetTranslation("HEOWorldSetting_Avatars_Objects_File"), objList[index].heoOrHep, typeof(TextAsset), false) as TextAsset;
                 if (VKCEditorUIHelper.ChangelessButton(changeTargetButton))

@@ -7,6 +7,7 @@ using static ALVERIX.SolvaZo.Pipeline.Worlds;
 using ALVERIX.SolvaZo.Builder;
 using ALVERIX.SolvaZo.Builder.Components;
 using ALVERIX.SolvaZo.DebugLog;
+using ALVERIX.SolvaZo.Pipeline;
 
 namespace ALVERIX.SolvaZo.UI
 {

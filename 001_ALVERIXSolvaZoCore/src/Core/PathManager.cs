@@ -32,6 +32,7 @@ namespace ALVERIX.SolvaZo.Core
         public static string GetReleaseShaderFolderPath => Release + "data/shader/";
         public static string GetReleaseCustomJavaScriptFolderPath => Release + "data/js/";
         public static string GetReleaseActivityFolderPath => Release + "data/activity/";
+        public static string GetReleaseCanvasFolderPath => Release + "data/Canvas/";
 
         public static string GetUploadFolderPath => Upload;
         public static string GetUploadSceneFolderPath => Upload + "data/scene/";
@@ -54,6 +55,31 @@ namespace ALVERIX.SolvaZo.Core
         public static string GetImageFolderPath => Resources + "Image/";
         public static string GetPlayModeFolderPath => Resources + "PlayMode/";
         public static string GetVideoFolderPath => Resources + "Video/";
+        public static string GetIconFolderPath => Resources + "data/icon/";
+        public static string GetSettingIconsFolderPath => GetIconFolderPath + "Settings/";
+        public static string GetExternalIconFolderPath => GetIconFolderPath + "External/";
+        public static string GetFaviconFolderPath => Resources + "Favicon/";
+        public static string GetPrefabFolderPath => Resources + "Prefab/";
+        public static string GetToolsFolderPath => Resources + "Tools/";
+        public static string GetTemplateFolderPath => Resources + "Template/";
+        public static string GetEditorWindowManagerFolderPath => Resources + "EditorWindowManager/";
+        public static string GetServerLauncherFolderPath => Resources + "ServerLauncher/";
+        public static string GetHeoComplexCompressorFolderPath => Resources + "HeoComplexCompressor/";
+        public static string GetDalnevikChanVRMFolderPath => Resources + "DalnevikChan/";
+        public static string GetDalnevikChanVRMFilesFolderPath => GetDalnevikChanVRMFolderPath;
+        public static string GetParticleEditorPath => Resources + "ParticleEditor/index.html";
+        public static string GetDefaultFBXModel => Resources + "HEMAnimationConverter/DefaultModel.fbx";
+        public static string GetDefaultAnimClip => Resources + "HEMAnimationConverter/DefaultAnimation.anim";
+        public static string GetDotNetZipLicenseTextFile => Resources + "License/DotNetZip.txt";
+        public static string GetZXingLicenseTextFile => Resources + "License/ZXing.txt";
+
+        /// <summary>
+        /// The full path of a file in a folder of this class; with no file name, of the folder itself.
+        /// </summary>
+        public static string ToFullPath(string folderPath, string fileName)
+        {
+            return Path.GetFullPath(string.IsNullOrEmpty(fileName) ? folderPath : Path.Combine(folderPath, fileName));
+        }
 
         /// <summary>
         /// The avatar data folder as the world JSON names it (relative to the release root).

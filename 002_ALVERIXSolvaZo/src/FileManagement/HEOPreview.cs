@@ -62,6 +62,41 @@ namespace ALVERIX.SolvaZo.FileManagement
         }
 
         /// <summary>
+        /// Reads a model file under a new root object named after the file; null when the file
+        /// can't be read.
+        /// </summary>
+        public System.Threading.Tasks.Task<GameObject> ReadHEOFile(string path)
+        {
+            var root = CreateParentObject(null, Path.GetFileNameWithoutExtension(path), _hideInHierarchy ? HideFlags.HideInHierarchy : HideFlags.None);
+            try
+            {
+                ReadHEOFile(root, path);
+            }
+            catch (Exception e)
+            {
+                Debug.LogWarning(e.Message);
+                _roots.Remove(root);
+                UnityEngine.Object.DestroyImmediate(root);
+                root = null;
+            }
+            return System.Threading.Tasks.Task.FromResult(root);
+        }
+
+        /// <summary>
+        /// Takes the colliders off the preview's objects, so the preview is never hit by physics
+        /// or picking.
+        /// </summary>
+        public void RemoveColliders()
+        {
+            foreach (var root in _roots)
+            {
+                if (root == null) continue;
+                foreach (var collider in root.GetComponentsInChildren<Collider>(true))
+                    UnityEngine.Object.DestroyImmediate(collider);
+            }
+        }
+
+        /// <summary>
         /// Keeps skinned meshes animating while they are out of the camera's view.
         /// </summary>
         public void AllowUpdateWhenOffScreen()

@@ -54,7 +54,7 @@ namespace ALVERIX.SolvaZo.DebugLog
         {
             _knownLogs.Clear();
 
-            if (Object.FindObjectOfType<DalnevikCloudSetting>() == null)
+            if (UnityEngine.Object.FindObjectOfType<ALVERIX.SolvaZo.Builder.DalnevikCloudSetting>() == null)
             {
                 _knownLogs.Add(new LogEntry
                 {

@@ -4,6 +4,7 @@ using System.IO;
 using System.Linq;
 using System.Reflection;
 using System.Threading.Tasks;
+using ALVERIX.SolvaZo.Builder;
 using ALVERIX.SolvaZo.Builder.Components;
 using ALVERIX.SolvaZo.Core;
 using Newtonsoft.Json.Linq;

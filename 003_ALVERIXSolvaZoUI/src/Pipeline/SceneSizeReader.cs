@@ -42,6 +42,35 @@ namespace ALVERIX.SolvaZo.Pipeline
 
         public static double GetWorldObjectTotalFileSize() => SizeOf(PathManager.GetReleaseFolderPath + "data/");
 
+        /// <summary>
+        /// The largest side in pixels of the PNG images the world loads, read from each file's
+        /// IHDR header; files that are not PNGs count as 0.
+        /// </summary>
+        public static int GetWorldObjectMaxPngTextureResolution()
+        {
+            var max = 0;
+            foreach (var file in Files(PathManager.GetReleaseFolderPath + "data/", ".png"))
+            {
+                var head = new byte[24];
+                using (var stream = File.OpenRead(file))
+                {
+                    if (stream.Read(head, 0, head.Length) < head.Length) continue;
+                }
+                // Signature \x89PNG, then the IHDR chunk: width and height as big-endian ints.
+                if (head[0] != 0x89 || head[1] != 'P' || head[2] != 'N' || head[3] != 'G') continue;
+                var width = (head[16] << 24) | (head[17] << 16) | (head[18] << 8) | head[19];
+                var height = (head[20] << 24) | (head[21] << 16) | (head[22] << 8) | head[23];
+                max = Math.Max(max, Math.Max(width, height));
+            }
+            return max;
+        }
+
+        public static double GetWorldObjectMaxVideoFileSize()
+        {
+            var files = Files(PathManager.GetReleaseVideoFolderPath);
+            return files.Length == 0 ? 0 : ToMB(files.Max(f => new FileInfo(f).Length));
+        }
+
         public static int GetTotalTriangles()
         {
             var meshes = UnityEngine.Object.FindObjectsOfType<MeshFilter>().Select(x => x.sharedMesh)

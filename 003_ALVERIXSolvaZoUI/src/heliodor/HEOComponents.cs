@@ -24,6 +24,7 @@ namespace heliodor
         public float WaitTime;
         public float ScrollTime = 1f;
         public List<Vector2> StepUVList = new List<Vector2>();
+        public bool ScenePreview;
     }
 
     /// <summary>

@@ -193,7 +193,7 @@ namespace UnityEditor
                 case "window":
                     var type = AllTypes().FirstOrDefault(t => typeof(EditorWindow).IsAssignableFrom(t) && (t.Name == arg || t.FullName == arg));
                     if (type == null) Out.WriteLine("no window " + arg);
-                    else Guard(() => EditorWindow.GetWindow(type));
+                    else Guard(() => { var wasOpen = EditorWindow.open.Any(x => x && x.GetType() == type); var w = EditorWindow.GetWindow(type); if (wasOpen) Draw(w); });
                     break;
                 case "click": GUIRecorder.clicks.Add(arg); Redraw(); break;
                 case "set":

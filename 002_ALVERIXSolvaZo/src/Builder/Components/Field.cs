@@ -35,6 +35,8 @@ namespace ALVERIX.SolvaZo.Builder.Components
         public bool showphotomode = true;
         public bool forceraycastcheckcolliderdisable = false;
         public bool forcecolliderdisable = false;
+        public bool forcedrawshadowonly = false;
+        public bool occlusion = false;
         public bool clickable = false;
         public bool show = true;
         public ClickableUI clickableui;
@@ -59,6 +61,8 @@ namespace ALVERIX.SolvaZo.Builder.Components
             showphotomode = true;
             forceraycastcheckcolliderdisable = false;
             forcecolliderdisable = false;
+            forcedrawshadowonly = false;
+            occlusion = false;
             show = true;
             clickable = false;
             clickableui = new ClickableUI();

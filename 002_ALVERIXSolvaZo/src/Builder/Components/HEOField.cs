@@ -300,6 +300,28 @@ namespace ALVERIX.SolvaZo.Builder.Components
         [SerializeField]
         private int _Priority = 0;
 
+        /// <summary>
+        /// Draco compression level chosen for this field's HEO, in the order the inspector's popup
+        /// lists them.
+        /// </summary>
+        public enum DracoSettingType
+        {
+            Unspecified,
+            Low,
+            Default,
+            High
+        }
+
+        public DracoSettingType dracoSettingType
+        {
+            get => _dracoSettingType;
+            set => _dracoSettingType = value;
+        }
+
+        [HideInInspector]
+        [SerializeField]
+        private DracoSettingType _dracoSettingType = DracoSettingType.Unspecified;
+
 
         public void OnBuildProcessInit()
         {

@@ -13,7 +13,7 @@ namespace ALVERIX.SolvaZo.Builder.Components
     [AddComponentMenu("VKC Item/VKC Item Plane")]
     [ExecuteInEditMode]
     [MovedFrom(false, "ALVERIX.SolvaZo.Builder.Components", "ALVERIX.SolvaZo.Builder.Components", null)]
-    public class HEOPlane : MonoBehaviour, IExportable, IItem, IPreview
+    public class HEOPlane : MonoBehaviour, IExportable, IItem, IPreview, ALVERIX.SolvaZo.Components.IScenePreviewHandler
     {
         /// <summary>
         /// Initialised inline so the plane exists before Reset or deserialisation runs.
@@ -180,6 +180,32 @@ namespace ALVERIX.SolvaZo.Builder.Components
         public void OnDrawGizmos()
         {
             GizmosHelper.DrawGizmosIcon(this, Priority);
+        }
+
+        /// <summary>
+        /// The scene preview is a quad child kept in PreviewObject, showing the texture of the
+        /// language JPLang picks.
+        /// </summary>
+        bool ALVERIX.SolvaZo.Components.IScenePreviewHandler.Drawing => PreviewObject != null;
+        void ALVERIX.SolvaZo.Components.IScenePreviewHandler.CreateScenePreviewIfNeeded()
+        {
+            if (PreviewObject == null)
+            {
+                PreviewObject = GameObject.CreatePrimitive(PrimitiveType.Quad);
+                PreviewObject.name = "ScenePreview";
+                PreviewObject.transform.SetParent(transform, false);
+            }
+            ((ALVERIX.SolvaZo.Components.IScenePreviewHandler)this).ForceDrawScenePreview();
+        }
+        void ALVERIX.SolvaZo.Components.IScenePreviewHandler.DestroyScenePreview()
+        {
+            if (PreviewObject != null) DestroyImmediate(PreviewObject);
+            PreviewObject = null;
+        }
+        void ALVERIX.SolvaZo.Components.IScenePreviewHandler.ForceDrawScenePreview()
+        {
+            if (PreviewObject == null) return;
+            PreviewObject.GetComponent<MeshRenderer>().sharedMaterial = new Material(Shader.Find("Unlit/Transparent")) { mainTexture = JPLang ? textureInJP : textureInEN };
         }
     }
 

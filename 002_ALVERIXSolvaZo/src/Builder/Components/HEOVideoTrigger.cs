@@ -32,6 +32,10 @@ namespace ALVERIX.SolvaZo.Builder.Components
             set => _videoTrigger = value;
         }
         [SerializeField][HideInInspector]public bool _preview=false;
+        /// <summary>
+        /// The event map's areas (x, y, z, w) in order: the first is eventmap key N_1, the next N_2.
+        /// </summary>
+        [HideInInspector][Newtonsoft.Json.JsonIgnore] public System.Collections.Generic.List<Vector4> eventMapCoordsList = new System.Collections.Generic.List<Vector4>();
         public object GetContents()
         {
             return videoTrigger;

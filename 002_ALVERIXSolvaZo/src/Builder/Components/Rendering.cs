@@ -94,6 +94,19 @@ namespace ALVERIX.SolvaZo.Builder.Components
         }
 
         /// <summary>
+        /// Sets the editor-only values (colour pickers, popup indices) from the exported values,
+        /// as after reading the settings from JSON, which carries only the latter.
+        /// </summary>
+        public void UpdateEditorOnlyValues()
+        {
+            bgColorInEditor = new Color(bgcolor[0], bgcolor[1], bgcolor[2]);
+            // The shadow popup lists "round" then "normalshadowmap".
+            shadowTypeIndex = shadowtype == "normalshadowmap" ? 1 : 0;
+            lightscattering.UpdateEditorOnlyValues();
+            ibl.UpdateEditorOnlyValues();
+        }
+
+        /// <summary>
         /// Bloom settings. While use is false, the public getters report 0, but the stored values
         /// survive, so turning it back on restores them.
         /// </summary>
@@ -276,6 +289,12 @@ namespace ALVERIX.SolvaZo.Builder.Components
                     _sunColorInEditor = this._sunColorInEditor
                 };
             }
+
+            public void UpdateEditorOnlyValues()
+            {
+                _lightColorInEditor = new Color(_lightcolor[0], _lightcolor[1], _lightcolor[2]);
+                _sunColorInEditor = new Color(_suncolor[0], _suncolor[1], _suncolor[2]);
+            }
         }
 
         /// <summary>
@@ -401,6 +420,16 @@ namespace ALVERIX.SolvaZo.Builder.Components
                     _cubemap_diffuse = this._cubemap_diffuse,
                     _cubemap_specular = this._cubemap_specular,
                 };
+            }
+
+            /// <summary>
+            /// The size popups list 512, 256, 128 and 64; a size not among them keeps its index.
+            /// </summary>
+            public void UpdateEditorOnlyValues()
+            {
+                var sizes = new[] { 512, 256, 128, 64 };
+                if (Array.IndexOf(sizes, _ibldiffusesize) >= 0) _ibldiffuseIndex = Array.IndexOf(sizes, _ibldiffusesize);
+                if (Array.IndexOf(sizes, _iblspecularsize) >= 0) _iblspecularIndex = Array.IndexOf(sizes, _iblspecularsize);
             }
         }
 

@@ -1039,6 +1039,20 @@ namespace UnityEditor
         }
     }
 
+    public static class ProjectWindowUtil
+    {
+        /// <summary>Creates the asset under a free name in the project window's folder (the selected folder, else the selected asset's folder, else Assets) and selects it; the in-place rename is taken as accepted.</summary>
+        public static void CreateAsset(Object asset, string pathName)
+        {
+            var folder = AssetDatabase.GetAssetPath(Selection.activeObject);
+            if (!AssetDatabase.IsValidFolder(folder)) folder = Path.GetDirectoryName(folder)?.Replace('\\', '/');
+            if (string.IsNullOrEmpty(folder) || !AssetDatabase.IsValidFolder(folder)) folder = "Assets";
+            var path = pathName.StartsWith("Assets/") || pathName.StartsWith("Packages/") ? pathName : folder + "/" + pathName;
+            AssetDatabase.CreateAsset(asset, AssetDatabase.GenerateUniqueAssetPath(path));
+            Selection.activeObject = asset;
+        }
+    }
+
     /// <summary>A folder, or a file of a kind Unity has no importer for.</summary>
     public class DefaultAsset : Object { }
 

@@ -57,6 +57,13 @@ namespace UnityEngine.Networking
         }
 
         /// <summary>The form text is URL-encoded as a whole and sent as application/x-www-form-urlencoded; an empty form sends no body.</summary>
+        public static UnityWebRequest Post(string uri, Dictionary<string, string> formFields)
+        {
+            var form = new WWWForm();
+            foreach (var f in formFields) form.AddField(f.Key, f.Value);
+            return Post(uri, form);
+        }
+
         public static UnityWebRequest PostWwwForm(string uri, string form)
         {
             var r = new UnityWebRequest(uri, "POST", new DownloadHandlerBuffer());
