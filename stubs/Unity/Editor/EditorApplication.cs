@@ -115,6 +115,8 @@ namespace UnityEditor
         // Internal to the editor; the SDK reaches these by reflection.
         internal static void AddMenuItem(string name, string shortcut, bool @checked, int priority, Action execute, Func<bool> validate)
         {
+            // As with [MenuItem] validators, a validator stays bound to its path when the item is added again without one.
+            validate ??= Find(name)?.validate;
             items.RemoveAll(i => i.path == name);
             items.Add(new Item { path = name, shortcut = shortcut, priority = priority, isChecked = @checked, execute = execute, validate = validate });
         }

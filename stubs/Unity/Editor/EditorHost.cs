@@ -192,7 +192,9 @@ namespace UnityEditor
                 case "inspect": currentScreen = Inspect; Inspect(); break;
                 case "window":
                     var type = AllTypes().FirstOrDefault(t => typeof(EditorWindow).IsAssignableFrom(t) && (t.Name == arg || t.FullName == arg));
-                    if (type == null) Out.WriteLine("no window " + arg);
+                    var page = type == null ? SettingsProvider.Open(arg) : null;
+                    if (page != null) { currentScreen = () => { BeginScreen(); Guard(() => page.OnGUI("")); var lines = GUIRecorder.End(); Out.WriteLine($"settings \"{page.settingsPath}\""); Out.Write(Indent(lines)); }; currentScreen(); }
+                    else if (type == null) Out.WriteLine("no window " + arg);
                     else Guard(() => { var wasOpen = EditorWindow.open.Any(x => x && x.GetType() == type); var w = EditorWindow.GetWindow(type); if (wasOpen) Draw(w); });
                     break;
                 case "click": GUIRecorder.clicks.Add(arg); Redraw(); break;

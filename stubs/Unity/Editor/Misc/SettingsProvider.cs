@@ -52,14 +52,5 @@ namespace UnityEditor
             p.OnActivate("", new VisualElement());
             return p;
         }
-
-        /// <summary>Draws the page's OnGUI as a screen and returns its lines.</summary>
-        internal string Draw()
-        {
-            GUIRecorder.Begin();
-            try { OnGUI(""); }
-            catch (Exception e) { Debug.LogException(e); }
-            return GUIRecorder.End();
-        }
     }
 }
