@@ -5,6 +5,7 @@ using ALVERIX.SolvaZo.Core;
 using UnityEditor;
 using UnityEditorInternal;
 using UnityEngine;
+using DummyAvatar = ALVERIX.SolvaZo.Builder.Model.DummyAvatar;
 
 namespace ALVERIX.SolvaZo.UI
 {

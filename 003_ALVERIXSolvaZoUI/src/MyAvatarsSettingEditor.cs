@@ -323,7 +323,7 @@ namespace ALVERIX.SolvaZo.UI
             serializedObject.Update();
             using (var changeCheckScope = new EditorGUI.ChangeCheckScope())
             {
-                var _myAvatar = serializedObject.FindProperty("_myAvatar");
+                var _myAvatar = serializedObject.FindProperty("_myavatar");
                 var use = _myAvatar.FindPropertyRelative("use");
                 DrawProperty("HEOWorldSetting_MyAvatars_Use_MyAvatar", use);   
 

@@ -63,6 +63,17 @@ namespace ALVERIX.SolvaZo.Builder
         [HideInInspector]
         [SerializeField]
         List<TextAsset> _heoScripts = new List<TextAsset>();
+        [HideInInspector]
+        [SerializeField]
+        List<TextAsset> _hcslFiles = new List<TextAsset>();
+        /// <summary>
+        /// The inspector's HeliScript and HCSL list state: each list's size at the last draw and
+        /// the component names its files declared.
+        /// </summary>
+        [HideInInspector] [SerializeField] int lastHSFileCount;
+        [HideInInspector] [SerializeField] int lastHCSLFileCount;
+        [HideInInspector] [SerializeField] List<string> hsFileCaches = new List<string>();
+        [HideInInspector] [SerializeField] List<string> hcslCaches = new List<string>();
 
         [HideInInspector]
         [SerializeField] private FileDeploymentConfig _fileDeploymentConfig;

@@ -30,6 +30,7 @@ namespace ALVERIX.SolvaZo.Builder
         [HideInInspector] public Light LightInEditor;
         [HideInInspector] public Color LightColor = Color.white;
         [HideInInspector] public Vector3 LightColorDir = new Vector3(-1, -2, -1);
+        [HideInInspector] public Color AmbientColor = Color.white;
 
         //---------ここまで-----------------------------
         private static readonly float s_radius = 0.5f;

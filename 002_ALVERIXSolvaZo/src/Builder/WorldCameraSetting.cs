@@ -87,6 +87,14 @@ namespace ALVERIX.SolvaZo.Builder
             public float tpspitchmaxangle = 6f;
             public float tpsmaxdistance = 10f;
             public bool tpsxrotateenable = true;
+            public bool xrotatereverse = false;
+            public bool yrotatereverse = false;
+            public float cameraspeed = 1f;
+            /// <summary>
+            /// The row of the default TPS camera position (0 top, 1 middle, 2 bottom); its column
+            /// is _defaultCameraType.
+            /// </summary>
+            [SerializeField] private int _defaultTpsCamerApiTchangleType = 0;
         }
     }
 }

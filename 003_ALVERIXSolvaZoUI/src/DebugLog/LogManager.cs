@@ -50,9 +50,14 @@ namespace ALVERIX.SolvaZo.DebugLog
             lock (s_editorLogs) s_editorLogs.Clear();
         }
 
+        /// <summary>
+        /// Checks again for the known errors. Like a console cleared on build, each check starts a
+        /// fresh log: the editor's earlier logs are dropped.
+        /// </summary>
         public void KnownLogsMessageReceived()
         {
             _knownLogs.Clear();
+            ClearEditorLogs();
 
             if (UnityEngine.Object.FindObjectOfType<ALVERIX.SolvaZo.Builder.DalnevikCloudSetting>() == null)
             {

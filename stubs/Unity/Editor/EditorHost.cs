@@ -57,6 +57,8 @@ namespace UnityEditor
             foreach (var m in types.SelectMany(t => t.GetMethods(Static | BindingFlags.DeclaredOnly)).Where(m => m.GetCustomAttribute<InitializeOnLoadMethodAttribute>() != null))
                 Guard(() => m.Invoke(null, null));
             RegisterMenuItems(types);
+            // The editor's own item for opening a scene file, the way a user does.
+            Menu.AddMenuItem("File/Open Scene", "", false, 0, () => { var p = EditorUtility.OpenFilePanel("Open Scene", "Assets", "unity"); if (p != "") SceneManagement.EditorSceneManager.OpenScene(p); }, null);
             foreach (var m in types.SelectMany(t => t.GetMethods(Static | BindingFlags.DeclaredOnly)).Where(m => m.GetCustomAttribute<Callbacks.DidReloadScripts>() != null))
                 Guard(() => m.Invoke(null, null));
             Settle();
@@ -154,22 +156,24 @@ namespace UnityEditor
         }
         static string Indent(string lines) => string.Concat(lines.Split('\n').Where(l => l.Length > 0).Select(l => "  " + l + "\n"));
 
+        /// <summary>The inspector's editors, kept while their targets stay selected (as Unity's inspector keeps them between repaints).</summary>
+        static readonly Dictionary<Object, Editor> inspectors = new Dictionary<Object, Editor>();
         static void Inspect()
         {
             var target = Selection.activeObject;
+            var targets = !target ? new Object[0] : target is GameObject g ? g.GetComponents<Component>().Cast<Object>().ToArray() : new[] { target };
+            foreach (var stale in inspectors.Keys.Where(k => !targets.Contains(k)).ToList()) { var e = inspectors[stale]; inspectors.Remove(stale); if (e) Object.DestroyImmediate(e); }
             if (!target) { Out.WriteLine("nothing selected"); return; }
             Out.WriteLine($"inspector \"{target.name}\"");
-            var targets = target is GameObject g ? g.GetComponents<Component>().Cast<Object>().ToArray() : new[] { target };
             foreach (var t in targets)
             {
                 if (t is Transform) { var tr = (Transform)t; Out.WriteLine($"  Transform position = {tr.localPosition} rotation = {tr.localEulerAngles} scale = {tr.localScale}"); continue; }
-                var editor = Editor.CreateEditor(t);
+                if (!inspectors.TryGetValue(t, out var editor) || !editor) inspectors[t] = editor = Editor.CreateEditor(t);
                 BeginScreen();
                 Guard(editor.OnInspectorGUI);
                 var lines = GUIRecorder.End();
                 Out.WriteLine("  " + t.GetType().Name);
                 Out.Write(Indent(Indent(lines)));
-                Object.DestroyImmediate(editor);
             }
         }
 

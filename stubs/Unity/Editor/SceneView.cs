@@ -4,6 +4,12 @@ using UnityEngine;
 
 namespace UnityEditor
 {
+    /// <summary>The scene view's gizmo settings (internal in Unity, read by reflection): the icon-size slider.</summary>
+    internal static class AnnotationUtility
+    {
+        public static float iconSize { get; set; } = 0.0316f;
+    }
+
     public class SceneView : EditorWindow
     {
         static SceneView main;

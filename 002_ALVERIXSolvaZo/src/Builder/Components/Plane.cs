@@ -19,6 +19,9 @@ namespace ALVERIX.SolvaZo.Builder.Components
         public float[] scale = new float[3];
         public bool alphablending = false;
         public bool lookatcamera = false;
+        public int zbias = 0;
+        public bool doubleside = false;
+        public List<PlaneOverrides> overrides = new List<PlaneOverrides>();
         [SerializeReference]
         public List<Dictionary<string, string>> properties = new List<Dictionary<string, string>>();
         public List<string> components = new List<string>();

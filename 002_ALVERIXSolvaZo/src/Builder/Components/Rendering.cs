@@ -50,6 +50,9 @@ namespace ALVERIX.SolvaZo.Builder.Components
         public IBL ibl = new IBL();
         public SSAO ssao = new SSAO();
         public ToneMap tonemap = new ToneMap();
+        public DOF dof = new DOF();
+        public bool mtoonuselightcolor = false;
+        public int autolowresfpsthreshold = 0;
 
         /// <summary>
         /// Light direction (-1, -2, -1) and white light are the starting values. bgcolor starts as
@@ -507,6 +510,17 @@ namespace ALVERIX.SolvaZo.Builder.Components
                 type = "gttonemap";
                 gttonemap = new GtToneMap();
             }
+        }
+
+        /// <summary>
+        /// Depth of field: the focus point and the blur strength, both from 0 to 1.
+        /// </summary>
+        [Serializable]
+        public class DOF
+        {
+            public bool use = false;
+            public float focus = 0.5f;
+            public float blur = 0.5f;
         }
         
     }

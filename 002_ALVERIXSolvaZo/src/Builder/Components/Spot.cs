@@ -14,5 +14,9 @@ namespace ALVERIX.SolvaZo.Builder.Components
         [SerializeReference]
         public List<Dictionary<string, string>> properties = new List<Dictionary<string, string>>();
         public List<string> components = new List<string>();
+        public bool showphotomode = true;
+        public bool clickable = false;
+        public bool autoloading = true;
+        public bool show = true;
     }
 }

@@ -59,10 +59,10 @@ namespace UnityEditor
             var w = CreateInstance<PopupWindow>();
             w.content = windowContent;
             windowContent.editorWindow = w;
+            windowContent.OnOpen();
             var size = windowContent.GetWindowSize();
             w.position = new Rect(activatorRect.x, activatorRect.yMax, size.x, size.y);
             w.titleContent = new GUIContent(windowContent.GetType().Name);
-            windowContent.OnOpen();
             w.ShowPopup();
         }
         void OnGUI() { content?.OnGUI(new Rect(0, 0, position.width, position.height)); }

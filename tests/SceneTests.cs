@@ -1,0 +1,68 @@
+using System.IO;
+using Xunit;
+
+namespace SolvaZo.Tests
+{
+    public class SceneTests
+    {
+        static string ProjectWithScene(string sceneJson)
+        {
+            var project = Start.NewProject();
+            Directory.CreateDirectory(Path.Combine(project, "Assets"));
+            File.WriteAllText(Path.Combine(project, "Assets", "Old.unity"), sceneJson);
+            return project;
+        }
+
+        [Fact]
+        public void EssentialObjectsGiveTheSettingsRootWithItsSettingsAndTheWorldField()
+        {
+            var output = Start.RunLoggedIn(Start.NewProject(), "menu GameObject/Add Essential Objects", "hierarchy", "quit");
+            Assert.Contains(string.Join("\n",
+                "  DalnevikCloudSettings [DalnevikCloudSetting] (0.00, 0.00, 0.00)",
+                "    BasicSettings [BaseSetting] (0.00, 0.00, 0.00)",
+                "    PlayerSettings [PlayerSetting] (0.00, 0.00, 0.00)",
+                "    DespawnHeightSettings [DespawnHeightSetting] (0.00, -10.00, 0.00)",
+                "    RenderingSettings [RenderingSetting] (0.00, 0.00, 0.00)",
+                "    CameraSettings [WorldCameraSetting] (0.00, 0.00, 0.00)",
+                "    AvatarSettings [AvatarSetting] (0.00, 0.00, 0.00)",
+                "    MyAvatarsSettings [MyAvatarsSetting] (0.00, 0.00, 0.00)",
+                "    DalnevikCloudScriptSettings [ScriptManager] (0.00, 0.00, 0.00)",
+                "  World [HEOField] (0.00, 0.00, 0.00)"), output);
+        }
+
+        [Fact]
+        public void ACreateItemAddsItsComponentWithThePlaceholderModelAndItsPreview()
+        {
+            var output = Start.RunLoggedIn(Start.NewProject(), "menu GameObject/Add Essential Objects", "select World", "menu GameObject/Cube", "inspect", "hierarchy", "quit");
+            Assert.Contains("    object field \"heo\" = Cube\n", output);
+            Assert.Contains("    VKC Cube [HEOObject] (0.00, 0.00, 0.00)\n      PreviewObjectRoot [] (0.00, 0.00, 0.00)\n", output);
+        }
+
+        [Fact]
+        public void AWorldNameOverFifteenCharactersIsCutWhenTheFieldIsLeft()
+        {
+            var output = Start.RunLoggedIn(Start.NewProject(), "menu GameObject/Add Essential Objects",
+                "select DalnevikCloudSettings/BasicSettings", "inspect", "set World Name = abcdefghijklmnopqr", "inspect", "quit");
+            Assert.StartsWith("text field \"World Name\" = abcdefghijklmno\n", output.Substring(output.LastIndexOf("text field \"World Name\"")));
+        }
+
+        [Fact]
+        public void LoggedOutAnInspectorShowsOnlyTheLoginAlert()
+        {
+            var project = ProjectWithScene("{\"roots\":[{\"name\":\"BasicSettings\",\"components\":[{\"type\":\"ALVERIX.SolvaZo.Builder.BaseSetting\"}]}]}");
+            var output = Start.Run(project, "answer Assets/Old.unity", "menu File/Open Scene", "select BasicSettings", "inspect", "quit");
+            var lines = output.Split('\n');
+            var at = System.Array.IndexOf(lines, "  BaseSetting");
+            Assert.Equal("    help box \"Please log in to use this component.\"", lines[at + 1]);
+            Assert.False(lines[at + 2].StartsWith("    "));
+        }
+
+        [Fact]
+        public void OpeningASceneWithALoneLegacyPlayerMakesItAPlayerSetting()
+        {
+            var project = ProjectWithScene("{\"roots\":[{\"name\":\"Player\",\"transform\":{\"position\":[1,2,3]},\"components\":[{\"type\":\"ALVERIX.SolvaZo.Builder.Components.HEOPlayer\"}]}]}");
+            var output = Start.RunLoggedIn(project, "answer Assets/Old.unity", "menu File/Open Scene", "hierarchy", "quit");
+            Assert.Contains("scene \"Old\"\n  Player [PlayerSetting] (1.00, 2.00, 3.00)\n", output);
+        }
+    }
+}
