@@ -30,6 +30,18 @@ namespace SolvaZo.Tests
 
         public static string RunWith(string project, string servers, string[] commands, string host = "example.dll")
         {
+            using var process = Begin(project, servers, host);
+            var stderr = process.StandardError.ReadToEndAsync();
+            var stdout = process.StandardOutput.ReadToEndAsync();
+            foreach (var c in commands) process.StandardInput.WriteLine(c);
+            process.StandardInput.Close();
+            if (!process.WaitForExit(120000)) { process.Kill(true); throw new TimeoutException(stdout.Result); }
+            return stdout.Result + stderr.Result;
+        }
+
+        /// <summary>Starts the start on the project and leaves its standard input open for commands.</summary>
+        public static Process Begin(string project, string servers = "http://127.0.0.1:9", string host = "example.dll")
+        {
             var dll = Path.Combine(AppContext.BaseDirectory, host);
             var psi = new ProcessStartInfo("dotnet", $"exec \"{dll}\" \"{project}\"")
             {
@@ -40,13 +52,7 @@ namespace SolvaZo.Tests
             };
             // By default nothing listens there: no fixed server is called.
             psi.Environment["SOLVAZO_SERVERS"] = servers;
-            using var process = Process.Start(psi);
-            var stderr = process.StandardError.ReadToEndAsync();
-            var stdout = process.StandardOutput.ReadToEndAsync();
-            foreach (var c in commands) process.StandardInput.WriteLine(c);
-            process.StandardInput.Close();
-            if (!process.WaitForExit(120000)) { process.Kill(true); throw new TimeoutException(stdout.Result); }
-            return stdout.Result + stderr.Result;
+            return Process.Start(psi);
         }
     }
 }

@@ -15,13 +15,14 @@ namespace ALVERIX.SolvaZo.Pipeline
     /// <summary>
     /// The export stage: refreshes every component's data (file paths, clickables, latest info),
     /// then writes the world JSON into the release folder (the upload folder for an upload): the
-    /// world setting's [JsonableProperty] members, and under "items" every item's.
+    /// world setting's [JsonableProperty] members, and under "items" every item's. The files the
+    /// components' [ExportableField]s name are copied there too, and each field is written as HEO.
     /// </summary>
     public static class ExportProcessSystem
     {
         public static bool isExportProcessSucceed { get; private set; }
 
-        public static Task Execute(bool isUpload, bool isShowDialog)
+        public static async Task Execute(bool isUpload, bool isShowDialog)
         {
             isExportProcessSucceed = false;
             var behaviours = UnityEngine.Object.FindObjectsOfType<MonoBehaviour>(true);
@@ -54,6 +55,18 @@ namespace ALVERIX.SolvaZo.Pipeline
                 Directory.CreateDirectory(folder);
                 HEOJsonUtility.WriteJson(world, folder + setting.worldname + ".json", isShowDialog);
 
+                foreach (var file in behaviours.SelectMany(ExportableFiles).Distinct().ToList())
+                {
+                    if (setting.isDirWorldName) await CopyOperation.ExportFileToReleaseFolder(file, isUpload, setting.worldname, 0);
+                    else await CopyOperation.ExportFileToReleaseFolder(file, isUpload, 0);
+                }
+                var root = isUpload ? PathManager.GetUploadFolderPath : PathManager.GetReleaseFolderPath;
+                foreach (var field in behaviours.OfType<HEOField>())
+                {
+                    var (written, _) = await HEOExporter.HEO.HEOExporterInternal.Export(field.gameObject, root + field.field.filename, HEOExporter.HEO.HEODracoSettings.Default);
+                    if (!written) throw new IOException("The field " + field.name + " could not be written.");
+                }
+
                 foreach (var handler in behaviours.OfType<IExportProcessEndHandler>()) handler.OnExportProcessEnd();
                 isExportProcessSucceed = true;
             }
@@ -62,7 +75,19 @@ namespace ALVERIX.SolvaZo.Pipeline
                 Debug.LogException(e);
                 foreach (var handler in behaviours.OfType<IExportProcessFailHandler>()) handler.OnExportProcessFail();
             }
-            return Task.CompletedTask;
+        }
+
+        /// <summary>The assets a component's [ExportableField]s hold, single or in lists.</summary>
+        private static IEnumerable<UnityEngine.Object> ExportableFiles(MonoBehaviour component)
+        {
+            foreach (var field in component.GetType().GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic))
+            {
+                if (field.GetCustomAttribute<ExportableField>() == null) continue;
+                var value = field.GetValue(component);
+                if (value is UnityEngine.Object asset && asset != null) yield return asset;
+                else if (value is System.Collections.IEnumerable list && !(value is string))
+                    foreach (var item in list.OfType<UnityEngine.Object>().Where(x => x != null)) yield return item;
+            }
         }
 
         /// <summary>
