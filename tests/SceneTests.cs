@@ -64,5 +64,29 @@ namespace SolvaZo.Tests
             var output = Start.RunLoggedIn(project, "answer Assets/Old.unity", "menu File/Open Scene", "hierarchy", "quit");
             Assert.Contains("scene \"Old\"\n  Player [PlayerSetting] (1.00, 2.00, 3.00)\n", output);
         }
+
+        [Fact]
+        public void OpeningASceneCollectsItsHeliScriptsIntoTheWorldSetting()
+        {
+            var project = ProjectWithScene("{\"roots\":[{\"name\":\"DalnevikCloudSettings\",\"components\":[{\"type\":\"ALVERIX.SolvaZo.Builder.DalnevikCloudSetting\"}],"
+                + "\"children\":[{\"name\":\"BasicSettings\",\"components\":[{\"type\":\"ALVERIX.SolvaZo.Builder.BaseSetting\"}]}]},"
+                + "{\"name\":\"Door\",\"components\":[{\"type\":\"ALVERIX.SolvaZo.Builder.Components.HEOScript\",\"fields\":{\"_heliScript\":{\"guid\":\"0123456789abcdef0123456789abcdef\"}}}]}]}");
+            File.WriteAllText(Path.Combine(project, "Assets", "door.hs"), "component Door {}");
+            File.WriteAllText(Path.Combine(project, "Assets", "door.hs.meta"), "{\"fileFormatVersion\": 2, \"guid\": \"0123456789abcdef0123456789abcdef\", \"importer\": \"AssetImporter\", \"settings\": {}}");
+            var output = Start.RunLoggedIn(project, "answer Assets/Old.unity", "menu File/Open Scene", "select DalnevikCloudSettings/BasicSettings", "inspect", "quit");
+            Assert.Contains("label \"HeliScript\"\n    selected element \"ReorderableList\" = -1\n    object field \"Element 0\" = door\n", output);
+        }
+
+        [Fact]
+        public void ASpriteBecomesAQuadSizedPixelsOverPixelsPerUnitWithAMaterialBesideItsTexture()
+        {
+            var project = ProjectWithScene("{\"roots\":[{\"name\":\"Tree\",\"components\":[{\"type\":\"UnityEngine.SpriteRenderer\",\"fields\":{\"m_Sprite\":{\"guid\":\"11111111111111111111111111111111\",\"fileID\":21300000}}}]}]}");
+            File.WriteAllBytes(Path.Combine(project, "Assets", "tree.png"), UnityEngine.ImageConversion.EncodeToPNG(new UnityEngine.Texture2D(256, 128)));
+            File.WriteAllText(Path.Combine(project, "Assets", "tree.png.meta"), "{\"fileFormatVersion\": 2, \"guid\": \"11111111111111111111111111111111\", \"importer\": \"TextureImporter\", "
+                + "\"settings\": {\"m_TextureType\": 8, \"m_SpriteMode\": 1, \"m_SpritePixelsToUnits\": 100}}");
+            var output = Start.RunLoggedIn(project, "answer Assets/Old.unity", "menu File/Open Scene", "select Tree", "menu GameObject/Create Quad from Sprite", "select Tree_Quad", "inspect", "quit");
+            Assert.Contains("scale = (2.56, 1.28, 1.00)", output);
+            Assert.True(File.Exists(Path.Combine(project, "Assets", "Materials", "tree.mat")));
+        }
     }
 }
