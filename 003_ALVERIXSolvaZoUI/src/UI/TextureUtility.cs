@@ -1,4 +1,6 @@
+using System.Linq;
 using UnityEngine;
+using UnityEngine.Experimental.Rendering;
 
 namespace ALVERIX.SolvaZo.UI
 {
@@ -10,7 +12,7 @@ namespace ALVERIX.SolvaZo.UI
     {
         public static long GetStorageMemorySizeLong(Texture2D texture)
         {
-            return texture == null ? 0 : texture.GetRawTextureData().LongLength;
+            return texture == null ? 0 : Enumerable.Range(0, texture.mipmapCount).Sum(mip => (long)GraphicsFormatUtility.ComputeMipmapSize(texture.width >> mip, texture.height >> mip, texture.format));
         }
     }
 }
