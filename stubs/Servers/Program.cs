@@ -138,4 +138,5 @@ catch (System.Net.Sockets.SocketException e) { Console.Error.WriteLine("time ser
 // The licence server always refuses.
 app.Map("/license.api.worldportal.example/{**path}", () => Results.Json(new { error = "no licence" }, statusCode: 403));
 
+Conversion.Map(app);
 app.Run();
