@@ -1659,7 +1659,7 @@ namespace ALVERIX.SolvaZo.UI
                 animationSource.name = filename;
                 animation.AddClip(animClip, animationSource.name);
                 animation.clip = animClip;
-                HEMExporter.ExportPublic(animationSource);
+                HEMExporter.ExportPublic(animationSource, FolderPath);
             }
             // The temporary legacy prefab is destroyed only after every clip is exported. If an
             // export throws, it is left in place.

@@ -144,9 +144,9 @@ namespace ALVERIX.SolvaZo.UI
             // Refresh so the newly written files are imported and LoadAssetAtPath can find them
             // below.
             AssetDatabase.Refresh();
-            // dataPath uses forward slashes; converting to backslashes matches the GetFullPath
-            // form on Windows, so this check only passes there for files under Assets.
-            if (System.IO.Path.GetFullPath(toPath).StartsWith(Application.dataPath.Replace('/', '\\')))
+            // dataPath uses forward slashes; converting them to the platform's separator matches
+            // the GetFullPath form (backslashes on Windows), so files under Assets pass.
+            if (System.IO.Path.GetFullPath(toPath).StartsWith(Application.dataPath.Replace('/', System.IO.Path.DirectorySeparatorChar)))
             {
                 string heoAssetPath = GetRelativePath(toPath);
                 GameObject HEODataObj = new GameObject(selectedGameObject.name + "_VKCItemObject", typeof(HEOObject));
@@ -154,7 +154,7 @@ namespace ALVERIX.SolvaZo.UI
                 HEODataObj.transform.SetParent(target.transform.parent);
                 HEOComponent.heoOrVrm = AssetDatabase.LoadAssetAtPath<TextAsset>(heoAssetPath);
 
-                if (!string.IsNullOrEmpty(hemPath) && System.IO.Path.GetFullPath(hemPath).StartsWith(Application.dataPath.Replace('/', '\\')))
+                if (!string.IsNullOrEmpty(hemPath) && System.IO.Path.GetFullPath(hemPath).StartsWith(Application.dataPath.Replace('/', System.IO.Path.DirectorySeparatorChar)))
                 {
                     string hemAssetPath = GetRelativePath(hemPath);
                     // Human mode is set only when the HEM file is also inside the project.

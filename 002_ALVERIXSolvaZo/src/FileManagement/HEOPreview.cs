@@ -12,7 +12,8 @@ namespace ALVERIX.SolvaZo.FileManagement
     /// { "nodes": [ { "name", "position": [x,y,z], "rotation": [x,y,z,w], "scale": [x,y,z],
     ///   "mesh": { "vertices": [x,y,z,...], "triangles": [...], "uvs": [u,v,...] },
     ///   "materials": ["name", ...], "textures": ["name", ...], "children": [ ...nodes ] } ] }.
-    /// A VRM or GLB file (binary glTF) gives its node tree (names and local transforms).
+    /// A VRM or GLB file (binary glTF), or an avatar converted from one (HRM, HLTF), gives its node
+    /// tree (names and local transforms).
     /// </summary>
     public class HEOPreview : IDisposable
     {
@@ -46,7 +47,7 @@ namespace ALVERIX.SolvaZo.FileManagement
         public void ReadHEOFile(GameObject parent, string path)
         {
             var ext = Path.GetExtension(path).ToLower();
-            if (ext == ".vrm" || ext == ".glb")
+            if (ext == ".vrm" || ext == ".glb" || ext == ".hrm" || ext == ".hltf")
             {
                 VRMCore = new VRMParserCore(path);
                 var gltf = JObject.Parse(VRMCore.GetJSONChunk().JSONText);

@@ -26,10 +26,16 @@ namespace ALVERIX.SolvaZo.FileManagement
                 TranslationDatabase.GetTranslation("Dialog_HEOExporter_Close"));
         }
 
+        /// <summary>
+        /// Writes target's clips as target.name + ".hem": into folderPath when one is given (the
+        /// animation converter's output folder), else where the user picks in a save panel.
+        /// </summary>
         /// <returns>The written file's path, "" when the save panel was cancelled, null on failure.</returns>
-        public static string ExportPublic(GameObject target)
+        public static string ExportPublic(GameObject target, string folderPath = null)
         {
-            var path = EditorUtility.SaveFilePanel("Save HEM", string.Empty, target.name + ".hem", "hem");
+            var path = folderPath != null
+                ? Path.Combine(folderPath, target.name + ".hem")
+                : EditorUtility.SaveFilePanel("Save HEM", string.Empty, target.name + ".hem", "hem");
             if (string.IsNullOrEmpty(path)) return "";
             try
             {

@@ -19,6 +19,8 @@ namespace UnityEditor
         internal static bool quitRequested;
         internal static readonly HashSet<EditorWindow> repaintRequested = new HashSet<EditorWindow>();
         static readonly MainThreadContext context = new MainThreadContext();
+        internal static bool OnMainThread => context.mainThread == null || Thread.CurrentThread == context.mainThread;
+        internal static void Post(Action action) => context.Post(_ => action(), null);
         static Action currentScreen;
         static List<Assembly> assemblies = new List<Assembly>();
         static TextWriter Out => Debug.Output;
@@ -87,6 +89,19 @@ namespace UnityEditor
                     Func<bool> validate = v == null ? null : () => (bool)Invoke(v);
                     Menu.AddMenuItem(MenuPath(a.menuItem), Shortcut(a.menuItem), false, a.priority, () => Invoke(method), validate);
                 }
+            // A component's [ContextMenu] items, as Unity lists them in the component's context menu (CONTEXT/<type>/<item>):
+            // run on that component of the selected GameObject.
+            foreach (var t in types.Where(t => typeof(Component).IsAssignableFrom(t)))
+                foreach (var m in t.GetMethods(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
+                    foreach (var a in m.GetCustomAttributes<ContextMenu>())
+                    {
+                        var type = t; var method = m;
+                        Menu.AddMenuItem("CONTEXT/" + t.Name + "/" + a.menuItem, "", false, 0, () =>
+                        {
+                            try { method.Invoke(Selection.activeGameObject.GetComponent(type), null); }
+                            catch (TargetInvocationException e) { Debug.LogException(e.InnerException); }
+                        }, () => Selection.activeGameObject != null && Selection.activeGameObject.GetComponent(type) != null);
+                    }
         }
         static string MenuPath(string item)
         {
@@ -162,6 +177,9 @@ namespace UnityEditor
         {
             var target = Selection.activeObject;
             var targets = !target ? new Object[0] : target is GameObject g ? g.GetComponents<Component>().Cast<Object>().ToArray() : new[] { target };
+            // An imported asset whose importer has an editor of its own is inspected through that editor, as Unity's importer inspector.
+            var importer = target && AssetDatabase.IsMainAsset(target) ? AssetImporter.GetAtPath(AssetDatabase.GetAssetPath(target)) : null;
+            if (importer != null && Editor.EditorTypeFor(importer.GetType()) != null) targets = new Object[] { importer };
             foreach (var stale in inspectors.Keys.Where(k => !targets.Contains(k)).ToList()) { var e = inspectors[stale]; inspectors.Remove(stale); if (e) Object.DestroyImmediate(e); }
             if (!target) { Out.WriteLine("nothing selected"); return; }
             Out.WriteLine($"inspector \"{target.name}\"");
@@ -174,6 +192,12 @@ namespace UnityEditor
                 var lines = GUIRecorder.End();
                 Out.WriteLine("  " + t.GetType().Name);
                 Out.Write(Indent(Indent(lines)));
+                // An asset's preview pane: the editor's preview settings bar, then its preview drawn in a repaint.
+                if (!AssetDatabase.Contains(t) && !(t is AssetImporter)) continue;
+                BeginScreen();
+                Guard(() => { if (editor.HasPreviewGUI()) { editor.OnPreviewSettings(); editor.OnPreviewGUI(new Rect(0, 0, 256, 256), GUIStyle.none); } });
+                lines = GUIRecorder.End();
+                if (lines.Length > 0) { Out.WriteLine("  preview"); Out.Write(Indent(Indent(lines))); }
             }
         }
 
@@ -257,6 +281,8 @@ namespace UnityEditor
         {
             if (path.StartsWith("Assets/") || path.StartsWith("Packages/"))
             {
+                // Unity's auto refresh: a file written since the last import is imported once the editor has the user's focus again.
+                if (!AssetDatabase.AssetPathExists(path)) AssetDatabase.Refresh();
                 var asset = AssetDatabase.LoadAssetAtPath<Object>(path);
                 if (asset == null) { Out.WriteLine("no asset " + path); return; }
                 Selection.activeObject = asset;

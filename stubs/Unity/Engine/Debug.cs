@@ -54,7 +54,9 @@ namespace UnityEngine
 
         internal static void RaiseLog(string condition, string stack, LogType type)
         {
-            logMessageReceived?.Invoke(condition, stack, type);
+            // As in Unity, logMessageReceived is raised on the main thread only: a log from another thread reaches it there.
+            if (UnityEditor.EditorHost.OnMainThread) logMessageReceived?.Invoke(condition, stack, type);
+            else UnityEditor.EditorHost.Post(() => logMessageReceived?.Invoke(condition, stack, type));
             logMessageReceivedThreaded?.Invoke(condition, stack, type);
         }
         internal static void RaiseQuitting() => quitting?.Invoke();

@@ -20,6 +20,19 @@ namespace UnityEngine
             return list;
         }
 
+        /// <summary>Gives the null serialized lists and arrays of a new object an empty value, as Unity's serializer does.</summary>
+        public static void InitCollections(object obj)
+        {
+            bool Element(Type e) => !e.IsGenericType && !e.IsArray && !typeof(Delegate).IsAssignableFrom(e) && (typeof(Object).IsAssignableFrom(e) || !(e.IsInterface || e.IsAbstract || e == typeof(object)));
+            foreach (var f in Fields(obj.GetType()))
+            {
+                if (f.GetValue(obj) != null) continue;
+                var t = f.FieldType;
+                if (t.IsArray && t.GetArrayRank() == 1 && Element(t.GetElementType())) f.SetValue(obj, Array.CreateInstance(t.GetElementType(), 0));
+                else if (t.IsGenericType && t.GetGenericTypeDefinition() == typeof(List<>) && Element(t.GetGenericArguments()[0])) f.SetValue(obj, Activator.CreateInstance(t));
+            }
+        }
+
         public static void CopyFields(object src, object dst, Dictionary<Object, Object> remap = null)
         {
             foreach (var f in Fields(src.GetType()))

@@ -40,7 +40,7 @@ namespace UnityEditor
         static readonly HashSet<string> VideoExt = new HashSet<string> { ".mp4", ".mov", ".webm", ".avi", ".m4v", ".mpg", ".mpeg", ".ogv", ".wmv", ".asf", ".dv", ".vp8" };
         static readonly HashSet<string> FontExt = new HashSet<string> { ".ttf", ".otf", ".dfont", ".ttc" };
         /// <summary>Files that load as TextAssets: Unity's text kinds, plus the SDK's own script and model data files.</summary>
-        internal static readonly HashSet<string> TextExt = new HashSet<string> { ".txt", ".json", ".csv", ".tsv", ".bytes", ".html", ".htm", ".xml", ".yaml", ".yml", ".fnt", ".md", ".js", ".javascript", ".hs", ".heo", ".hep", ".hem", ".hrm", ".vrm" };
+        internal static readonly HashSet<string> TextExt = new HashSet<string> { ".txt", ".json", ".csv", ".tsv", ".bytes", ".html", ".htm", ".xml", ".yaml", ".yml", ".fnt", ".md", ".js", ".javascript", ".hs", ".hcsl", ".heo", ".hep", ".hem", ".hrm", ".vrm" };
         /// <summary>Unity's own (native) asset files, kept here as JSON of the object's serialized fields.</summary>
         static readonly HashSet<string> NativeExt = new HashSet<string> { ".asset", ".mat", ".controller", ".anim", ".overridecontroller", ".mask", ".physicmaterial", ".physicsmaterial2d", ".rendertexture", ".cubemap", ".flare", ".guiskin", ".fontsettings", ".mixer", ".playable", ".signal", ".lighting", ".preset", ".spriteatlas", ".terrainlayer", ".brush", ".mesh" };
 
@@ -326,13 +326,17 @@ namespace UnityEditor
             if (count == scannedAssemblies && postprocessors != null) return;
             scannedAssemblies = count;
             scriptedByExt = new Dictionary<string, Type>();
+            overridesByExt = new List<(string, Type)>();
             var pps = new List<(Type, int)>();
             foreach (var t in AssetJson.AllTypes())
             {
                 if (t.IsAbstract || t.IsGenericTypeDefinition) continue;
                 if (typeof(ScriptedImporter).IsAssignableFrom(t))
                     foreach (var a in t.GetCustomAttributes<ScriptedImporterAttribute>(false))
-                        foreach (var ext in a.fileExtensions ?? new string[0]) scriptedByExt["." + ext.TrimStart('.').ToLowerInvariant()] = t;
+                    {
+                        foreach (var ext in a.fileExtensions ?? new string[0]) if (ext != null) scriptedByExt["." + ext.TrimStart('.').ToLowerInvariant()] = t;
+                        foreach (var ext in a.overrideFileExtensions ?? new string[0]) overridesByExt.Add(("." + ext.TrimStart('.').ToLowerInvariant(), t));
+                    }
                 if (typeof(AssetPostprocessor).IsAssignableFrom(t) && t != typeof(AssetPostprocessor))
                 {
                     int order = 0;
@@ -342,7 +346,15 @@ namespace UnityEditor
             }
             postprocessors = pps.OrderBy(x => x.Item2).ThenBy(x => x.Item1.FullName, StringComparer.Ordinal).ToList();
         }
-        static Type ScriptedType(string p) { ScanTypes(); return scriptedByExt.TryGetValue(Ext(p), out var t) ? t : null; }
+        static List<(string ext, Type type)> overridesByExt;
+        /// <summary>The path's scripted importer: an override importer the .meta names (chosen in Unity's importer selector), else the one for its extension.</summary>
+        static Type ScriptedType(string p)
+        {
+            ScanTypes();
+            var chosen = overridesByExt.Any(o => o.ext == Ext(p)) ? (string)ReadMeta(p)?["importer"] : null;
+            foreach (var (ext, type) in overridesByExt) if (ext == Ext(p) && type.Name == chosen) return type;
+            return scriptedByExt.TryGetValue(Ext(p), out var t) ? t : null;
+        }
 
         static Type ImporterType(string p)
         {
@@ -505,6 +517,7 @@ namespace UnityEditor
             {
                 var go = SceneManagement.EditorSceneManager.AssetGameObject(name);
                 Add(r, MainFileID, go); Add(r, MainFileID + 1, go.transform);
+                LoadModelNodes(r, go, File.ReadAllText(full), ImporterFor(p, ReadMeta(p)) as ModelImporter);
                 return;
             }
             if (p == InputManager.AssetPath) { Add(r, MainFileID, InputManager.Current); return; }
@@ -513,6 +526,47 @@ namespace UnityEditor
             var obj = kind != null ? (Object)Activator.CreateInstance(kind, true) : new DefaultAsset();
             obj.name = name;
             Add(r, MainFileID, obj);
+        }
+        /// <summary>
+        /// The node tree of an ASCII FBX file (its Model objects, their Lcl Translation/Rotation/Scaling and the "OO" connections)
+        /// under the file's root object, converted as Unity's importer does (file units to metres, X mirrored); a binary file
+        /// gives the root alone. A Humanoid rig gets an Animator whose avatar maps the nodes named like the humanoid bones.
+        /// </summary>
+        static void LoadModelNodes(Record r, GameObject root, string text, ModelImporter importer)
+        {
+            var unit = Regex.Match(text, @"P:\s*""UnitScaleFactor""[^\n]*,\s*([-\d.eE+]+)\s*\n");
+            var scale = (unit.Success ? float.Parse(unit.Groups[1].Value, System.Globalization.CultureInfo.InvariantCulture) : 1f) / 100f;
+            var nodes = new Dictionary<string, GameObject>();
+            long id = MainFileID + 2;
+            foreach (Match m in Regex.Matches(text, @"Model:\s*(-?\d+),\s*""Model::([^""]*)""[^{\n]*\{"))
+            {
+                int depth = 1, end = m.Index + m.Length;
+                while (end < text.Length && depth > 0) { if (text[end] == '{') depth++; else if (text[end] == '}') depth--; end++; }
+                var body = text.Substring(m.Index + m.Length, end - m.Index - m.Length);
+                float[] P(string n, float d)
+                {
+                    var v = Regex.Match(body, @"P:\s*""Lcl " + n + @""".*?""A[^""]*"",\s*([-\d.eE+]+),\s*([-\d.eE+]+),\s*([-\d.eE+]+)");
+                    return v.Success ? new[] { 1, 2, 3 }.Select(i => float.Parse(v.Groups[i].Value, System.Globalization.CultureInfo.InvariantCulture)).ToArray() : new[] { d, d, d };
+                }
+                var node = SceneManagement.EditorSceneManager.AssetGameObject(m.Groups[2].Value);
+                var t = P("Translation", 0); var e = P("Rotation", 0); var sc = P("Scaling", 1);
+                node.transform.SetLocal(new Vector3(-t[0] * scale, t[1] * scale, t[2] * scale), Quaternion.Euler(e[0], -e[1], -e[2]), new Vector3(sc[0], sc[1], sc[2]));
+                nodes[m.Groups[1].Value] = node;
+                Add(r, id++, node); Add(r, id++, node.transform);
+            }
+            var parents = new Dictionary<string, string>();
+            foreach (Match c in Regex.Matches(text, @"C:\s*""OO"",\s*(-?\d+),\s*(-?\d+)")) if (nodes.ContainsKey(c.Groups[1].Value)) parents[c.Groups[1].Value] = c.Groups[2].Value;
+            foreach (var kv in nodes)
+                kv.Value.transform.SetParent(parents.TryGetValue(kv.Key, out var parent) && nodes.TryGetValue(parent, out var pg) ? pg.transform : root.transform, false);
+            if (importer == null || importer.animationType != ModelImporterAnimationType.Human) return;
+            var bones = root.GetComponentsInChildren<Transform>(true);
+            var human = Enum.GetValues(typeof(HumanBodyBones)).Cast<HumanBodyBones>().Where(b => b != HumanBodyBones.LastBone)
+                .Select(b => (b, bone: bones.FirstOrDefault(x => string.Equals(x.name.Replace(" ", ""), b.ToString(), StringComparison.OrdinalIgnoreCase))))
+                .Where(x => x.bone != null).Select(x => new HumanBone { boneName = x.bone.name, humanName = x.b.ToString() }).ToArray();
+            var animator = root.AddComponent<Animator>();
+            animator.avatar = AvatarBuilder.BuildHumanAvatar(root, new HumanDescription { human = human, skeleton = new SkeletonBone[0] });
+            animator.avatar.name = root.name + "Avatar";
+            Add(r, id++, animator); Add(r, id++, animator.avatar);
         }
         static long IdFor(string identifier)
         {

@@ -203,6 +203,7 @@ namespace UnityEditor.SceneManagement
                         continue;
                     }
                     var c = (Component)Activator.CreateInstance(type, true);
+                    Serialization.InitCollections(c);
                     c._go = g; c.name = g.name;
                     g.components.Add(c);
                     if (c is Behaviour b && (bool?)cj["enabled"] == false && enabledField != null) enabledField.SetValue(b, false);

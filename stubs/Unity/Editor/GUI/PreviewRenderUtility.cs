@@ -1,4 +1,5 @@
-// Stand-in for Unity's PreviewRenderUtility: a preview scene of its own with a camera and lights; rendering draws nothing.
+// Stand-in for Unity's PreviewRenderUtility: a preview scene of its own with a camera and lights; drawing the preview records
+// the objects it shows (names, local transforms, mesh sizes) as lines instead of pixels.
 using System;
 using System.Collections.Generic;
 using UnityEngine;
@@ -11,6 +12,7 @@ namespace UnityEditor
     {
         readonly SceneData scene = new SceneData { name = "Preview Scene", handle = -1 };
         readonly List<GameObject> objects = new List<GameObject>();
+        readonly List<GameObject> shown = new List<GameObject>();
         public Camera camera { get; }
         public Light[] lights { get; }
         public Color ambientColor { get; set; } = new Color(0.1f, 0.1f, 0.1f, 0f);
@@ -35,14 +37,22 @@ namespace UnityEditor
             objects.Add(go);
             return go;
         }
-        public void AddSingleGO(GameObject go) => Take(go);
-        public GameObject InstantiatePrefabInScene(GameObject prefab) => Take(Object.Instantiate(prefab));
-        public void AddManagedGO(GameObject go) => Take(go);
+        public void AddSingleGO(GameObject go) => shown.Add(Take(go));
+        public GameObject InstantiatePrefabInScene(GameObject prefab) { var go = Take(Object.Instantiate(prefab)); shown.Add(go); return go; }
+        public void AddManagedGO(GameObject go) => shown.Add(Take(go));
         public void BeginPreview(Rect r, GUIStyle previewBackground) { }
         public void BeginStaticPreview(Rect r) { }
         public Texture EndPreview() => null;
         public Texture2D EndStaticPreview() => new Texture2D(1, 1);
-        public void EndAndDrawPreview(Rect r) { }
+        public void EndAndDrawPreview(Rect r) { foreach (var go in shown) if (go) Record(go.transform); }
+        static void Record(Transform t)
+        {
+            var mesh = t.GetComponent<MeshFilter>()?.sharedMesh;
+            GUIRecorder.Line("model", t.name, $"{t.localPosition} {t.localRotation} {t.localScale}" + (mesh != null ? $" mesh {mesh.vertexCount} vertices" : ""));
+            GUIRecorder.indent++;
+            foreach (Transform c in t) Record(c);
+            GUIRecorder.indent--;
+        }
         public void Render(bool allowScriptableRenderPipeline = false, bool updatefov = true) { }
         public void DrawMesh(Mesh mesh, Matrix4x4 matrix, Material mat, int subMeshIndex) { }
         public void DrawMesh(Mesh mesh, Vector3 pos, Quaternion rot, Material mat, int subMeshIndex) { }
@@ -51,6 +61,7 @@ namespace UnityEditor
         {
             foreach (var go in objects) if (go) Object.DestroyImmediate(go);
             objects.Clear();
+            shown.Clear();
             scene.roots.Clear();
         }
     }
