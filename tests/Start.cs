@@ -65,7 +65,7 @@ namespace SolvaZo.Tests
         readonly Process process;
         public readonly string Url;
 
-        public Servers(string accounts = "")
+        public Servers(string accounts = "", string arguments = "")
         {
             var listener = new System.Net.Sockets.TcpListener(System.Net.IPAddress.Loopback, 0);
             listener.Start();
@@ -74,7 +74,7 @@ namespace SolvaZo.Tests
             var configuration = new DirectoryInfo(AppContext.BaseDirectory.TrimEnd('/', '\\')).Parent.Name;
             var dll = Path.Combine(Start.Root, "stubs", "Servers", "bin", configuration, "net10.0", "Servers.dll");
             if (!File.Exists(dll)) throw new FileNotFoundException(dll);
-            process = Process.Start(new ProcessStartInfo("dotnet", $"exec \"{dll}\" --urls {Url} --Accounts \"{accounts}\"")
+            process = Process.Start(new ProcessStartInfo("dotnet", $"exec \"{dll}\" --urls {Url} --Accounts \"{accounts}\" {arguments}")
             {
                 RedirectStandardOutput = true,
                 UseShellExecute = false,

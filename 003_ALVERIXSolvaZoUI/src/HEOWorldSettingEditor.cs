@@ -526,7 +526,7 @@ namespace ALVERIX.SolvaZo.UI
             for (var index = 0; index < worldSetting.Oldavatars_3_6.Count; index++)
             {
                 var o = worldSetting.Oldavatars_3_6[index];
-                var avatarFile = Builder.Model.AvatarFile.GetDefaultAvatarFile(o.vrm , o.motions , o.emotions , o.objectOnAvatars , index);
+                var avatarFile = AvatarFile.GetDefaultAvatarFile(o.vrm , o.motions , o.emotions , o.objectOnAvatars , index);
                 
                 if (!AssetDatabase.IsValidFolder($"Assets/{folderName}"))
                 {

@@ -1,6 +1,7 @@
 // Stand-in for the web services the SDK calls (see DESIGN.md): one loopback port, each service under its host name
 // as the first path segment, e.g. http://127.0.0.1:PORT/account.worldportal.example/oauth/token.
 // Run: dotnet run --project stubs/Servers -- --urls http://127.0.0.1:5080 --Accounts <refresh token>[,<refresh token>...]
+//      [--AvatarTypes <label>:<name>:<English name>[,...]]
 using System;
 using System.Collections.Concurrent;
 using System.Linq;
@@ -134,6 +135,11 @@ try
     });
 }
 catch (System.Net.Sockets.SocketException e) { Console.Error.WriteLine("time service not started: " + e.Message); }
+
+// The SDK service answers the avatar types it holds (--AvatarTypes).
+var avatarTypes = (app.Configuration["AvatarTypes"] ?? "").Split(',', StringSplitOptions.RemoveEmptyEntries)
+    .Select(t => t.Split(':')).Select(p => new { label = p[0].Trim(), name = p.Length > 1 ? p[1] : "", name_en = p.Length > 2 ? p[2] : "" }).ToArray();
+app.MapGet("/sdk-api.example/sdk/avatar_types", () => Results.Json(new { avatar_types = avatarTypes }));
 
 // The licence server always refuses.
 app.Map("/license.api.worldportal.example/{**path}", () => Results.Json(new { error = "no licence" }, statusCode: 403));

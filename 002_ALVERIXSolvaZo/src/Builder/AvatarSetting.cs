@@ -8,6 +8,7 @@ using UnityEngine;
 using UnityEngine.Scripting.APIUpdating;
 using ALVERIX.SolvaZo.Builder.Model;
 using Object = UnityEngine.Object;
+using AvatarFile = ALVERIX.SolvaZo.Builder.Components.AvatarFile;
 
 #endregion
 

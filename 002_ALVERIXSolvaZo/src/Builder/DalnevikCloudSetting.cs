@@ -69,7 +69,7 @@ namespace ALVERIX.SolvaZo.Builder
         [JsonableProperty]
         public List<Model.DummyAvatar> dummyavatars { get => AvatarSetting.dummyavatars; set => AvatarSetting.dummyavatars = value; }
         [JsonableProperty]
-        public List<Model.AvatarFile> avatars { get => AvatarSetting.avatars; set => AvatarSetting.avatars = value; }
+        public List<Components.AvatarFile> avatars { get => AvatarSetting.avatars; set => AvatarSetting.avatars = value; }
         [JsonableProperty]
         public MyAvatar myavatar { get => MyAvatarsSetting.myavatar; set => MyAvatarsSetting.myavatar = value; }
 

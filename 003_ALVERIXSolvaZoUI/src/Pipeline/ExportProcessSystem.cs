@@ -33,6 +33,7 @@ namespace ALVERIX.SolvaZo.Pipeline
 
                 foreach (var jsonable in behaviours.OfType<IJsonable>()) jsonable.SetLatestJsonableValue(isUpload);
                 foreach (var exportable in behaviours.OfType<IExportable>()) exportable.SetFilePath(isUpload);
+                foreach (var avatar in setting.avatars.Where(x => x != null)) avatar.SetFilePath(isUpload);
                 foreach (var clickable in behaviours.OfType<IHavingClickable>()) clickable.CollectClickables(isUpload);
                 foreach (var nameplates in behaviours.OfType<IHavingNameplateList>()) nameplates.SetLatestInfo(isUpload);
 

@@ -12,9 +12,9 @@ namespace ALVERIX.SolvaZo.Builder.Components
     [MovedFrom(true, "ALVERIX.SolvaZo.Builder.Model", "ALVERIX.SolvaZo.Builder.Components")]
     public class AvatarType
     {
-        [SerializeField] private readonly string _label;
-        [SerializeField] private readonly string _name;
-        [SerializeField] private readonly string _nameEn;
+        [SerializeField] private string _label;
+        [SerializeField] private string _name;
+        [SerializeField] private string _nameEn;
         public string Label => _label;
         public string Name => _name;
         public string NameEn => _nameEn;

@@ -30,7 +30,7 @@ namespace ALVERIX.SolvaZo.Builder.Components
         public float raycastmaxdistance = 50;
         public Rendering rendering = new Rendering();
         public List<Model.DummyAvatar> dummyavatars = new List<Model.DummyAvatar>();
-        public List<Model.AvatarFile> avatars = new List<Model.AvatarFile>();
+        public List<AvatarFile> avatars = new List<AvatarFile>();
         public List<Model.AvatarBlock> Oldavatars_3_6 = new List<Model.AvatarBlock>();
         public MyAvatar myavatar = new MyAvatar();
         public Light LightInEditor;

@@ -262,7 +262,7 @@ namespace ALVERIX.SolvaZo.Builder.Components
                 // Lists are copied into new instances for the same reason.
                 setting.dummyavatars = new System.Collections.Generic.List<Model.DummyAvatar>(worldSetting.dummyavatars);
                 setting.icoFilePath = worldSetting.icoFilePath;
-                setting.avatars = new System.Collections.Generic.List<Model.AvatarFile>(worldSetting.avatars);
+                setting.avatars = new System.Collections.Generic.List<AvatarFile>(worldSetting.avatars);
                 setting.worldname = worldSetting.worldname;
                 setting.myavatar = worldSetting.myavatar;
 

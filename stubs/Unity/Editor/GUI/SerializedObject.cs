@@ -411,7 +411,7 @@ namespace UnityEditor
             if (t.IsValueType) return Activator.CreateInstance(t);
             if (IsList(t)) return NewList(t, 0);
             if (typeof(Object).IsAssignableFrom(t) || t.IsAbstract || t.IsInterface) return null;
-            try { return Activator.CreateInstance(t, true); } catch (MissingMethodException) { return null; }
+            try { return Activator.CreateInstance(t, true); } catch (MissingMethodException) { return t.IsClass && !t.ContainsGenericParameters ? System.Runtime.CompilerServices.RuntimeHelpers.GetUninitializedObject(t) : null; }
         }
         static object Duplicate(object v, bool shareReference)
         {
