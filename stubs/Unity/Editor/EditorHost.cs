@@ -61,6 +61,7 @@ namespace UnityEditor
             RegisterMenuItems(types);
             // The editor's own item for opening a scene file, the way a user does.
             Menu.AddMenuItem("File/Open Scene", "", false, 0, () => { var p = EditorUtility.OpenFilePanel("Open Scene", "Assets", "unity"); if (p != "") SceneManagement.EditorSceneManager.OpenScene(p); }, null);
+            Menu.AddMenuItem("Window/General/Hierarchy", "", false, 0, () => EditorWindow.GetWindow<SceneHierarchyWindow>(false, "Hierarchy"), null);
             foreach (var m in types.SelectMany(t => t.GetMethods(Static | BindingFlags.DeclaredOnly)).Where(m => m.GetCustomAttribute<Callbacks.DidReloadScripts>() != null))
                 Guard(() => m.Invoke(null, null));
             Settle();

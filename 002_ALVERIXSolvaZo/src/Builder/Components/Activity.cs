@@ -41,6 +41,7 @@ namespace ALVERIX.SolvaZo.Builder.Components
         public List<Dictionary<string, string>> properties = new List<Dictionary<string, string>>();
         public bool showphotomode = true;
         public bool forceraycastcheckcolliderdisable;
+        public bool collisiondetection = true;
         public bool clickable = false;
         public bool show = true;
         public List<string> components = new List<string>();

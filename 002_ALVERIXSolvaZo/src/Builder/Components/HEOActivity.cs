@@ -16,7 +16,8 @@ namespace ALVERIX.SolvaZo.Builder.Components
     public class HEOActivity : MonoBehaviour, IItem, IExportable, IPreview
     {
         [HideInInspector] [SerializeField] private Activity _activity = new Activity();
-        [HideInInspector] [SerializeField] private int _priority = 0;
+        [HideInInspector] [SerializeField] private int _Priority = 0;
+        [HideInInspector] [SerializeField] private bool _isAdvancedFoldout = false;
 
         [JsonableProperty]
         public Activity activity
@@ -32,8 +33,10 @@ namespace ALVERIX.SolvaZo.Builder.Components
         [HideInInspector] public GameObject PreviewObjectRoot;
         [HideInInspector] public bool ScenePreview = false;
         [HideInInspector] public bool RePreview = false;
+        [HideInInspector] public bool IsEditting = false;
+        [HideInInspector] public TextAsset CurrentShowJson;
 
-        public int Priority { get => _priority; set => _priority = value; }
+        public int Priority { get => _Priority; set => _Priority = value; }
 
         public void SetLatestInfo(bool isUpload)
         {

@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using Newtonsoft.Json;
 using UnityEngine;
 
 namespace ALVERIX.SolvaZo.Builder.Components
@@ -23,6 +24,7 @@ namespace ALVERIX.SolvaZo.Builder.Components
         [SerializeField] private bool _overflowwrap = true;
         public bool overflowwrap { get => _overflowwrap; set => _overflowwrap = value; }
         [SerializeField] private TextAlignment _alignment = TextAlignment.CM;
+        [JsonProperty("textalignment")]
         public TextAlignment alignment { get => _alignment; set => _alignment = value; }
         /// <summary>The inspector's alignment toolbars (0 left/top, 1 centre, 2 right/bottom); alignment is worked out from them.</summary>
         [SerializeField] private int _horizontalToolbar = 1, _verticalToolbar = 1;
