@@ -28,8 +28,8 @@ namespace ALVERIX.SolvaZo.UI
         /// Read on every access rather than cached, so a changed endpoint setting takes effect on
         /// the next request without reloading the domain.
         /// </summary>
-        private static string ASSETS_API_ENDPOINT => ImportAssetsSettings.AssetUploaderApiEndpoint;
-        private static readonly string LICENSE_API_BASE = "https://license-api.example";
+        private static string ASSETS_API_ENDPOINT => WebServiceUrl.Map(ImportAssetsSettings.AssetUploaderApiEndpoint);
+        private static readonly string LICENSE_API_BASE = WebServiceUrl.Map("https://license-api.example");
         
         /// <summary>
         /// Field names are snake_case to match the JSON keys one to one, because JsonUtility maps

@@ -145,4 +145,7 @@ app.MapGet("/sdk-api.example/sdk/avatar_types", () => Results.Json(new { avatar_
 app.Map("/license.api.worldportal.example/{**path}", () => Results.Json(new { error = "no licence" }, statusCode: 403));
 
 Conversion.Map(app);
+Store.Map(app);
+Upload.Map(app);
+
 app.Run();

@@ -1,5 +1,8 @@
 using System;
+using System.IO;
 using ALVERIX.SolvaZo.Core;
+using Newtonsoft.Json;
+using Newtonsoft.Json.Linq;
 using UnityEditor;
 
 /// <summary>Boots the start on a project, logs in as LoginManager does once a licence is found, then reads commands.</summary>
@@ -7,7 +10,24 @@ public static class GateHost
 {
     public static int Main(string[] args)
     {
+        // The login the project holds (its stored token, login time and profile): the licence server refuses it at
+        // start-up, which clears it; with a licence found it stays, and the profile fills User.
+        var prefs = Path.Combine(args[0], "Library", "EditorPrefs.json");
+        var held = File.Exists(prefs) ? JObject.Parse(File.ReadAllText(prefs)) : new JObject();
         Program.Boot(args[0]);
+        foreach (var key in new[] { "SolvaZoUserToken", "SolvaZo_LoginDatas" })
+            if (held[key] != null && !EditorPrefs.HasKey(key)) EditorPrefs.SetString(key, (string)held[key]);
+        if (held["SolvaZo_LoginTime"] != null && !EditorPrefs.HasKey("SolvaZo_LoginTime"))
+            EditorPrefs.SetInt("SolvaZo_LoginTime", (int)DateTimeOffset.UtcNow.ToUnixTimeSeconds());
+        var profile = JsonConvert.DeserializeObject<User.Profile>(EditorPrefs.GetString("SolvaZo_LoginDatas", "{}"));
+        if (profile?._User != null)
+        {
+            User.id = profile._User._Id;
+            User.dalnevik_id = profile._User._Dalnevik_id;
+            User.name_ja = profile._User._Name_ja;
+            User.name_en = profile._User._Name_en;
+        }
+        if (profile?._Licenses != null) User.licenese = profile._Licenses;
         LoginManager.isLogin = true;
         LoginManager.OnisLoginTrueCreateMenu();
         EditorHost.Settle();

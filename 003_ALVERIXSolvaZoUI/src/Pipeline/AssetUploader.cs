@@ -11,15 +11,15 @@ using UnityEngine.Networking;
 namespace ALVERIX.SolvaZo.Pipeline
 {
     /// <summary>
-    /// Upload of a world: trades the stored refresh token for an ID token, builds and exports the
-    /// scene into the upload folder, then hands the account's worlds to OnUploadBuildResult, from
-    /// where a world is picked and the zipped upload folder sent (UploadToWorld).
+    /// Upload of a world: trades the stored refresh token for an ID token, checks that the scene
+    /// was built into the release folder, then hands the account's worlds to OnUploadBuildResult,
+    /// from where a world is picked and the zipped release folder sent (UploadToWorld).
     /// </summary>
     public static class AssetUploader
     {
         public static string DalnevikCloudBaseUrl => User.DalnevikCloudBaseUrl;
         public static string DalnevikAccountClientId => User.DalnevikAccountClientId;
-        public static string DalnevikLicenseApiBaseUrl => User.DalnevikCloudWorldIDUrl;
+        public static string DalnevikLicenseApiBaseUrl => "https://license-api.worlds.example";
 
         public static Action<Worlds> OnUploadBuildResult;
 
@@ -61,10 +61,8 @@ namespace ALVERIX.SolvaZo.Pipeline
             var token = await GetAccessTokenAsync(DalnevikCloudBaseUrl, DalnevikAccountClientId, User.DalnevikAccountRedirect, refreshToken)
                 ?? throw new Exception(TranslationDatabase.GetTranslation("LoginFailException_Message"));
 
-            await BuildProcessSystem.Execute(true);
-            await ExportProcessSystem.Execute(true, false);
-            if (!BuildProcessSystem.isBuildProcessSucceed || !ExportProcessSystem.isExportProcessSucceed)
-                throw new Exception(TranslationDatabase.GetTranslation("Dialog_ExportProcessSystem_Fail"));
+            if (!Directory.Exists(PathManager.GetReleaseSceneFolderPath))
+                throw new Exception(TranslationDatabase.GetTranslation("System_OpenRelease_Error"));
 
             var worlds = new Worlds(DalnevikLicenseApiBaseUrl, token.IdToken);
             await worlds.GetWorldsAsync();
@@ -72,12 +70,12 @@ namespace ALVERIX.SolvaZo.Pipeline
         }
 
         /// <summary>
-        /// Zips the upload folder and sends it to the world.
+        /// Zips the release folder and sends it to the world.
         /// </summary>
         public static async Task UploadToWorld(Worlds worlds, Worlds.World world)
         {
             var zipPath = Path.Combine(Path.GetTempPath(), Path.GetRandomFileName() + ".zip");
-            System.IO.Compression.ZipFile.CreateFromDirectory(PathManager.GetUploadFolderPath, zipPath);
+            System.IO.Compression.ZipFile.CreateFromDirectory(PathManager.GetReleaseFolderPath, zipPath);
             try
             {
                 await worlds.UploadBuildAsync(world, zipPath);

@@ -16,6 +16,27 @@ namespace ALVERIX.SolvaZo.Pipeline
 
         private Vector2 _scroll;
 
+        private void OnEnable() => AddWorldWindow.WorldCreated += OnWorldCreated;
+
+        private void OnDisable() => AddWorldWindow.WorldCreated -= OnWorldCreated;
+
+        /// <summary>
+        /// A world made in AddWorldWindow joins the list: the account's worlds are fetched again.
+        /// </summary>
+        private async void OnWorldCreated()
+        {
+            if (Worlds == null) return;
+            try
+            {
+                await Worlds.GetWorldsAsync();
+            }
+            catch (Exception e)
+            {
+                Debug.LogException(e);
+            }
+            Repaint();
+        }
+
         private void OnGUI()
         {
             if (Worlds == null || Worlds.List.Count == 0)
@@ -49,7 +70,7 @@ namespace ALVERIX.SolvaZo.Pipeline
 
             if (GUILayout.Button(TranslationDatabase.GetTranslation("WorldUpload_AddWorld")))
             {
-                GetWindow<AddWorldWindow>();
+                AddWorldWindow.ShowWindow(0);
             }
         }
     }

@@ -14,7 +14,9 @@ namespace UnityEngine
         static StringBuilder screen;
         static int depth;
 
-        public static void Begin() { if (depth++ == 0) screen = new StringBuilder(); }
+        public static void Begin() { if (depth++ == 0) { screen = new StringBuilder(); unlabeled = 0; } }
+        /// <summary>The fields with no label drawn so far on this screen: "#n" names the n-th of them for typed values.</summary>
+        internal static int unlabeled;
         public static string End()
         {
             if (--depth > 0) return "";

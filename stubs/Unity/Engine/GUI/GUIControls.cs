@@ -23,13 +23,14 @@ namespace UnityEngine
             return GUIRecorder.Click(kind, label);
         }
 
-        /// <summary>Records a field and returns the value queued for its label (made valid by adjust, e.g. a slider's clamp), else the value it was given; a disabled field takes no input.</summary>
+        /// <summary>Records a field and returns the value queued for its label (a field with none also as "#n", the n-th such field of the screen; made valid by adjust, e.g. a slider's clamp), else the value it was given; a disabled field takes no input.</summary>
         public static T Field<T>(string kind, string label, T value, Func<T, T> adjust = null)
         {
             label = Name(label);
-            if (GUI.enabled && GUIRecorder.values.TryGetValue(label, out var text))
+            var key = label == "" && GUIRecorder.values.ContainsKey("#" + ++GUIRecorder.unlabeled) ? "#" + GUIRecorder.unlabeled : label;
+            if (GUI.enabled && GUIRecorder.values.TryGetValue(key, out var text))
             {
-                GUIRecorder.values.Remove(label);
+                GUIRecorder.values.Remove(key);
                 if (GUIRecorder.Parse(text, typeof(T), value) is T t) { value = t; GUI.changed = true; }
             }
             if (adjust != null) value = adjust(value);

@@ -1,0 +1,96 @@
+using System;
+using System.IO;
+using System.IO.Compression;
+using System.Linq;
+using System.Net.Http;
+using System.Text;
+using System.Threading.Tasks;
+using Newtonsoft.Json;
+using Newtonsoft.Json.Linq;
+using Xunit;
+
+namespace SolvaZo.Tests
+{
+    public class StoreTests
+    {
+        const string Token = "held-refresh-token";
+        const string Png = "iVBORw0KGgoAAAANSUhEUgAAAAEAAAABCAYAAAAfFcSJAAAADUlEQVR42mP8z8BQDwAEhQGAhKmMIQAAAABJRU5ErkJggg==";
+
+        /// <summary>A project holding a login as a found licence leaves it: the token, the login time and the profile with one team.</summary>
+        static string LoggedInProject()
+        {
+            var project = Start.NewProject();
+            Directory.CreateDirectory(Path.Combine(project, "Library"));
+            var profile = new JObject
+            {
+                ["user"] = new JObject { ["id"] = 1, ["dalnevik_id"] = "creator-1" },
+                ["licenses"] = new JArray(new JObject { ["id"] = 1, ["label"] = "team-a", ["name"] = "Team A" }),
+            };
+            var prefs = new JObject
+            {
+                ["SolvaZoUserToken"] = Token,
+                ["SolvaZo_LoginTime"] = DateTimeOffset.UtcNow.ToUnixTimeSeconds(),
+                ["SolvaZo_LoginDatas"] = profile.ToString(Formatting.None),
+            };
+            File.WriteAllText(Path.Combine(project, "Library", "EditorPrefs.json"), prefs.ToString());
+            File.WriteAllBytes(Path.Combine(project, "thumb.png"), Convert.FromBase64String(Png));
+            return project;
+        }
+
+        [Fact]
+        public void TheStoreWindowReportsTheLicenceRefusal()
+        {
+            using var servers = new Servers(Token);
+            var output = Start.RunWith(LoggedInProject(), servers.Url, new[] { "menu SolvaZo/Import Assets", "window ImportAssetsWindow", "quit" }, "GateHost.dll");
+            Assert.Contains("[ImportAssets] Failed to get profile: HTTP/1.1 403 Forbidden", output);
+            Assert.Contains("[ImportAssets] License API failed to return assets. Please check your authentication.", output);
+            Assert.Contains("label \"0 assets\"", output);
+        }
+
+        [Fact]
+        public async Task ABuiltWorldIsUploadedToAWorldCreatedFromTheUploadWindowAfterTheProfile()
+        {
+            using var servers = new Servers(Token);
+            var project = LoggedInProject();
+            var output = Start.RunWith(project, servers.Url, new[] { "menu GameObject/Add Essential Objects",
+                "menu SolvaZo/Upload", "menu SolvaZo/Build Only", "menu SolvaZo/Upload",
+                "click Add World", "set #1 = Harbour", "set #2 = A quiet harbour", "answer " + Path.Combine(project, "thumb.png"), "click Select",
+                "answer Close", "click Create World", "window AssetUploaderWindow", "click Harbour",
+                "window WorldProfilerWindow", "click アップロードを確認", "quit" }, "GateHost.dll");
+
+            // Before a build, the upload stops with its dialog.
+            Assert.Contains("dialog \"SolvaZo\": The upload was aborted.\nThe release folder was not found. Please build the world first.", output);
+            // The created world joins the upload window's list (WorldCreated), and its profile was shown before the upload.
+            var list = output.Substring(output.IndexOf("dialog \"SolvaZo\": The world was created."));
+            Assert.Contains("button \"Harbour\"", list.Substring(list.IndexOf("(AssetUploaderWindow)")));
+            Assert.Contains("label \"総ファイル容量\"", output);
+
+            using var http = new HttpClient();
+            http.DefaultRequestHeaders.Authorization = new System.Net.Http.Headers.AuthenticationHeaderValue("Bearer", "any");
+            var world = (JObject)JArray.Parse(await http.GetStringAsync(servers.Url + "/license-api.worlds.example/v1/worlds")).Single();
+            Assert.Equal(("Harbour", "A quiet harbour", "team-a", "creator-1"),
+                ((string)world["name"], (string)world["description"], (string)world["license_label"], (string)world["creator_id"]));
+            var build = await http.GetByteArrayAsync($"{servers.Url}/license-api.worlds.example/v1/worlds/{world["id"]}/builds/latest");
+            using var zip = new ZipArchive(new MemoryStream(build));
+            Assert.Contains(zip.Entries, e => e.FullName.Replace('\\', '/') == "data/scene/world.json");
+        }
+
+        [Fact]
+        public void AThirtyOneCharacterWorldNameKeepsCreateDisabled()
+        {
+            var project = LoggedInProject();
+            var output = Start.RunLoggedIn(project, "window AddWorldWindow", "set #1 = " + new string('a', 31), "set #2 = A world",
+                "answer " + Path.Combine(project, "thumb.png"), "click Select", "click Create World", "set #1 = " + new string('a', 30), "click Create World", "quit");
+
+            // At 31 characters the button takes no click; at 30 it does, and Create asks for a token (no service here, so
+            // the creation fails with its dialog).
+            var enabled = output.IndexOf("dialog \"Error\": Create World Error:");
+            Assert.True(enabled > 0);
+            var thirty = output.IndexOf("text field = " + new string('a', 30) + "\n");
+            Assert.True(thirty > 0 && thirty < enabled);
+            Assert.Contains("The world name must be 30 characters or fewer.", output.Substring(0, thirty));
+            Assert.Contains("no control Create World", output.Substring(0, thirty));
+            Assert.DoesNotContain("The world name must be 30 characters or fewer.", output.Substring(thirty));
+        }
+    }
+}
