@@ -104,7 +104,7 @@ namespace ALVERIX.SolvaZo.UI
                     originalPath = originalPath.Replace("Assets\\", "");
                     outputPath = outputPath.Replace("Assets\\", "");
                 }
-                else if (RuntimeInformation.IsOSPlatform(OSPlatform.OSX))
+                else
                 {
                     originalPath = originalPath.Replace("Assets/", "");
                     outputPath = outputPath.Replace("Assets/", "");

@@ -19,8 +19,8 @@ namespace ALVERIX.SolvaZo.UI
 
     public class PackageInfoSetting : Setting
     {
-        private const string ChangeLogUrlBase = "https://docs.example/sdk-documents/master/docs/releasenote/releasenote";
-        private const string MkDocUrl = "https://docs.example/sdk-documents/master/mkdocs.yml";
+        private static readonly string ChangeLogUrlBase = WebServiceUrl.Map("https://docs.example/sdk-documents/master/docs/releasenote/releasenote");
+        private static readonly string MkDocUrl = WebServiceUrl.Map("https://docs.example/sdk-documents/master/mkdocs.yml");
 
         /// <summary>
         /// Replaced in OnEnable by the installed package version.

@@ -147,5 +147,6 @@ app.Map("/license.api.worldportal.example/{**path}", () => Results.Json(new { er
 Conversion.Map(app);
 Store.Map(app);
 Upload.Map(app);
+app.MapDocs();
 
 app.Run();

@@ -7,7 +7,8 @@ namespace ALVERIX.SolvaZo.DebugLog
 {
     /// <summary>
     /// The SDK's console: the logs of its LogManager (known errors first), each with a fix button
-    /// when it has one, and optionally the scene's texture size and triangle count.
+    /// when it has one, and optionally the scene's texture size and triangle count. Clicking a log
+    /// shows its stack trace below the list.
     /// </summary>
     public class DebugLogConsoleWindow : EditorWindow
     {
@@ -16,6 +17,7 @@ namespace ALVERIX.SolvaZo.DebugLog
         private bool _showTextureSize;
         private bool _showTriangles;
         private Vector2 _scroll;
+        private LogEntry _selected;
 
         public static void ShowWindow()
         {
@@ -35,7 +37,7 @@ namespace ALVERIX.SolvaZo.DebugLog
             _scroll = EditorGUILayout.BeginScrollView(_scroll);
             foreach (var log in _logManager.Logs)
             {
-                EditorGUILayout.LabelField(log.LogType.ToString(), log.Message);
+                if (GUILayout.Button(log.LogType + ": " + log.Message, EditorStyles.label)) _selected = log;
                 if (log.DialogContext != null && GUILayout.Button(log.DialogContext.Title + ": " + log.DialogContext.Detail))
                 {
                     log.DialogContext.Resolver();
@@ -43,6 +45,7 @@ namespace ALVERIX.SolvaZo.DebugLog
                 }
             }
             EditorGUILayout.EndScrollView();
+            if (_selected != null && !string.IsNullOrEmpty(_selected.StackTrace)) EditorGUILayout.TextArea(_selected.StackTrace);
         }
     }
 }

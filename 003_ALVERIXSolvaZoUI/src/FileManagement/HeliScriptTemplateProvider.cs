@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
+using ALVERIX.SolvaZo.Core;
 using Newtonsoft.Json;
 using UnityEditor;
 
@@ -10,11 +11,12 @@ namespace ALVERIX.SolvaZo.FileManagement
     /// <summary>
     /// Saves and finds HeliScript templates. A template is a .hs file in TemplateFolder whose
     /// first line is a header comment, "//" followed by JSON {"tags": [...], "summary": "..."},
-    /// and whose other lines are the script.
+    /// and whose other lines are the script. The package's own templates are listed first.
     /// </summary>
     public static class HeliScriptTemplateProvider
     {
         private const string TemplateFolder = "Assets/HeliScriptTemplates";
+        private static readonly string ShippedTemplateFolder = PathManager.GetTemplateFolderPath + "HeliScript";
         private const string HeaderPrefix = "//";
 
         private class Header
@@ -25,13 +27,9 @@ namespace ALVERIX.SolvaZo.FileManagement
 
         public static HeliScriptTemplate[] CollectAllHeliScriptTemplates()
         {
-            if (!Directory.Exists(TemplateFolder))
-            {
-                return new HeliScriptTemplate[0];
-            }
-
             var templates = new List<HeliScriptTemplate>();
-            foreach (var path in Directory.GetFiles(TemplateFolder, "*.hs").OrderBy(x => x, StringComparer.Ordinal))
+            var folders = new[] { ShippedTemplateFolder, TemplateFolder }.Where(Directory.Exists);
+            foreach (var path in folders.SelectMany(f => Directory.GetFiles(f, "*.hs").OrderBy(x => x, StringComparer.Ordinal)))
             {
                 var body = File.ReadAllText(path);
                 var firstLine = body.Split(new[] { "\r\n", "\n" }, StringSplitOptions.None)[0];

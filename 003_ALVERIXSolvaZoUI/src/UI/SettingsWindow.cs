@@ -18,6 +18,7 @@ namespace ALVERIX.SolvaZo.UI
         private Pane _leftPane;
         private Pane _rightPane;
         private string _search = "";
+        private string _enabledSearch = "";
 
         public static void ShowWindow()
         {
@@ -83,12 +84,18 @@ namespace ALVERIX.SolvaZo.UI
                 _selected.OnGUI();
                 return;
             }
-            foreach (var action in _settings.SelectMany(s => s.GUIActions))
+            foreach (var setting in _settings)
             {
-                if (action.Tag.IndexOf(_search, System.StringComparison.OrdinalIgnoreCase) < 0) continue;
-                action.OnEnable?.Invoke();
-                action.GUIFunction();
+                var found = setting.GUIActions.Where(a => a.Tag.IndexOf(_search, System.StringComparison.OrdinalIgnoreCase) >= 0).ToList();
+                // A page loads what its blocks show in its OnEnable, so a new search enables the pages it shows.
+                if (found.Count > 0 && _enabledSearch != _search && setting != _selected) setting.OnEnable();
+                foreach (var action in found)
+                {
+                    action.OnEnable?.Invoke();
+                    action.GUIFunction();
+                }
             }
+            _enabledSearch = _search;
         }
     }
 }

@@ -59,6 +59,7 @@ namespace UnityEditor
             foreach (var m in types.SelectMany(t => t.GetMethods(Static | BindingFlags.DeclaredOnly)).Where(m => m.GetCustomAttribute<InitializeOnLoadMethodAttribute>() != null))
                 Guard(() => m.Invoke(null, null));
             RegisterMenuItems(types);
+            ShortcutManagement.ShortcutTable.Register(types);
             // The editor's own item for opening a scene file, the way a user does.
             Menu.AddMenuItem("File/Open Scene", "", false, 0, () => { var p = EditorUtility.OpenFilePanel("Open Scene", "Assets", "unity"); if (p != "") SceneManagement.EditorSceneManager.OpenScene(p); }, null);
             Menu.AddMenuItem("Window/General/Hierarchy", "", false, 0, () => EditorWindow.GetWindow<SceneHierarchyWindow>(false, "Hierarchy"), null);
@@ -216,7 +217,8 @@ namespace UnityEditor
                     foreach (var i in Menu.Sorted())
                         Out.WriteLine((i.isChecked ? "[x] " : "") + i.path + (string.IsNullOrEmpty(i.shortcut) ? "" : "  (" + i.shortcut + ")"));
                     break;
-                case "menu": Guard(() => Menu.Execute(arg)); break;
+                // A key chord ("#s") that no menu path matches runs the shortcut bound to it.
+                case "menu": Guard(() => { if (Menu.Find(arg) != null || !ShortcutManagement.ShortcutTable.Run(arg)) Menu.Execute(arg); }); break;
                 case "select": Select(arg); break;
                 case "inspect": currentScreen = Inspect; Inspect(); break;
                 case "window":

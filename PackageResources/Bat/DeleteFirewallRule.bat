@@ -1,0 +1,4 @@
+@echo off
+rem Deletes the rule AddFirewallRule.bat added.
+netsh advfirewall firewall delete rule name="SolvaZo Local Server"
+pause
