@@ -251,6 +251,29 @@ namespace ALVERIX.SolvaZo.UI
             posRelative.GetArrayElementAtIndex(2).floatValue = transform.z;
         }
 
+        /// <summary>
+        /// Called by HEOPlane through reflection before a build: takes the preview down and marks
+        /// it to be shown again.
+        /// </summary>
+        public void PreivewHide()
+        {
+            var plane = (HEOPlane)target;
+            plane.Reshow = true;
+            ((ALVERIX.SolvaZo.Components.IScenePreviewHandler)plane).DestroyScenePreview();
+        }
+
+        /// <summary>
+        /// Called by HEOPlane through reflection after a build and when play mode starts: shows the
+        /// preview again when it was marked.
+        /// </summary>
+        public void PreviewReshow()
+        {
+            var plane = (HEOPlane)target;
+            if (!plane.Reshow) return;
+            plane.Reshow = false;
+            ((ALVERIX.SolvaZo.Components.IScenePreviewHandler)plane).CreateScenePreviewIfNeeded();
+        }
+
         private void DrawPreview()
         {
             // A plane outside a loaded scene, such as a prefab asset, has a rootCount of 0, so its

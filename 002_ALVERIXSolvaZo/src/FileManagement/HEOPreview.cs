@@ -13,7 +13,7 @@ namespace ALVERIX.SolvaZo.FileManagement
     ///   "mesh": { "vertices": [x,y,z,...], "triangles": [...], "uvs": [u,v,...] },
     ///   "materials": ["name", ...], "textures": ["name", ...], "children": [ ...nodes ] } ] }.
     /// A VRM or GLB file (binary glTF), or an avatar converted from one (HRM, HLTF), gives its node
-    /// tree (names and local transforms).
+    /// tree (names and local transforms); a VRM, a humanoid model, also gets an Animator on the parent.
     /// </summary>
     public class HEOPreview : IDisposable
     {
@@ -55,6 +55,7 @@ namespace ALVERIX.SolvaZo.FileManagement
                 var scene = gltf["scenes"]?[(int?)gltf["scene"] ?? 0];
                 foreach (var index in (JArray)scene?["nodes"] ?? new JArray())
                     CreateGltfNode(parent.transform, nodes, (int)index);
+                if (ext == ".vrm") parent.AddComponent<Animator>();
                 return;
             }
             var root = JObject.Parse(File.ReadAllText(path));

@@ -62,6 +62,8 @@ namespace UnityEditor
             ShortcutManagement.ShortcutTable.Register(types);
             // The editor's own item for opening a scene file, the way a user does.
             Menu.AddMenuItem("File/Open Scene", "", false, 0, () => { var p = EditorUtility.OpenFilePanel("Open Scene", "Assets", "unity"); if (p != "") SceneManagement.EditorSceneManager.OpenScene(p); }, null);
+            // ... and for saving it (an untitled scene asks for its path through the save panel).
+            Menu.AddMenuItem("File/Save", "%s", false, 0, () => SceneManagement.EditorSceneManager.SaveScene(SceneManager.GetActiveScene()), null);
             Menu.AddMenuItem("Window/General/Hierarchy", "", false, 0, () => EditorWindow.GetWindow<SceneHierarchyWindow>(false, "Hierarchy"), null);
             foreach (var m in types.SelectMany(t => t.GetMethods(Static | BindingFlags.DeclaredOnly)).Where(m => m.GetCustomAttribute<Callbacks.DidReloadScripts>() != null))
                 Guard(() => m.Invoke(null, null));
@@ -232,6 +234,8 @@ namespace UnityEditor
                 case "set":
                     int eq = arg.IndexOf('=');
                     if (eq < 0) { Out.WriteLine("usage: set <label> = <value>"); break; }
+                    // While playing, a key, button, axis or "Joysticks" is input (see Input.HostSet), not a control.
+                    if (Application.isPlaying && Input.HostSet(arg.Substring(0, eq).Trim(), arg.Substring(eq + 1).Trim())) { Out.WriteLine("input " + arg); break; }
                     GUIRecorder.values[arg.Substring(0, eq).Trim()] = arg.Substring(eq + 1).Trim();
                     Redraw();
                     break;
@@ -368,9 +372,13 @@ namespace UnityEditor
             if (!Application.isPlaying) { Out.WriteLine("not playing"); return; }
             for (int i = 0; i < n; i++)
             {
-                var starting = EditorHooks.PendingStart.ToList();
-                EditorHooks.PendingStart.Clear();
-                foreach (var c in starting) if (c && c is Behaviour b && b.isActiveAndEnabled) Behaviour.Call(c, "Start");
+                // Start runs before a behaviour's first Update, also for behaviours added by another's Start.
+                while (EditorHooks.PendingStart.Count > 0)
+                {
+                    var starting = EditorHooks.PendingStart.ToList();
+                    EditorHooks.PendingStart.Clear();
+                    foreach (var c in starting) if (c && c is Behaviour b && b.isActiveAndEnabled) Behaviour.Call(c, "Start");
+                }
                 var behaviours = Object.FindObjectsOfType<MonoBehaviour>().Where(b => b.isActiveAndEnabled).ToList();
                 foreach (var b in behaviours) if (b) Behaviour.Call(b, "Update");
                 Animator.StepAll(Time.deltaTime);

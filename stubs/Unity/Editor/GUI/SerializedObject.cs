@@ -391,7 +391,8 @@ namespace UnityEditor
             bool isObject = typeof(Object).IsAssignableFrom(t);
             foreach (var f in Serialization.Fields(t).OrderBy(f => TypeDepth(f.DeclaringType)).ThenBy(f => f.MetadataToken))
             {
-                if (isObject && f.DeclaringType.Assembly == typeof(Object).Assembly) continue;
+                // The stand-in's own fields stay hidden, except the input settings' axes, which the code edits this way, as in Unity.
+                if (isObject && f.DeclaringType.Assembly == typeof(Object).Assembly && f.DeclaringType != typeof(InputManager)) continue;
                 if (f.GetCustomAttribute<SerializeReference>() == null && !IsSerializableType(f.FieldType)) continue;
                 list.Add(new Node { parent = n, index = list.Count, name = f.Name, path = n.path == "" ? f.Name : n.path + "." + f.Name, fieldInfo = f, type = f.FieldType, depth = n.depth + 1 });
             }

@@ -329,7 +329,8 @@ namespace UnityEngine
         {
             flags = CollisionFlags.None;
             var start = transform.position;
-            if (motion.magnitude < m_MinMoveDistance) { lastVelocity = Vector3.zero; return flags; }
+            // A move too short to make touches nothing, so it is not grounded either.
+            if (motion.magnitude < m_MinMoveDistance) { lastVelocity = Vector3.zero; grounded = false; return flags; }
             var target = start + motion;
             // Ground: look down from step height above the new foot position; the capsule rests skinWidth above what it stands on.
             var footOffset = transform.TransformVector(m_Center) - Vector3.up * HalfHeight;
@@ -349,10 +350,28 @@ namespace UnityEngine
                 target.y = start.y + ceiling.distance;
                 flags |= CollisionFlags.Above;
             }
+            var before = bounds;
             transform.position = target;
             lastVelocity = Time.deltaTime > 0 ? (target - start) / Time.deltaTime : Vector3.zero;
+            Triggers(before);
             return flags;
         }
+
+        /// <summary>Trigger colliders the capsule's sweep touches get OnTriggerEnter (and those it has left OnTriggerExit), on both sides.</summary>
+        void Triggers(Bounds before)
+        {
+            var swept = bounds;
+            swept.Encapsulate(before);
+            var now = Object.FindObjectsOfType<Collider>().Where(c => c != this && c.enabled && c.isTrigger && c.bounds.Intersects(swept)).ToList();
+            foreach (var c in now.Where(c => !inside.Contains(c)).ToList()) { inside.Add(c); Message(c, "OnTriggerEnter"); }
+            foreach (var c in inside.Where(c => !now.Contains(c)).ToList()) { inside.Remove(c); if (c) Message(c, "OnTriggerExit"); }
+        }
+        void Message(Collider trigger, string method)
+        {
+            foreach (var b in trigger.GetComponents<MonoBehaviour>()) Behaviour.Call(b, method, this);
+            foreach (var b in GetComponents<MonoBehaviour>()) Behaviour.Call(b, method, trigger);
+        }
+        [NonSerialized] readonly HashSet<Collider> inside = new HashSet<Collider>();
 
         public bool SimpleMove(Vector3 speed)
         {

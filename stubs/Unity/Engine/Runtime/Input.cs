@@ -37,6 +37,19 @@ namespace UnityEngine
         public static void SetAxis(string axisName, float value) { lock (axes) axes[axisName] = value; }
         /// <summary>Host side: the names GetJoystickNames returns ("" for an empty slot).</summary>
         public static void SetJoystickNames(params string[] names) => joysticks = names ?? new string[0];
+        /// <summary>Host side, from the start's `set` while playing: "Joysticks = a, b" names the pads, "&lt;key or button&gt; = down|up" presses
+        /// or releases a KeyCode name ("W"), a mouse button ("mouse 0") or a button of the input settings ("Jump"), "&lt;axis&gt; = number" sets an
+        /// axis of the input settings ("Mouse X"). False when the label names none of these, so it goes to the screen.</summary>
+        internal static bool HostSet(string label, string value)
+        {
+            if (label.Equals("Joysticks", StringComparison.OrdinalIgnoreCase)) { SetJoystickNames(value.Split(',').Select(n => n.Trim()).ToArray()); return true; }
+            bool known = Enum.TryParse<KeyCode>(label, true, out _) || label.StartsWith("mouse ", StringComparison.OrdinalIgnoreCase) || InputManager.Current.HasAxis(label);
+            if (!known) return false;
+            if (value.Equals("down", StringComparison.OrdinalIgnoreCase) || value.Equals("up", StringComparison.OrdinalIgnoreCase)) SetKey(label, value.Equals("down", StringComparison.OrdinalIgnoreCase));
+            else if (float.TryParse(value, System.Globalization.NumberStyles.Float, System.Globalization.CultureInfo.InvariantCulture, out var v) && InputManager.Current.HasAxis(label)) SetAxis(label, v);
+            else return false;
+            return true;
+        }
         /// <summary>Host side: forget all held keys and axis values.</summary>
         public static void ResetAll() { lock (keys) keys.Clear(); lock (axes) axes.Clear(); ResetInputAxes(); }
 
