@@ -56,7 +56,11 @@ namespace ALVERIX.SolvaZo.Pipeline
                 Directory.CreateDirectory(folder);
                 HEOJsonUtility.WriteJson(world, folder + setting.worldname + ".json", isShowDialog);
 
-                foreach (var file in behaviours.SelectMany(ExportableFiles).Distinct().ToList())
+                // The components' files, and the avatar files' with their motions and the dummy avatars'.
+                var avatars = setting.avatars.Where(x => x != null).ToList();
+                var sources = behaviours.Cast<object>().Concat(avatars).Concat(avatars.SelectMany(x => x.motions ?? new List<MotionBlock>()))
+                    .Concat(setting.dummyavatars.Where(x => x != null));
+                foreach (var file in sources.SelectMany(ExportableFiles).Distinct().ToList())
                 {
                     if (setting.isDirWorldName) await CopyOperation.ExportFileToReleaseFolder(file, isUpload, setting.worldname, 0);
                     else await CopyOperation.ExportFileToReleaseFolder(file, isUpload, 0);
@@ -78,8 +82,8 @@ namespace ALVERIX.SolvaZo.Pipeline
             }
         }
 
-        /// <summary>The assets a component's [ExportableField]s hold, single or in lists.</summary>
-        private static IEnumerable<UnityEngine.Object> ExportableFiles(MonoBehaviour component)
+        /// <summary>The assets a component's or model's [ExportableField]s hold, single or in lists.</summary>
+        private static IEnumerable<UnityEngine.Object> ExportableFiles(object component)
         {
             foreach (var field in component.GetType().GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic))
             {
