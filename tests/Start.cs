@@ -28,9 +28,9 @@ namespace SolvaZo.Tests
         /// <summary>The same, begun behind the login gate (tests/GateHost).</summary>
         public static string RunLoggedIn(string project, params string[] commands) => RunWith(project, "http://127.0.0.1:9", commands, "GateHost.dll");
 
-        public static string RunWith(string project, string servers, string[] commands, string host = "example.dll")
+        public static string RunWith(string project, string servers, string[] commands, string host = "example.dll", string arguments = "")
         {
-            using var process = Begin(project, servers, host);
+            using var process = Begin(project, servers, host, arguments);
             var stderr = process.StandardError.ReadToEndAsync();
             var stdout = process.StandardOutput.ReadToEndAsync();
             foreach (var c in commands) process.StandardInput.WriteLine(c);
@@ -40,10 +40,10 @@ namespace SolvaZo.Tests
         }
 
         /// <summary>Starts the start on the project and leaves its standard input open for commands.</summary>
-        public static Process Begin(string project, string servers = "http://127.0.0.1:9", string host = "example.dll")
+        public static Process Begin(string project, string servers = "http://127.0.0.1:9", string host = "example.dll", string arguments = "")
         {
             var dll = Path.Combine(AppContext.BaseDirectory, host);
-            var psi = new ProcessStartInfo("dotnet", $"exec \"{dll}\" \"{project}\"")
+            var psi = new ProcessStartInfo("dotnet", $"exec \"{dll}\" \"{project}\" {arguments}")
             {
                 RedirectStandardInput = true,
                 RedirectStandardOutput = true,

@@ -48,6 +48,27 @@ namespace SolvaZo.Tests
         }
 
         [Fact]
+        public async Task BehindTheLicenceAnItemsZipIsExtractedUnderImportedAssetsAndImported()
+        {
+            using var servers = new Servers(Token);
+            var zip = new MemoryStream();
+            using (var archive = new ZipArchive(zip, ZipArchiveMode.Create, true))
+            using (var entry = archive.CreateEntry("chair.png").Open())
+                entry.Write(Convert.FromBase64String(Png));
+            var url = servers.Url + "/firebasestorage.googleapis.com/v0/b/store/o/chair.zip";
+            using var http = new HttpClient();
+            (await http.PostAsync(url, new ByteArrayContent(zip.ToArray()))).EnsureSuccessStatusCode();
+
+            var project = LoggedInProject();
+            var output = Start.RunWith(project, servers.Url, new[] { "quit" }, "GateHost.dll", $"--import \"Oak/Chair\" 7 {url}");
+
+            // The name becomes a file name part; the furniture lands in its category folder, extracted and imported.
+            Assert.Contains("imported: True", output);
+            var folder = Path.Combine(project, "Assets", "ImportedAssets", "HousingFurniture", "Oak_Chair_7");
+            Assert.True(File.Exists(Path.Combine(folder, "chair.png.meta")), output);
+        }
+
+        [Fact]
         public async Task ABuiltWorldIsUploadedToAWorldCreatedFromTheUploadWindowAfterTheProfile()
         {
             using var servers = new Servers(Token);

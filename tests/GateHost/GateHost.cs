@@ -1,6 +1,7 @@
 using System;
 using System.IO;
 using ALVERIX.SolvaZo.Core;
+using ALVERIX.SolvaZo.UI;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
 using UnityEditor;
@@ -31,6 +32,18 @@ public static class GateHost
         LoginManager.isLogin = true;
         LoginManager.OnisLoginTrueCreateMenu();
         EditorHost.Settle();
+        // Behind the store's licence as well: with "--import <name> <asset id> <zip url>", it does what DownloadHybridAsset
+        // does once the licence API has given the item's detail (LoadDownloadInfo's furniture metadata), then reads commands.
+        if (args.Length > 4 && args[1] == "--import")
+        {
+            var import = ImportAssetsManager.DownloadAndImportAsset(new ImportAssetsManager.AssetMetadata
+            {
+                id = int.Parse(args[3]), name = args[2], asset_type = "furniture",
+                latest_version = new ImportAssetsManager.AssetVersion { download_url = new ImportAssetsManager.DownloadUrlInfo { url = args[4] } },
+            });
+            EditorHost.Settle();
+            Console.WriteLine("imported: " + (import.IsCompleted && import.Result));
+        }
         EditorHost.Run(Console.In);
         return 0;
     }
