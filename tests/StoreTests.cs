@@ -38,10 +38,15 @@ namespace SolvaZo.Tests
         }
 
         [Fact]
-        public void TheStoreWindowReportsTheLicenceRefusal()
+        public void TheStoreWindowReportsTheLicenceRefusalOnceNoKnownErrorIsLeft()
         {
             using var servers = new Servers(Token);
-            var output = Start.RunWith(LoggedInProject(), servers.Url, new[] { "menu SolvaZo/Import Assets", "window ImportAssetsWindow", "quit" }, "GateHost.dll");
+            var output = Start.RunWith(LoggedInProject(), servers.Url, new[] { "menu SolvaZo/Import Assets", "menu SolvaZo/Import Assets", "window ImportAssetsWindow", "quit" }, "GateHost.dll");
+
+            // A scene without the essential objects is a known error: the first try offers to add them and opens the console.
+            var console = output.IndexOf("window \"SolvaZo Console\" (DebugLogConsoleWindow)");
+            Assert.True(console > output.IndexOf("dialog \"SolvaZo\": Add Essential Objects? [OK]"), output);
+            Assert.True(console < output.IndexOf("(ImportAssetsWindow)"));
             Assert.Contains("[ImportAssets] Failed to get profile: HTTP/1.1 403 Forbidden", output);
             Assert.Contains("[ImportAssets] License API failed to return assets. Please check your authentication.", output);
             Assert.Contains("label \"0 assets\"", output);

@@ -70,7 +70,7 @@ namespace ALVERIX.SolvaZo.UI
         // ハイブリッドモード
         private bool _useHybridMode = true; // ハイブリッドAPI使用フラグ（デフォルトで有効）
 
-        [LocalizedMenuItem("SolvaZo/", "ImportAssets_Title", "", false, 110)]
+        // The menu entry at this path is ImportAssetsMenu's, the fuller one (login offer, known errors first).
         public static void ShowWindow()
         {
             // ログインチェック
