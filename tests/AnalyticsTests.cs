@@ -1,5 +1,6 @@
 using System;
 using System.IO;
+using System.Linq;
 using System.Net.Http;
 using System.Text;
 using Newtonsoft.Json.Linq;
@@ -48,6 +49,27 @@ namespace SolvaZo.Tests
             Start.RunWith(Start.NewProject(), servers.Url, new[] { "window AnalyticsAgreementDialog", "click Decline",
                 "menu GameObject/Add Essential Objects", "menu SolvaZo/Build Only", "quit" }, "GateHost.dll");
             Assert.Equal(JTokenType.Null, Database(servers, "Auths").Type);
+        }
+
+        [Fact]
+        public void AFailedBuildStageShowsTheFailDialogIsNotCountedAsSucceededAndFeedbackCarriesItsError()
+        {
+            using var servers = new Servers();
+            var project = Start.NewProject();
+            Start.RunLoggedIn(project, "menu GameObject/Add Essential Objects", "answer Assets/W.unity", "menu File/Save", "quit");
+            // Without the world field, the despawn height's build hook fails.
+            var scene = JObject.Parse(File.ReadAllText(Path.Combine(project, "Assets", "W.unity")));
+            scene["roots"].First(r => (string)r["name"] == "World").Remove();
+            File.WriteAllText(Path.Combine(project, "Assets", "W.unity"), scene.ToString());
+            var output = Start.RunWith(project, servers.Url, new[] { "window AnalyticsAgreementDialog", "click Agree", "answer Assets/W.unity",
+                "menu File/Open Scene", "menu SolvaZo/Build Only", "menu SolvaZo/Feedback", "set I agree to send the information above. = true",
+                "set Other = true", "click Next", "set = It broke", "click Submit", "quit" }, "GateHost.dll");
+
+            Assert.Contains("dialog \"SolvaZo\": The export failed. Check the Console for details.", output);
+            var counter = Database(servers, "Auths/User--1/CounterData");
+            Assert.Equal((1, 0), ((int)counter["BuildCount"], (int)counter["BuildSucceedCount"]));
+            var feedback = (JObject)((JProperty)((JObject)Database(servers, "Feedbacks")).First).Value;
+            Assert.Contains(feedback["DebugConsole"], l => (string)l["LogType"] == "Error" && ((string)l["Message"]).Contains("DespawnHeightSetting.OnBuildProcessBegin"));
         }
 
         [Fact]

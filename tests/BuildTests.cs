@@ -9,6 +9,7 @@ using Xunit;
 
 namespace SolvaZo.Tests
 {
+    [Collection("Local servers")]
     public class BuildTests
     {
         [Fact]
@@ -82,6 +83,30 @@ namespace SolvaZo.Tests
             Assert.Contains("dialog \"Clear Cache\": The cache was cleared.", rest);
             await Assert.ThrowsAnyAsync<Exception>(() => http.GetStringAsync($"http://127.0.0.1:{port}/main.html"));
             Assert.False(Directory.Exists(Path.Combine(project, "release")));
+        }
+
+        [Fact]
+        public void KeepDefaultPortServesARelaunchedBuildOnPort8000Again()
+        {
+            using var editor = Start.Begin(Start.NewProject(), host: "GateHost.dll");
+            string Serving()
+            {
+                string line;
+                while ((line = editor.StandardOutput.ReadLine()) != null)
+                    if (Regex.Match(line, @"^Serving HTTP on 127\.0\.0\.1 port (\d+)") is var m && m.Success) return m.Groups[1].Value;
+                return null;
+            }
+            foreach (var c in new[] { "menu GameObject/Add Essential Objects", "menu SolvaZo/Keep Default Port", "menu SolvaZo/Build and Run" })
+                editor.StandardInput.WriteLine(c);
+            editor.StandardInput.Flush();
+            Assert.Equal("8000", Serving());
+            // The running server on the kept port is stopped, and the port is free again before the check.
+            editor.StandardInput.WriteLine("menu SolvaZo/Build and Run");
+            editor.StandardInput.Flush();
+            Assert.Equal("8000", Serving());
+            editor.StandardInput.WriteLine("quit");
+            editor.StandardInput.Close();
+            editor.WaitForExit(60000);
         }
     }
 }

@@ -6,6 +6,7 @@ using Xunit;
 
 namespace SolvaZo.Tests
 {
+    [Collection("Local servers")]
     public class SettingsTests
     {
         static JObject PlayerPrefs(string project) => JObject.Parse(File.ReadAllText(Path.Combine(project, "Library", "PlayerPrefs.json")));

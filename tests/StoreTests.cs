@@ -74,18 +74,15 @@ namespace SolvaZo.Tests
         }
 
         [Fact]
-        public async Task ABuiltWorldIsUploadedToAWorldCreatedFromTheUploadWindowAfterTheProfile()
+        public async Task TheWorldBuiltForUploadIsUploadedToAWorldCreatedFromTheUploadWindowAfterTheProfile()
         {
             using var servers = new Servers(Token);
             var project = LoggedInProject();
-            var output = Start.RunWith(project, servers.Url, new[] { "menu GameObject/Add Essential Objects",
-                "menu SolvaZo/Upload", "menu SolvaZo/Build Only", "menu SolvaZo/Upload",
+            var output = Start.RunWith(project, servers.Url, new[] { "menu GameObject/Add Essential Objects", "menu SolvaZo/Upload",
                 "click Add World", "set #1 = Harbour", "set #2 = A quiet harbour", "answer " + Path.Combine(project, "thumb.png"), "click Select",
                 "answer Close", "click Create World", "window AssetUploaderWindow", "click Harbour",
                 "window WorldProfilerWindow", "click アップロードを確認", "quit" }, "GateHost.dll");
 
-            // Before a build, the upload stops with its dialog.
-            Assert.Contains("dialog \"SolvaZo\": The upload was aborted.\nThe release folder was not found. Please build the world first.", output);
             // The created world joins the upload window's list (WorldCreated), and its profile was shown before the upload.
             var list = output.Substring(output.IndexOf("dialog \"SolvaZo\": The world was created."));
             Assert.Contains("button \"Harbour\"", list.Substring(list.IndexOf("(AssetUploaderWindow)")));
@@ -99,6 +96,9 @@ namespace SolvaZo.Tests
             var build = await http.GetByteArrayAsync($"{servers.Url}/license-api.worlds.example/v1/worlds/{world["id"]}/builds/latest");
             using var zip = new ZipArchive(new MemoryStream(build));
             Assert.Contains(zip.Entries, e => e.FullName.Replace('\\', '/') == "data/scene/world.json");
+            // The upload built the scene into upload/ itself; nothing was built for release.
+            Assert.True(Directory.Exists(Path.Combine(project, "upload", "data")));
+            Assert.False(Directory.Exists(Path.Combine(project, "release")));
         }
 
         [Fact]

@@ -153,6 +153,7 @@ namespace ALVERIX.SolvaZo.UI
 		/// </summary>
 		public static bool CheckKnownLogsForError()
 		{
+			LogManager.ClearEditorLogs();
 			_logManager = new LogManager();
 			_logManager.KnownLogsMessageReceived();
 			return _logManager.Logs.Any(x => x.LogType == LogType.Error);

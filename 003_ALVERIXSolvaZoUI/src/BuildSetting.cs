@@ -30,7 +30,7 @@ namespace ALVERIX.SolvaZo.UI
         private const string VKETCLOUD_CUSTOM_CANVASDATAS = "VKETCLOUD_CUSTOM_CANVASDATAS";
         private const string VKETCLOUD_CUSTOM_GUIDATAS = "VKETCLOUD_CUSTOM_GUIDATAS";
         private const string VKETCLOUD_CUSTOM_COMICVIEWERDATAS = "VKETCLOUD_CUSTOM_COMICVIEWERDATAS";
-        private const string VKETCLOUD_CUSTOM_RemoveUploadFolderBeforeUpload = "VKETCLOUD_CUSTOM_RemoveUploadFolderBeforeUpload";
+        internal const string VKETCLOUD_CUSTOM_RemoveUploadFolderBeforeUpload = "VKETCLOUD_CUSTOM_RemoveUploadFolderBeforeUpload";
         private const string VKETCLOUD_DEFAULT_DRACO_SETTING = "VKETCLOUD_DEFAULT_DRACO_SETTING";
 
         private Vector2 _scrollPosition = Vector2.zero;

@@ -111,6 +111,7 @@ namespace ALVERIX.SolvaZo.UI
         {
             // A new LogManager is created on each call, so the check always reflects the logs
             // loaded by this call.
+            LogManager.ClearEditorLogs();
             _logManager = new LogManager();
             _logManager.KnownLogsMessageReceived();
             return _logManager.Logs.Any(x => x.LogType == LogType.Error);

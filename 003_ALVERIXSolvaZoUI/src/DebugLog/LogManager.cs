@@ -45,19 +45,21 @@ namespace ALVERIX.SolvaZo.DebugLog
             }
         }
 
+        /// <summary>
+        /// Starts the editor's log afresh, as the build's and the import's checks do, so that only
+        /// the known errors and what is logged after count.
+        /// </summary>
         public static void ClearEditorLogs()
         {
             lock (s_editorLogs) s_editorLogs.Clear();
         }
 
         /// <summary>
-        /// Checks again for the known errors. Like a console cleared on build, each check starts a
-        /// fresh log: the editor's earlier logs are dropped.
+        /// Checks again for the known errors; the editor's logs stay.
         /// </summary>
         public void KnownLogsMessageReceived()
         {
             _knownLogs.Clear();
-            ClearEditorLogs();
 
             if (UnityEngine.Object.FindObjectOfType<ALVERIX.SolvaZo.Builder.DalnevikCloudSetting>() == null)
             {

@@ -11,9 +11,9 @@ using UnityEngine.Networking;
 namespace ALVERIX.SolvaZo.Pipeline
 {
     /// <summary>
-    /// Upload of a world: trades the stored refresh token for an ID token, checks that the scene
-    /// was built into the release folder, then hands the account's worlds to OnUploadBuildResult,
-    /// from where a world is picked and the zipped release folder sent (UploadToWorld).
+    /// Upload of a world: trades the stored refresh token for an ID token, builds the open scene
+    /// into the upload folder, then hands the account's worlds to OnUploadBuildResult, from where
+    /// a world is picked and the zipped upload folder sent (UploadToWorld).
     /// </summary>
     public static class AssetUploader
     {
@@ -22,6 +22,8 @@ namespace ALVERIX.SolvaZo.Pipeline
         public static string DalnevikLicenseApiBaseUrl => "https://license-api.worlds.example";
 
         public static Action<Worlds> OnUploadBuildResult;
+
+        private const string _UPLOADING_FLAG = "_UPLOADING_FLAG";
 
         public class TokenResult
         {
@@ -61,8 +63,20 @@ namespace ALVERIX.SolvaZo.Pipeline
             var token = await GetAccessTokenAsync(DalnevikCloudBaseUrl, DalnevikAccountClientId, User.DalnevikAccountRedirect, refreshToken)
                 ?? throw new Exception(TranslationDatabase.GetTranslation("LoginFailException_Message"));
 
-            if (!Directory.Exists(PathManager.GetReleaseSceneFolderPath))
-                throw new Exception(TranslationDatabase.GetTranslation("System_OpenRelease_Error"));
+            // The upload folder is emptied first unless the Build page keeps it; the avatar files
+            // read the flag to export into it.
+            if (!UI.BuildSetting.GetBool(UI.BuildSetting.VKETCLOUD_CUSTOM_RemoveUploadFolderBeforeUpload) && Directory.Exists(PathManager.GetUploadFolderPath))
+                Directory.Delete(PathManager.GetUploadFolderPath, true);
+            PlayerPrefs.SetInt(_UPLOADING_FLAG, 1);
+            try
+            {
+                await BuildProcessSystem.Execute(true);
+                await ExportProcessSystem.Execute(true, false);
+            }
+            finally
+            {
+                PlayerPrefs.SetInt(_UPLOADING_FLAG, 0);
+            }
 
             var worlds = new Worlds(DalnevikLicenseApiBaseUrl, token.IdToken);
             await worlds.GetWorldsAsync();
@@ -70,12 +84,12 @@ namespace ALVERIX.SolvaZo.Pipeline
         }
 
         /// <summary>
-        /// Zips the release folder and sends it to the world.
+        /// Zips the upload folder and sends it to the world.
         /// </summary>
         public static async Task UploadToWorld(Worlds worlds, Worlds.World world)
         {
             var zipPath = Path.Combine(Path.GetTempPath(), Path.GetRandomFileName() + ".zip");
-            System.IO.Compression.ZipFile.CreateFromDirectory(PathManager.GetReleaseFolderPath, zipPath);
+            System.IO.Compression.ZipFile.CreateFromDirectory(PathManager.GetUploadFolderPath, zipPath);
             try
             {
                 await worlds.UploadBuildAsync(world, zipPath);

@@ -8,7 +8,7 @@ namespace ALVERIX.SolvaZo.Pipeline
 {
     /// <summary>
     /// The build stage: runs the build hooks of every component in the open scene (init, begin,
-    /// then end, or fail when a hook throws) and records whether it succeeded.
+    /// then end, or fail when a hook throws, passing the failure on) and records whether it succeeded.
     /// </summary>
     public static class BuildProcessSystem
     {
@@ -25,10 +25,10 @@ namespace ALVERIX.SolvaZo.Pipeline
                 foreach (var handler in behaviours.OfType<IBuildProcessEndHandler>()) handler.OnBuildProcessEnd();
                 isBuildProcessSucceed = true;
             }
-            catch (Exception e)
+            catch (Exception)
             {
-                Debug.LogException(e);
                 foreach (var handler in behaviours.OfType<IBuildProcessFailHandler>()) handler.OnBuildProcessFail();
+                throw;
             }
             return Task.CompletedTask;
         }

@@ -16,7 +16,8 @@ namespace ALVERIX.SolvaZo.Pipeline
     /// The export stage: refreshes every component's data (file paths, clickables, latest info),
     /// then writes the world JSON into the release folder (the upload folder for an upload): the
     /// world setting's [JsonableProperty] members, and under "items" every item's. The files the
-    /// components' [ExportableField]s name are copied there too, and each field is written as HEO.
+    /// components' [ExportableField]s name are copied there too, and each field is written as HEO. A
+    /// failure runs the fail hooks and is passed on.
     /// </summary>
     public static class ExportProcessSystem
     {
@@ -75,10 +76,10 @@ namespace ALVERIX.SolvaZo.Pipeline
                 foreach (var handler in behaviours.OfType<IExportProcessEndHandler>()) handler.OnExportProcessEnd();
                 isExportProcessSucceed = true;
             }
-            catch (Exception e)
+            catch (Exception)
             {
-                Debug.LogException(e);
                 foreach (var handler in behaviours.OfType<IExportProcessFailHandler>()) handler.OnExportProcessFail();
+                throw;
             }
         }
 
