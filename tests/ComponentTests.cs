@@ -45,5 +45,29 @@ namespace SolvaZo.Tests
             Assert.Equal(new[] { 1.5f, 2f, -3f }, player["pos"].Select(v => (float)v));
             Assert.Equal(90f, (float)player["rotate"][1], 3);
         }
+
+        [Fact]
+        public void TheUVScrollerPreviewMovesTheTextureOffsetByItsStepAndOffPutsItBack()
+        {
+            _ = Project;
+            // Behind the login gate, as tests/GateHost begins.
+            ALVERIX.SolvaZo.Core.LoginManager.isLogin = true;
+            var go = GameObject.CreatePrimitive(PrimitiveType.Quad);
+            var material = go.GetComponent<MeshRenderer>().sharedMaterial = new Material(Shader.Find("Unlit/Texture")) { mainTextureOffset = new Vector2(0.5f, 0.5f) };
+            var scroller = go.AddComponent<heliodor.HEOUVScroller>();
+            scroller.ScrollTime = 1000;
+            scroller.StepUVList.Add(new Vector2(1000, 0));
+            UnityEditor.Selection.activeObject = go;
+
+            UnityEditor.EditorHost.Execute("inspect");
+            UnityEditor.EditorHost.Execute("set Show Preview = True");
+            var moved = material.mainTextureOffset;
+            UnityEditor.EditorHost.Execute("set Show Preview = False");
+
+            // One unit a second along X while it scrolls.
+            Assert.InRange(moved.x, 0.6f, 60f);
+            Assert.Equal(0.5f, moved.y);
+            Assert.Equal(new Vector2(0.5f, 0.5f), material.mainTextureOffset);
+        }
     }
 }

@@ -1,4 +1,5 @@
 using System.IO;
+using System.Linq;
 using Xunit;
 
 namespace SolvaZo.Tests
@@ -10,6 +11,17 @@ namespace SolvaZo.Tests
             var project = Start.NewProject();
             Directory.CreateDirectory(Path.Combine(project, "Assets"));
             File.WriteAllText(Path.Combine(project, "Assets", "Old.unity"), sceneJson);
+            return project;
+        }
+
+        /// <summary>A scene of objects with a sprite renderer each, all on the sprite of Assets/tree.png (256x128 px at 100 pixels per unit).</summary>
+        static string ProjectWithSprites(params string[] names)
+        {
+            var project = ProjectWithScene("{\"roots\":[" + string.Join(",", names.Select(n => "{\"name\":\"" + n
+                + "\",\"components\":[{\"type\":\"UnityEngine.SpriteRenderer\",\"fields\":{\"m_Sprite\":{\"guid\":\"11111111111111111111111111111111\",\"fileID\":21300000}}}]}")) + "]}");
+            File.WriteAllBytes(Path.Combine(project, "Assets", "tree.png"), UnityEngine.ImageConversion.EncodeToPNG(new UnityEngine.Texture2D(256, 128)));
+            File.WriteAllText(Path.Combine(project, "Assets", "tree.png.meta"), "{\"fileFormatVersion\": 2, \"guid\": \"11111111111111111111111111111111\", \"importer\": \"TextureImporter\", "
+                + "\"settings\": {\"m_TextureType\": 8, \"m_SpriteMode\": 1, \"m_SpritePixelsToUnits\": 100}}");
             return project;
         }
 
@@ -80,13 +92,47 @@ namespace SolvaZo.Tests
         [Fact]
         public void ASpriteBecomesAQuadSizedPixelsOverPixelsPerUnitWithAMaterialBesideItsTexture()
         {
-            var project = ProjectWithScene("{\"roots\":[{\"name\":\"Tree\",\"components\":[{\"type\":\"UnityEngine.SpriteRenderer\",\"fields\":{\"m_Sprite\":{\"guid\":\"11111111111111111111111111111111\",\"fileID\":21300000}}}]}]}");
-            File.WriteAllBytes(Path.Combine(project, "Assets", "tree.png"), UnityEngine.ImageConversion.EncodeToPNG(new UnityEngine.Texture2D(256, 128)));
-            File.WriteAllText(Path.Combine(project, "Assets", "tree.png.meta"), "{\"fileFormatVersion\": 2, \"guid\": \"11111111111111111111111111111111\", \"importer\": \"TextureImporter\", "
-                + "\"settings\": {\"m_TextureType\": 8, \"m_SpriteMode\": 1, \"m_SpritePixelsToUnits\": 100}}");
+            var project = ProjectWithSprites("Tree");
             var output = Start.RunLoggedIn(project, "answer Assets/Old.unity", "menu File/Open Scene", "select Tree", "menu GameObject/Create Quad from Sprite", "select Tree_Quad", "inspect", "quit");
             Assert.Contains("scale = (2.56, 1.28, 1.00)", output);
             Assert.True(File.Exists(Path.Combine(project, "Assets", "Materials", "tree.mat")));
+        }
+
+        [Fact]
+        public void ASecondSpriteInTheSameSessionGetsItsQuadAndWithNoSpriteTheItemIsDisabled()
+        {
+            var output = Start.RunLoggedIn(ProjectWithSprites("Tree", "Bush"), "answer Assets/Old.unity", "menu File/Open Scene", "select Tree", "menu GameObject/Create Quad from Sprite",
+                "select Bush", "menu GameObject/Create Quad from Sprite", "select Tree_Quad", "menu GameObject/Create Quad from Sprite", "quit");
+            Assert.Contains("[Log] Create Completed. : Bush_Quad\n", output);
+            Assert.Contains("menu item disabled GameObject/Create Quad from Sprite\n", output);
+        }
+
+        [Fact]
+        public void TheColliderGroundingChoiceShowsAndIsSavedWithTheScene()
+        {
+            var project = ProjectWithScene("{\"roots\":[{\"name\":\"Wall\",\"components\":[{\"type\":\"heliodor.HEOCollider\"}]}]}");
+            var output = Start.RunLoggedIn(project, "answer Assets/Old.unity", "menu File/Open Scene", "select Wall", "inspect", "set Grounding Detection = Disabled", "menu File/Save", "quit");
+            Assert.Contains("popup \"Grounding Detection\" = Auto [Auto | Enabled | Disabled]\n", output);
+            Assert.Contains("\"GroundingDetection\": 2", File.ReadAllText(Path.Combine(project, "Assets", "Old.unity")));
+        }
+
+        [Fact]
+        public void TurningTheClickGuideOnMakesTheFrameAndTheAreaColliderAndOffRemovesThem()
+        {
+            var project = ProjectWithScene("{\"roots\":[{\"name\":\"Door\",\"components\":[{\"type\":\"ALVERIX.SolvaZo.Builder.Components.HEOClickguide\"}]}]}");
+            var output = Start.RunLoggedIn(project, "answer Assets/Old.unity", "menu File/Open Scene", "select Door", "inspect", "click On", "hierarchy",
+                "select Door_clickguide", "inspect", "select Door", "inspect", "click Off", "select Door_clickguide", "quit");
+            Assert.Contains("  Door [HEOClickguide] (0.00, 0.00, 0.00)\n    Door_clickArea [HEOAreacollider] (0.00, 0.00, 0.00)\n  Door_clickguide [HEOPlane] ", output);
+            Assert.Contains("object field \"Texture (Japanese)\" = guideframe\n", output);
+            Assert.Contains("no object Door_clickguide\n", output);
+        }
+
+        [Fact]
+        public void ANewVideoPlayerShowsItsDefaultMaterialAndThumbnail()
+        {
+            var output = Start.RunLoggedIn(Start.NewProject(), "menu GameObject/Add Essential Objects", "select World", "menu GameObject/Video Player", "inspect", "click Additional Settings", "quit");
+            Assert.Contains("object field \"Video Material\" = VideoPlayer\n", output);
+            Assert.Contains("object field \"Thumbnail Texture\" = thumbnail\n", output);
         }
     }
 }

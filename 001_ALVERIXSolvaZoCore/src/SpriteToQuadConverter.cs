@@ -13,7 +13,7 @@ namespace ALVERIX.SolvaZo.Core
     /// once again.
     /// </summary>
     [LocalizedMenuItem("GameObject/", "CreateQuadFromSprite_Title", "", true, 20)]
-    private static bool ValidateValidation()
+    private static bool ValidateProcess()
     {
       if (!LoginManager.getLogin())
         return false;

@@ -1,4 +1,5 @@
 using System.Linq;
+using ALVERIX.SolvaZo.Components;
 using ALVERIX.SolvaZo.Core;
 using UnityEditor;
 using UnityEditorInternal;
@@ -89,12 +90,15 @@ namespace ALVERIX.SolvaZo.UI
             {
                 EditorUtility.SetDirty(_script);
                 // Copies the values from the first target to every selected target. StepUVList is
-                // assigned by reference, not element by element.
+                // assigned by reference, not element by element. Each target's scene preview then
+                // follows its own Show Preview.
                 foreach (HEOUVScroller script in this.targets.OfType<HEOUVScroller>())
                 {
                     script.WaitTime = _script.WaitTime;
                     script.ScrollTime = _script.ScrollTime;
                     script.StepUVList = _script.StepUVList;
+                    if (script.ScenePreview) ((IScenePreviewHandler)script).CreateScenePreviewIfNeeded();
+                    else ((IScenePreviewHandler)script).DestroyScenePreview();
                 }
             }
         }

@@ -18,6 +18,16 @@ namespace heliodor
         public bool AllowCrossOver = false;
         public float CrossOverRate = 0f;
         public float ExtrudeSpeed = 0f;
-        public bool GroundingDetection = true;
+        public EGroundingDetection GroundingDetection = EGroundingDetection.Auto;
+
+        /// <summary>
+        /// The grounding detection choices, in the order the inspector lists them.
+        /// </summary>
+        public enum EGroundingDetection
+        {
+            Auto,
+            Enable,
+            Disable,
+        }
     }
 }
