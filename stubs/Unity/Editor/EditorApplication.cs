@@ -57,7 +57,9 @@ namespace UnityEditor
         public static string applicationPath => "/Applications/Unity/Unity.app";
         public static string applicationContentsPath => "/Applications/Unity/Unity.app/Contents";
 
-        internal static void RaiseHierarchyChanged() => hierarchyChanged?.Invoke();
+        // As Unity's, a change to the hierarchy is told on the next update, once it is done (a new object has its components by then).
+        static bool hierarchyDirty;
+        internal static void RaiseHierarchyChanged() => hierarchyDirty = true;
         internal static void RaiseProjectChanged() { projectChanged?.Invoke(); projectWindowChanged?.Invoke(); }
         internal static void RaisePlayMode(PlayModeStateChange s) => playModeStateChanged?.Invoke(s);
         internal static bool AskQuit()
@@ -81,6 +83,11 @@ namespace UnityEditor
         }
         internal static void RunUpdate()
         {
+            if (hierarchyDirty)
+            {
+                hierarchyDirty = false;
+                try { hierarchyChanged?.Invoke(); } catch (Exception e) { Debug.LogException(e); }
+            }
             var u = update;
             if (u == null) return;
             foreach (CallbackFunction f in u.GetInvocationList())

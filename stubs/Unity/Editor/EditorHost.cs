@@ -64,9 +64,13 @@ namespace UnityEditor
             Menu.AddMenuItem("File/Open Scene", "", false, 0, () => { var p = EditorUtility.OpenFilePanel("Open Scene", "Assets", "unity"); if (p != "") SceneManagement.EditorSceneManager.OpenScene(p); }, null);
             // ... and for saving it (an untitled scene asks for its path through the save panel).
             Menu.AddMenuItem("File/Save", "%s", false, 0, () => SceneManagement.EditorSceneManager.SaveScene(SceneManager.GetActiveScene()), null);
+            Menu.AddMenuItem("File/Save Project", "", false, 0, AssetDatabase.SaveAssets, null);
             Menu.AddMenuItem("Window/General/Hierarchy", "", false, 0, () => EditorWindow.GetWindow<SceneHierarchyWindow>(false, "Hierarchy"), null);
+            // The Lighting window's Generate Lighting button.
+            Menu.AddMenuItem("Window/Rendering/Lighting/Generate Lighting", "", false, 0, () => Lightmapping.BakeAsync(), null);
             foreach (var m in types.SelectMany(t => t.GetMethods(Static | BindingFlags.DeclaredOnly)).Where(m => m.GetCustomAttribute<Callbacks.DidReloadScripts>() != null))
                 Guard(() => m.Invoke(null, null));
+            PackageManager.UI.PackageManagerExtensions.CheckUpdated(packageName);
             Settle();
         }
 
@@ -132,11 +136,17 @@ namespace UnityEditor
                 EditorApplication.RunUpdate();
                 any |= DrawRequested();
                 if (any) { quietSince = DateTime.UtcNow; continue; }
-                if (context.Outstanding == 0 && (DateTime.UtcNow - quietSince).TotalMilliseconds > 150) return;
+                if ((DateTime.UtcNow - quietSince).TotalMilliseconds > 150 && context.Outstanding <= WindowsAwaited()) return;
                 context.WaitForWork(20);
             }
             if (!quitRequested) Out.WriteLine($"still busy after {timeoutMs / 1000} s ({context.Outstanding} operations running)");
         }
+
+        /// <summary>Open windows that hold an unfinished task for their answer (a TaskCompletionSource): the work awaiting one waits for
+        /// the user, so it is not running.</summary>
+        static int WindowsAwaited() => EditorWindow.open.Count(w => w && w.GetType().GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic)
+            .Select(f => f.GetValue(w)).Any(v => v != null && v.GetType().IsGenericType && v.GetType().GetGenericTypeDefinition() == typeof(System.Threading.Tasks.TaskCompletionSource<>)
+                && !((System.Threading.Tasks.Task)v.GetType().GetProperty("Task").GetValue(v)).IsCompleted));
 
         static bool DrawRequested()
         {
@@ -226,7 +236,9 @@ namespace UnityEditor
                 case "window":
                     var type = AllTypes().FirstOrDefault(t => typeof(EditorWindow).IsAssignableFrom(t) && (t.Name == arg || t.FullName == arg));
                     var page = type == null ? SettingsProvider.Open(arg) : null;
-                    if (page != null) { currentScreen = () => { BeginScreen(); Guard(() => page.OnGUI("")); var lines = GUIRecorder.End(); Out.WriteLine($"settings \"{page.settingsPath}\""); Out.Write(Indent(lines)); }; currentScreen(); }
+                    // The editor's main toolbar is no window of its own: it draws as the screen clicks go to.
+                    if (arg == "Toolbar") { currentScreen = () => { BeginScreen(); Guard(Toolbar.Open().Record); var lines = GUIRecorder.End(); Out.WriteLine("toolbar"); Out.Write(Indent(lines)); }; currentScreen(); }
+                    else if (page != null) { currentScreen = () => { BeginScreen(); Guard(() => page.OnGUI("")); var lines = GUIRecorder.End(); Out.WriteLine($"settings \"{page.settingsPath}\""); Out.Write(Indent(lines)); }; currentScreen(); }
                     else if (type == null) Out.WriteLine("no window " + arg);
                     else Guard(() => { var wasOpen = EditorWindow.open.Any(x => x && x.GetType() == type); var w = EditorWindow.GetWindow(type); if (wasOpen) Draw(w); });
                     break;
@@ -249,6 +261,7 @@ namespace UnityEditor
                     if (Application.isPlaying) SetPlaying(false);
                     if (!EditorApplication.AskQuit()) { Out.WriteLine("quit cancelled"); break; }
                     EditorApplication.RaiseQuitting();
+                    AssetDatabase.SaveAssets();
                     quitRequested = true;
                     // The editor's process ends on quit: work still pending gets a moment, then is abandoned.
                     Settle(2000);

@@ -35,7 +35,8 @@ namespace UnityEditor
         static string Panel(string kind, string title, string directory, string name)
         {
             Print($"{kind} \"{title}\" {directory} {name}".TrimEnd());
-            return Next() ?? "";
+            var a = Next();
+            return a == null || a == "cancel" ? "" : a;
         }
         public static string OpenFilePanel(string title, string directory, string extension) => Panel("open file panel", title, directory, extension);
         public static string OpenFilePanelWithFilters(string title, string directory, string[] filters) => Panel("open file panel", title, directory, string.Join(",", filters ?? new string[0]));

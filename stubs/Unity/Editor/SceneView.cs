@@ -1,4 +1,4 @@
-// Stand-in for Unity's SceneView: one scene view whose camera lives outside the open scenes; nothing is drawn.
+// Stand-in for Unity's SceneView: a scene view whose camera lives outside the open scenes; nothing is drawn, but a repaint raises its events.
 using System;
 using UnityEngine;
 
@@ -14,22 +14,28 @@ namespace UnityEditor
     {
         static SceneView main;
         Camera camera_;
-        public static SceneView lastActiveSceneView => main ??= CreateMain();
+        public static SceneView lastActiveSceneView => main ??= CreateInstance<SceneView>();
         public static SceneView currentDrawingSceneView => lastActiveSceneView;
         public static event Action<SceneView> beforeSceneGui;
         public static event Action<SceneView> duringSceneGui;
         public Camera camera => camera_;
         public static void RepaintAll() { }
 
-        static SceneView CreateMain()
+        void OnEnable()
         {
-            var view = CreateInstance<SceneView>();
+            main = this;
             var go = new GameObject("SceneCamera") { hideFlags = HideFlags.HideAndDontSave };
             UnityEngine.SceneManagement.SceneManager.Detach(go);
             go.scene = default;
-            view.camera_ = go.AddComponent<Camera>();
+            camera_ = go.AddComponent<Camera>();
             go.transform.position = new Vector3(0, 1, -10);
-            return view;
+        }
+
+        /// <summary>Each repaint of the view (`window SceneView`) raises beforeSceneGui, then duringSceneGui.</summary>
+        void OnGUI()
+        {
+            beforeSceneGui?.Invoke(this);
+            duringSceneGui?.Invoke(this);
         }
     }
 }

@@ -15,7 +15,7 @@ namespace UnityEngine
         static int depth;
 
         public static void Begin() { if (depth++ == 0) { screen = new StringBuilder(); unlabeled = 0; } }
-        /// <summary>The fields with no label drawn so far on this screen: "#n" names the n-th of them for typed values.</summary>
+        /// <summary>The controls with no label drawn so far on this screen: "#n" names the n-th of them for typed values.</summary>
         internal static int unlabeled;
         public static string End()
         {
@@ -51,7 +51,7 @@ namespace UnityEngine
         /// <summary>Records a control and returns the value queued for its label, else the value it was given.</summary>
         public static T Value<T>(string kind, string label, T value)
         {
-            var key = label ?? "";
+            var key = GUIControls.Key(label ?? "");
             if (values.TryGetValue(key, out var text))
             {
                 values.Remove(key);

@@ -19,7 +19,8 @@ namespace UnityEditor
     public static partial class AssetDatabase
     {
         sealed class Entry { public string guid; public bool folder; public string stamp = ""; public string meta = ""; [JsonIgnore] public Type mainType; }
-        sealed class Record { public string path; public readonly List<(long id, Object obj)> objects = new List<(long, Object)>(); public string json; public Object main => objects.Count > 0 ? objects[0].obj : null; }
+        // json: the file's text as last read or written; saved: the asset serialized then (a hand-written file may differ from it only in form).
+        sealed class Record { public string path; public readonly List<(long id, Object obj)> objects = new List<(long, Object)>(); public string json, saved; public Object main => objects.Count > 0 ? objects[0].obj : null; }
 
         internal const long MainFileID = 11400000, SpriteFileID = 21300000;
         const string AssetsGuid = "00000000000000001000000000000000";
@@ -636,6 +637,7 @@ namespace UnityEditor
                     AssetJson.ReadFields(main, doc["fields"] as JObject, ReadRef);
                     ReadTextureData(main, doc);
                     r.json = text;
+                    r.saved = Serialize(main);
                     return;
                 }
             }
@@ -698,7 +700,7 @@ namespace UnityEditor
             o.name = Path.GetFileNameWithoutExtension(r.path);
             Add(r, MainFileID, o);
             r.json = doc != null ? text : null;
-            if (doc != null) { AssetJson.ReadFields(o, doc["fields"] as JObject, ReadRef); ReadTextureData(o, doc); }
+            if (doc != null) { AssetJson.ReadFields(o, doc["fields"] as JObject, ReadRef); ReadTextureData(o, doc); r.saved = Serialize(o); }
             if (o is ScriptableObject) { Behaviour.Call(o, "Awake"); Behaviour.Call(o, "OnEnable"); }
         }
         static void LoadHierarchy(Record r, string text)
@@ -870,7 +872,7 @@ namespace UnityEditor
             var r = new Record { path = p };
             Add(r, MainFileID, asset);
             records[p] = r;
-            r.json = Serialize(asset);
+            r.json = r.saved = Serialize(asset);
             File.WriteAllText(Full(p), r.json);
             ImportAsset(p);
         }
@@ -890,14 +892,15 @@ namespace UnityEditor
                     EditorUtility.dirty.Remove(im);
                     continue;
                 }
-                if (!main || r.objects.Count != 1) continue;
+                // A package's assets are read-only, as those of a package installed from a registry are in Unity.
+                if (!main || r.objects.Count != 1 || r.path.StartsWith("Packages/")) continue;
                 var ext = Ext(r.path);
                 if (!(NativeExt.Contains(ext) || r.path.StartsWith("ProjectSettings/")) || main is DefaultAsset) continue;
                 var text = Serialize(main);
-                if (text != r.json || EditorUtility.dirty.Contains(main))
+                if (text != (r.saved ?? r.json) || EditorUtility.dirty.Contains(main))
                 {
                     File.WriteAllText(Full(r.path), text);
-                    r.json = text;
+                    r.json = r.saved = text;
                     if (entries.ContainsKey(r.path)) written.Add(r.path);
                 }
                 EditorUtility.dirty.Remove(main);

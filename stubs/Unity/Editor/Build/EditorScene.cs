@@ -1,5 +1,5 @@
 // Stand-in for Unity's GameObjectUtility static flags and Lightmapping: static flags kept per object, and a bake that has nothing to
-// compute, so it completes at once and raises its events.
+// compute, so it completes at once and raises its events (the Lighting window's Generate Lighting, a menu item here).
 using System;
 using System.Runtime.CompilerServices;
 using UnityEngine;
@@ -64,10 +64,14 @@ namespace UnityEditor
         public static bool realtimeGI { get; set; }
         public static bool bakedGI { get; set; } = true;
         public static GIWorkflowMode giWorkflowMode { get; set; } = GIWorkflowMode.OnDemand;
-        /// <summary>Nothing is baked; the bake finishes at once and raises bakeStarted, lightingDataUpdated and bakeCompleted.</summary>
+        /// <summary>Nothing is baked; the bake finishes at once and raises bakeStarted, lightingDataUpdated and bakeCompleted. As Unity's, it keeps
+        /// a saved scene's lighting data in a folder named after the scene, beside it.</summary>
         public static bool Bake()
         {
             bakeStarted?.Invoke();
+            var scene = UnityEngine.SceneManagement.SceneManager.GetActiveScene().path;
+            string parent = System.IO.Path.GetDirectoryName(scene), name = System.IO.Path.GetFileNameWithoutExtension(scene);
+            if (scene != "" && !AssetDatabase.IsValidFolder(parent + "/" + name)) AssetDatabase.CreateFolder(parent, name);
             lightingDataUpdated?.Invoke();
             bakeCompleted?.Invoke();
             return true;

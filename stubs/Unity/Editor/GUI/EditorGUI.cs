@@ -296,9 +296,10 @@ namespace UnityEditor
         {
             var t = value.GetType();
             label = GUIControls.Name(label);
-            if (GUI.enabled && GUIRecorder.values.TryGetValue(label, out var text))
+            var key = GUIControls.Key(label);
+            if (GUI.enabled && GUIRecorder.values.TryGetValue(key, out var text))
             {
-                GUIRecorder.values.Remove(label);
+                GUIRecorder.values.Remove(key);
                 try
                 {
                     if (long.TryParse(text, out var n)) value = (Enum)Enum.ToObject(t, n);
@@ -316,9 +317,10 @@ namespace UnityEditor
         {
             options ??= new string[0];
             label = GUIControls.Name(label);
-            if (GUI.enabled && GUIRecorder.values.TryGetValue(label, out var text))
+            var key = GUIControls.Key(label);
+            if (GUI.enabled && GUIRecorder.values.TryGetValue(key, out var text))
             {
-                GUIRecorder.values.Remove(label);
+                GUIRecorder.values.Remove(key);
                 if (int.TryParse(text, out var n)) mask = n;
                 else if (text == "Everything") mask = -1;
                 else
@@ -360,9 +362,10 @@ namespace UnityEditor
         {
             objType ??= typeof(Object);
             label = GUIControls.Name(label);
-            if (GUI.enabled && GUIRecorder.values.TryGetValue(label, out var text))
+            var key = GUIControls.Key(label);
+            if (GUI.enabled && GUIRecorder.values.TryGetValue(key, out var text))
             {
-                GUIRecorder.values.Remove(label);
+                GUIRecorder.values.Remove(key);
                 if (text == "" || text == "None") { obj = null; GUI.changed = true; }
                 else if (GUIRecorder.Parse(text, objType, null) is Object found && (allowSceneObjects || !SceneObject(found))) { obj = found; GUI.changed = true; }
                 else Debug.LogWarning($"object field \"{label}\": no {objType.Name} at or named {text}");

@@ -30,7 +30,7 @@ namespace UnityEditor
             return instance;
         }
 
-        /// <summary>Draws the toolbar's elements as a screen and returns its lines.</summary>
-        internal string Draw() => m_Root.Render();
+        /// <summary>Adds the toolbar's elements to the screen being drawn (`window Toolbar`).</summary>
+        internal void Record() => m_Root.Record();
     }
 }

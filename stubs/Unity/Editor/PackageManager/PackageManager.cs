@@ -73,7 +73,7 @@ namespace UnityEditor.PackageManager
     public static class Client
     {
         /// <summary>Adds a package by "name", "name@version" or URL: records it under "dependencies" in Packages/manifest.json
-        /// (a URL under its own text, a bare name as "latest"); the request is complete at once.</summary>
+        /// (a URL under its own text, a bare name as "latest"); the request is complete at once, and the extensions hear of the package.</summary>
         public static AddRequest Add(string identifier)
         {
             var request = new AddRequest();
@@ -91,6 +91,7 @@ namespace UnityEditor.PackageManager
                 deps[name] = version;
                 File.WriteAllText(path, manifest.ToString() + "\n");
                 request.Complete(PackageInfo.Recorded(name, version));
+                UI.PackageManagerExtensions.AddedOrUpdated(request.Result);
             }
             catch (Exception e) { request.Fail(new Error(e.Message)); }
             return request;

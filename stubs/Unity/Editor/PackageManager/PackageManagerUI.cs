@@ -1,5 +1,5 @@
-// Stand-in for Unity's Package Manager window API (UnityEditor.PackageManager.UI): registered extensions are kept, and a package's
-// samples are the "samples" its package.json lists, imported by copying their folder under Assets/Samples.
+// Stand-in for Unity's Package Manager window API (UnityEditor.PackageManager.UI): registered extensions hear of added and updated
+// packages, and a package's samples are the "samples" its package.json lists, imported by copying their folder under Assets/Samples.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -19,9 +19,32 @@ namespace UnityEditor.PackageManager.UI
 
     public static class PackageManagerExtensions
     {
-        /// <summary>The extensions the Package Manager window would call; there is no such window here.</summary>
+        /// <summary>The extensions the Package Manager calls; it has no window here.</summary>
         internal static readonly List<IPackageManagerExtension> extensions = new List<IPackageManagerExtension>();
         public static void RegisterExtension(IPackageManagerExtension extension) { if (extension != null) extensions.Add(extension); }
+
+        /// <summary>Tells each extension that a package was added or updated.</summary>
+        internal static void AddedOrUpdated(PackageInfo packageInfo)
+        {
+            foreach (var e in extensions.ToArray())
+            {
+                try { e.OnPackageAddedOrUpdated(packageInfo); } catch (Exception ex) { Debug.LogException(ex); }
+            }
+        }
+
+        /// <summary>At start: a package in the project's Packages folder whose version changed since the last start (kept in
+        /// Library/PackageVersions.json) counts as updated.</summary>
+        internal static void CheckUpdated(string packageName)
+        {
+            var info = PackageInfo.Embedded(packageName);
+            var file = Path.Combine(Application.projectPath, "Library", "PackageVersions.json");
+            var seen = File.Exists(file) ? JObject.Parse(File.ReadAllText(file)) : new JObject();
+            if (info == null || (string)seen[packageName] == info.version) return;
+            var updated = seen[packageName] != null;
+            seen[packageName] = info.version;
+            File.WriteAllText(file, seen.ToString());
+            if (updated) AddedOrUpdated(info);
+        }
     }
 
     public struct Sample

@@ -1,4 +1,4 @@
-// Stand-in for Unity's GUI Event: the host sends no mouse or key events, so the current event is always a Repaint.
+// Stand-in for Unity's GUI Event: the current event is a Repaint, unless the host sends another (a click on a Hierarchy window row is a MouseDown).
 using System;
 
 namespace UnityEngine

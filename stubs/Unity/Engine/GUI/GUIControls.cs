@@ -23,11 +23,14 @@ namespace UnityEngine
             return GUIRecorder.Click(kind, label);
         }
 
-        /// <summary>Records a field and returns the value queued for its label (a field with none also as "#n", the n-th such field of the screen; made valid by adjust, e.g. a slider's clamp), else the value it was given; a disabled field takes no input.</summary>
+        /// <summary>The key a control's typed value is queued under: its label, or for a control with none "#n", the n-th such control of the screen.</summary>
+        internal static string Key(string label) => label == "" && GUIRecorder.values.ContainsKey("#" + ++GUIRecorder.unlabeled) ? "#" + GUIRecorder.unlabeled : label;
+
+        /// <summary>Records a field and returns the value queued for its label (see Key; made valid by adjust, e.g. a slider's clamp), else the value it was given; a disabled field takes no input.</summary>
         public static T Field<T>(string kind, string label, T value, Func<T, T> adjust = null)
         {
             label = Name(label);
-            var key = label == "" && GUIRecorder.values.ContainsKey("#" + ++GUIRecorder.unlabeled) ? "#" + GUIRecorder.unlabeled : label;
+            var key = Key(label);
             if (GUI.enabled && GUIRecorder.values.TryGetValue(key, out var text))
             {
                 GUIRecorder.values.Remove(key);
@@ -51,12 +54,13 @@ namespace UnityEngine
         {
             label = Name(label);
             options ??= new string[0];
+            var key = Key(label);
             if (GUI.enabled)
             {
-                if (GUIRecorder.values.TryGetValue(label, out var text))
+                if (GUIRecorder.values.TryGetValue(key, out var text))
                 {
                     var i = Pick(text, options, altNames);
-                    if (i >= 0) { GUIRecorder.values.Remove(label); selected = i; GUI.changed = true; }
+                    if (i >= 0) { GUIRecorder.values.Remove(key); selected = i; GUI.changed = true; }
                 }
                 if (clickOptions)
                     for (int i = 0; i < options.Length; i++)

@@ -51,14 +51,6 @@ namespace UnityEngine.UIElements
         {
             foreach (var c in children.ToArray()) c.Record();
         }
-
-        /// <summary>Draws this subtree as a screen of its own and returns its lines.</summary>
-        internal string Render()
-        {
-            GUIRecorder.Begin();
-            Record();
-            return GUIRecorder.End();
-        }
     }
 
     public class TextElement : VisualElement
