@@ -33,6 +33,17 @@ namespace SolvaZo.Tests
         }
 
         [Fact]
+        public void ATypePickedInTheAvatarFileInspectorIsSavedWhenTheEditorQuits()
+        {
+            var project = Start.NewProject();
+            using var servers = new Servers(arguments: AvatarTypes);
+            Start.RunWith(project, servers.Url, new[] { "menu Assets/Create/SolvaZo/AvatarFile", "select Assets/AvatarFile.asset", "inspect",
+                "set Avatar Type = Robot", "quit" }, "GateHost.dll");
+            var asset = JObject.Parse(File.ReadAllText(Path.Combine(project, "Assets", "AvatarFile.asset")));
+            Assert.Equal("robot", (string)asset["fields"]["avatar_type"]["_label"]);
+        }
+
+        [Fact]
         public void WhenTheTypesCannotBeFetchedTheErrorIsLoggedAndTheAvatarFileInspectorDrawsNothing()
         {
             var output = Start.RunLoggedIn(Start.NewProject(), "menu Assets/Create/SolvaZo/AvatarFile", "select Assets/AvatarFile.asset", "inspect", "quit");

@@ -32,6 +32,15 @@ namespace SolvaZo.Tests
         }
 
         [Fact]
+        public void TheToolbarsAutoClearCacheButtonTurnsTheModeOn()
+        {
+            var output = Start.RunLoggedIn(Start.NewProject(), "window Toolbar", "click [　]Auto Clear Cache", "menus", "quit");
+            Assert.Contains("toolbar\n  button \"Build and Run\"\n  button \"Build Only\"\n  button \"Upload\"\n", output);
+            Assert.Contains("  button \"[✓]Auto Clear Cache\"\n", output);
+            Assert.Contains("[x] SolvaZo/Clear Cache on Build\n", output);
+        }
+
+        [Fact]
         public void AKnownErrorStopsTheBuildOpensTheConsoleAndOffersItsFix()
         {
             var output = Start.RunLoggedIn(Start.NewProject(), "menu SolvaZo/Build Only", "hierarchy", "quit");

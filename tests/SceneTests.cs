@@ -1,4 +1,5 @@
 using System.IO;
+using Newtonsoft.Json.Linq;
 using Xunit;
 
 namespace SolvaZo.Tests
@@ -44,6 +45,27 @@ namespace SolvaZo.Tests
             var output = Start.RunLoggedIn(Start.NewProject(), "menu GameObject/Add Essential Objects",
                 "select DalnevikCloudSettings/BasicSettings", "inspect", "set World Name = abcdefghijklmnopqr", "inspect", "quit");
             Assert.StartsWith("text field \"World Name\" = abcdefghijklmno\n", output.Substring(output.LastIndexOf("text field \"World Name\"")));
+        }
+
+        [Fact]
+        public void GeneratingLightingForASavedWorldSceneMakesItsLightingTexturesReadable()
+        {
+            var project = Start.NewProject();
+            Start.RunLoggedIn(project, "menu GameObject/Add Essential Objects", "answer Assets/Main.unity", "menu File/Save",
+                "menu Window/Rendering/Lighting/Generate Lighting", "quit");
+            var setting = JObject.Parse(File.ReadAllText(Path.Combine(project, "Assets", "Main", "TexImportSetting.asset")));
+            Assert.True((bool)setting["fields"]["readWriteEnabled"]["doOverride"]);
+            Assert.True((bool)setting["fields"]["readWriteEnabled"]["value"]);
+        }
+
+        [Fact]
+        public void AnAddedPackageReachesTheUpgradeManagerWhichScansTheOpenScenesTriggers()
+        {
+            var project = ProjectWithScene("{\"roots\":[{\"name\":\"Door\",\"components\":[{\"type\":\"ALVERIX.SolvaZo.Builder.Components.HEOActionTrigger\"}]}]}");
+            var output = Start.RunLoggedIn(project, "answer Assets/Old.unity", "menu File/Open Scene", "menu #s", "click Extensions", "click Import UniTask", "quit");
+            Assert.Contains("UniTask.git", File.ReadAllText(Path.Combine(project, "Packages", "manifest.json")));
+            // It reads the legacy click guide properties, which today's HEOActionTrigger no longer has.
+            Assert.Contains("[Exception] NullReferenceException", output.Substring(output.IndexOf("button \"Import UniTask\"")));
         }
 
         [Fact]

@@ -80,7 +80,7 @@ namespace SolvaZo.Tests
             var project = LoggedInProject();
             var output = Start.RunWith(project, servers.Url, new[] { "menu GameObject/Add Essential Objects",
                 "menu SolvaZo/Upload", "menu SolvaZo/Build Only", "menu SolvaZo/Upload",
-                "click Add World", "set #1 = Harbour", "set #2 = A quiet harbour", "answer " + Path.Combine(project, "thumb.png"), "click Select",
+                "click Add World", "set #2 = Harbour", "set #3 = A quiet harbour", "answer " + Path.Combine(project, "thumb.png"), "click Select",
                 "answer Close", "click Create World", "window AssetUploaderWindow", "click Harbour",
                 "window WorldProfilerWindow", "click アップロードを確認", "quit" }, "GateHost.dll");
 
@@ -105,8 +105,8 @@ namespace SolvaZo.Tests
         public void AThirtyOneCharacterWorldNameKeepsCreateDisabled()
         {
             var project = LoggedInProject();
-            var output = Start.RunLoggedIn(project, "window AddWorldWindow", "set #1 = " + new string('a', 31), "set #2 = A world",
-                "answer " + Path.Combine(project, "thumb.png"), "click Select", "click Create World", "set #1 = " + new string('a', 30), "click Create World", "quit");
+            var output = Start.RunLoggedIn(project, "window AddWorldWindow", "set #2 = " + new string('a', 31), "set #3 = A world",
+                "answer " + Path.Combine(project, "thumb.png"), "click Select", "click Create World", "set #2 = " + new string('a', 30), "click Create World", "quit");
 
             // At 31 characters the button takes no click; at 30 it does, and Create asks for a token (no service here, so
             // the creation fails with its dialog).
