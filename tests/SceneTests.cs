@@ -71,13 +71,13 @@ namespace SolvaZo.Tests
         }
 
         [Fact]
-        public void AnAddedPackageReachesTheUpgradeManagerWhichScansTheOpenScenesTriggers()
+        public void AnAddedPackageReachesTheUpgradeManagerWhichTurnsATriggersLegacyClickGuideIntoAClickGuide()
         {
-            var project = ProjectWithScene("{\"roots\":[{\"name\":\"Door\",\"components\":[{\"type\":\"ALVERIX.SolvaZo.Builder.Components.HEOActionTrigger\"}]}]}");
-            var output = Start.RunLoggedIn(project, "answer Assets/Old.unity", "menu File/Open Scene", "menu #s", "click Extensions", "click Import UniTask", "quit");
+            var project = ProjectWithScene("{\"roots\":[{\"name\":\"Door\",\"components\":[{\"type\":\"ALVERIX.SolvaZo.Builder.Components.HEOActionTrigger\","
+                + "\"fields\":{\"areacollider\":{\"id\":2},\"guideframe\":{\"id\":3}}}],\"children\":[{\"id\":2,\"name\":\"Area\"},{\"id\":3,\"name\":\"Frame\"}]}]}");
+            var output = Start.RunLoggedIn(project, "answer Assets/Old.unity", "menu File/Open Scene", "menu #s", "click Extensions", "click Import UniTask", "hierarchy", "quit");
             Assert.Contains("UniTask.git", File.ReadAllText(Path.Combine(project, "Packages", "manifest.json")));
-            // It reads the legacy click guide properties, which today's HEOActionTrigger no longer has.
-            Assert.Contains("[Exception] NullReferenceException", output.Substring(output.IndexOf("button \"Import UniTask\"")));
+            Assert.Contains("  Door [HEOActionTrigger, HEOClickguide] ", output);
         }
 
         [Fact]

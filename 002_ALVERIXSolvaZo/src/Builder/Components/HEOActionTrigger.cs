@@ -11,6 +11,10 @@ namespace ALVERIX.SolvaZo.Builder.Components
     {
         [HideInInspector] [SerializeField] private ActionTrigger _actionTrigger;
 
+        // The click guide of earlier versions; the editor's upgrade moves it to an HEOClickguide.
+        [HideInInspector] [SerializeField] private GameObject areacollider;
+        [HideInInspector] [SerializeField] private GameObject guideframe;
+
         /// <summary>
         /// Made on first use, since the trigger takes its name from the GameObject.
         /// </summary>
