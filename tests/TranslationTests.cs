@@ -5,7 +5,7 @@ namespace SolvaZo.Tests
 {
     public class TranslationTests
     {
-        /// <summary>A project with its own copy of the package's translation data, so language and import changes stay in it.</summary>
+        /// <summary>A project with its own copy of the package's translation data (its other data linked in), so language and import changes stay in it.</summary>
         static string ProjectWithOwnTranslations(out string translations)
         {
             var project = Start.NewProject();
@@ -15,6 +15,8 @@ namespace SolvaZo.Tests
             File.Copy(Path.Combine(Start.Root, "package.json"), Path.Combine(package, "package.json"));
             foreach (var file in Directory.GetFiles(Path.Combine(Start.Root, "PackageResources", "Translation")))
                 File.Copy(file, Path.Combine(translations, Path.GetFileName(file)));
+            foreach (var folder in Directory.GetDirectories(Path.Combine(Start.Root, "PackageResources")))
+                if (Path.GetFileName(folder) != "Translation") Directory.CreateSymbolicLink(Path.Combine(package, "PackageResources", Path.GetFileName(folder)), folder);
             return project;
         }
 
@@ -33,6 +35,21 @@ namespace SolvaZo.Tests
             // No Japanese text for these: they keep their English names.
             Assert.Contains("\nSolvaZo/Build Only\n", before);
             Assert.Contains("\nSolvaZo/Build Only\n", after);
+        }
+
+        [Fact]
+        public void ASwitchOnTheLanguagePageRetitlesTheOpenSettingsWindowAndItsPageButtons()
+        {
+            // The settings title has no Japanese text of its own: this project gives it one.
+            var project = ProjectWithOwnTranslations(out var translations);
+            var japanese = Path.Combine(translations, "Japanese.asset");
+            File.WriteAllText(japanese, File.ReadAllText(japanese).Replace("\"HEOPreferences_Title\",\n        \"Text\": \"\"", "\"HEOPreferences_Title\",\n        \"Text\": \"設定\""));
+
+            var output = Start.RunLoggedIn(project, "menu #s", "click Language", "set Language = 日本語", "quit");
+            var after = output.Substring(output.IndexOf("popup \"Language\" = 日本語"));
+            Assert.Contains("window \"設定\" (SettingsWindow)", after);
+            Assert.Contains("  button \"言語\"\n  button \"ビルド\"\n", after);
+            Assert.Contains("popup \"言語\" = 日本語", after);
         }
 
         [Fact]

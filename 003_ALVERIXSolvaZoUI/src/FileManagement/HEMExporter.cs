@@ -1,3 +1,4 @@
+// Stand-in for the engine's HEM format: writes the plain JSON clip list { "clips": [...] } that DecodeHEM reads.
 using System;
 using System.IO;
 using System.Linq;

@@ -1,3 +1,4 @@
+// Stand-in for the engine's HEO format: writes the plain JSON node tree { "nodes": [...] } that HEOPreview reads.
 using System;
 using System.IO;
 using System.Linq;

@@ -28,6 +28,7 @@ namespace ALVERIX.SolvaZo.UI
 
         private void OnEnable()
         {
+            titleContent = new GUIContent(TranslationDatabase.GetTranslation("HEOPreferences_Title"));
             _leftPane = new Pane(PaneType.Vertical, this, DrawLeftPane, LeftWidth, position.height);
             _rightPane = new Pane(PaneType.Vertical, this, DrawRightPane, position.width - LeftWidth, position.height);
             _settings = new List<Setting>
@@ -43,12 +44,21 @@ namespace ALVERIX.SolvaZo.UI
                 new OtherSetting(),
                 new DeveloperModeSetting(),
             };
-            Select(_settings[0]);
+            Select(_settings.Find(s => s.GetType() == _selected?.GetType()) ?? _settings[0]);
+            // Pages take their titles when built, so, as the Control Panel reopens, a language change builds the window again.
+            TranslationSettings.LanguageChanged += Rebuild;
         }
 
         private void OnDisable()
         {
             _selected?.OnDisable();
+            TranslationSettings.LanguageChanged -= Rebuild;
+        }
+
+        private void Rebuild()
+        {
+            TranslationSettings.LanguageChanged -= Rebuild;
+            OnEnable();
         }
 
         private void Select(Setting setting)

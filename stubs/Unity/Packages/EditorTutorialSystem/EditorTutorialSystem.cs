@@ -1,6 +1,7 @@
 // Stand-in for the ALVERIX.EditorTutorialSystem package: its choice window (SelectWindow) drawn with IMGUI, and a scenario
-// manager that reports the scenario it would play (the tutorial player itself is outside code).
+// manager that reads the scenario file and reports it (the tutorial player itself is outside code).
 using System;
+using System.IO;
 using UnityEditor;
 using UnityEngine;
 
@@ -36,10 +37,13 @@ namespace ALVERIX.EditorTutorialSystem
 
     public static class StaticScenarioManager
     {
-        /// <summary>Reports the scenario file a tutorial would play.</summary>
+        /// <summary>Reads the scenario file a tutorial would play and reports it with its content; a missing file is logged as an error.</summary>
         public static void StartScenario(string scenarioDataPath)
         {
-            lock (UnityEngine.Debug.Output) UnityEngine.Debug.Output.WriteLine("tutorial scenario " + scenarioDataPath);
+            string scenario;
+            try { scenario = File.ReadAllText(scenarioDataPath); }
+            catch (IOException) { UnityEngine.Debug.LogError("Tutorial scenario not found: " + scenarioDataPath); return; }
+            lock (UnityEngine.Debug.Output) UnityEngine.Debug.Output.WriteLine("tutorial scenario " + scenarioDataPath + " " + scenario.Trim());
         }
     }
 }
