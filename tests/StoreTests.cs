@@ -37,6 +37,38 @@ namespace SolvaZo.Tests
             return project;
         }
 
+        static byte[] ZipOfPng(string entryName)
+        {
+            var zip = new MemoryStream();
+            using (var archive = new ZipArchive(zip, ZipArchiveMode.Create, true))
+            using (var entry = archive.CreateEntry(entryName).Open())
+                entry.Write(Convert.FromBase64String(Png));
+            return zip.ToArray();
+        }
+
+        /// <summary>
+        /// Four store items in the form FetchAssetsFromLicenseAPI returns, their thumbnails in the storage stand-in: Oak Table
+        /// paid, Pine Chair owned with its details loaded (its zip kept there too); the file tests/GateHost's --catalogue takes.
+        /// </summary>
+        static async Task<string> Catalogue(Servers servers, string project)
+        {
+            var storage = servers.Url + "/firebasestorage.googleapis.com/v0/b/store/o/";
+            using var http = new HttpClient();
+            (await http.PostAsync(storage + "pine.zip", new ByteArrayContent(ZipOfPng("pine.png")))).EnsureSuccessStatusCode();
+            var items = new JArray();
+            foreach (var (id, name, category, likes) in new[] { (1, "Oak Chair", "housing_furniture", 12), (2, "Oak Table", "housing_furniture", 30), (3, "Sky Avatar", "avatar", 5), (4, "Pine Chair", "housing_furniture", 20) })
+            {
+                (await http.PostAsync(storage + $"thumb{id}.png", new ByteArrayContent(Convert.FromBase64String(Png)))).EnsureSuccessStatusCode();
+                items.Add(new JObject { ["item_id"] = 100 + id, ["asset_id"] = id, ["name"] = name, ["category"] = category, ["number_of_likes"] = likes, ["thumbnail_url"] = storage + $"thumb{id}.png" });
+            }
+            items[1]["price"] = 500;
+            items[3]["purchased"] = items[3]["downloadInfoLoaded"] = true;
+            items[3]["assetUploaderData"] = JObject.FromObject(new { id = 4, name = "Pine Chair", asset_type = "furniture", latest_version = new { download_url = new { url = storage + "pine.zip" } } });
+            var file = Path.Combine(project, "catalogue.json");
+            File.WriteAllText(file, items.ToString());
+            return file;
+        }
+
         [Fact]
         public void TheStoreWindowReportsTheLicenceRefusalOnceNoKnownErrorIsLeft()
         {
@@ -56,13 +88,9 @@ namespace SolvaZo.Tests
         public async Task BehindTheLicenceAnItemsZipIsExtractedUnderImportedAssetsAndImported()
         {
             using var servers = new Servers(Token);
-            var zip = new MemoryStream();
-            using (var archive = new ZipArchive(zip, ZipArchiveMode.Create, true))
-            using (var entry = archive.CreateEntry("chair.png").Open())
-                entry.Write(Convert.FromBase64String(Png));
             var url = servers.Url + "/firebasestorage.googleapis.com/v0/b/store/o/chair.zip";
             using var http = new HttpClient();
-            (await http.PostAsync(url, new ByteArrayContent(zip.ToArray()))).EnsureSuccessStatusCode();
+            (await http.PostAsync(url, new ByteArrayContent(ZipOfPng("chair.png")))).EnsureSuccessStatusCode();
 
             var project = LoggedInProject();
             var output = Start.RunWith(project, servers.Url, new[] { "quit" }, "GateHost.dll", $"--import \"Oak/Chair\" 7 {url}");
@@ -71,6 +99,42 @@ namespace SolvaZo.Tests
             Assert.Contains("imported: True", output);
             var folder = Path.Combine(project, "Assets", "ImportedAssets", "HousingFurniture", "Oak_Chair_7");
             Assert.True(File.Exists(Path.Combine(folder, "chair.png.meta")), output);
+        }
+
+        [Fact]
+        public async Task BehindTheLicenceTheCatalogueIsListedByLikesWithItsThumbnailsAndACategoryAndASearchNarrowIt()
+        {
+            using var servers = new Servers(Token);
+            var project = LoggedInProject();
+            var output = Start.RunWith(project, servers.Url, new[] { "window ImportAssetsWindow", "window ImportAssetsWindow",
+                "click Housing Furniture", "set = chair", "quit" }, "GateHost.dll", $"--catalogue \"{await Catalogue(servers, project)}\"");
+
+            // The first drawing starts the thumbnails' downloads; the next shows them (cached) instead of their placeholders.
+            Assert.Contains("box \"Loading...\"\n  label \"Oak Table\"", output);
+            Assert.Contains("popup = Popular [Popular | Recent | Name | Rating]\n  label \"Oak Table\"\n  label \"¥500\"\n  button \"Purchase\"\n" +
+                "  label \"Pine Chair\"\n  button \"Import\"\n  label \"Oak Chair\"\n  button \"Get\"\n  label \"Sky Avatar\"\n  button \"Get\"\n  label \"4 assets\"", output);
+            Assert.Equal(4, Directory.GetFiles(Path.Combine(project, "Library", "SolvaZo", "AssetsCache", "Thumbnails"), "*.png").Length);
+            Assert.Contains("label \"Oak Chair\"\n  button \"Get\"\n  label \"3 assets\"", output);
+            Assert.Contains("text field = chair\n  popup = Popular [Popular | Recent | Name | Rating]\n  label \"Pine Chair\"\n  button \"Import\"\n" +
+                "  label \"Oak Chair\"\n  button \"Get\"\n  label \"2 assets\"", output);
+        }
+
+        [Fact]
+        public async Task BehindTheLicenceAPaidItemsPurchaseIsRefusedAndAnOwnedItemIsImportedUnderImportedAssets()
+        {
+            using var servers = new Servers(Token);
+            var project = LoggedInProject();
+            var output = Start.RunWith(project, servers.Url, new[] { "window ImportAssetsWindow", "answer ok", "click Purchase", "click Import",
+                "window ImportAssetsWindow", "quit" }, "GateHost.dll", $"--catalogue \"{await Catalogue(servers, project)}\"");
+
+            Assert.Contains("dialog \"Purchase Asset\": Purchase the asset \"Oak Table\" for 500? [Purchase] [Cancel]", output);
+            Assert.Contains("dialog \"Error\": 有料アセットの購入機能は現在準備中です。 [OK]", output);
+            Assert.Contains("dialog \"Import Complete\": The asset \"Pine Chair\" was imported. [OK]", output);
+            // The paid item is still for sale, and only the owned one has files under Assets/ImportedAssets.
+            Assert.Contains("label \"¥500\"\n  button \"Purchase\"", output.Substring(output.LastIndexOf("(ImportAssetsWindow)")));
+            var imported = Path.Combine(project, "Assets", "ImportedAssets", "HousingFurniture");
+            Assert.Equal(new[] { "Pine Chair_4" }, Directory.GetDirectories(imported).Select(Path.GetFileName));
+            Assert.True(File.Exists(Path.Combine(imported, "Pine Chair_4", "pine.png.meta")), output);
         }
 
         [Fact]

@@ -1,5 +1,6 @@
 using System;
 using System.IO;
+using System.Reflection;
 using ALVERIX.SolvaZo.Core;
 using ALVERIX.SolvaZo.UI;
 using Newtonsoft.Json;
@@ -43,6 +44,30 @@ public static class GateHost
             });
             EditorHost.Settle();
             Console.WriteLine("imported: " + (import.IsCompleted && import.Result));
+        }
+        // With "--catalogue <json file>" (items in the form FetchAssetsFromLicenseAPI returns), it opens Import Assets and hands
+        // the window the items as LoadAssetCatalog does once the licence API has answered, then reads commands.
+        if (args.Length > 2 && args[1] == "--catalogue")
+        {
+            ImportAssetsWindow.ShowWindow();
+            EditorHost.Settle();
+            var window = EditorWindow.GetWindow<ImportAssetsWindow>();
+            const BindingFlags flags = BindingFlags.Instance | BindingFlags.NonPublic;
+            object Call(string name, params object[] arguments) => typeof(ImportAssetsWindow).GetMethod(name, flags).Invoke(window, arguments);
+            var itemType = typeof(ImportAssetsWindow).GetNestedType("AssetItem", BindingFlags.NonPublic);
+            var items = (System.Collections.IList)typeof(ImportAssetsWindow).GetField("_allAssets", flags).GetValue(window);
+            foreach (var metadata in JsonConvert.DeserializeObject<ImportAssetsManager.HybridAssetMetadata[]>(File.ReadAllText(args[2])))
+            {
+                if ((bool)Call("IsTempInvalidAsset", metadata.asset_id)) continue;
+                var item = Activator.CreateInstance(itemType, true);
+                foreach (var (field, value) in new (string, object)[] { ("id", metadata.asset_id.ToString()), ("name", metadata.name),
+                    ("category", Call("ParseCategoryFromLicenseAPI", metadata.category)), ("thumbnailUrl", metadata.thumbnail_url), ("downloadUrl", ""),
+                    ("downloads", metadata.number_of_likes), ("rating", metadata.number_of_likes / 10f), ("hybridMetadata", metadata) })
+                    itemType.GetField(field).SetValue(item, value);
+                items.Add(item);
+            }
+            Call("FilterAssets");
+            EditorHost.Settle();
         }
         EditorHost.Run(Console.In);
         return 0;
