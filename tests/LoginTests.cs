@@ -50,6 +50,16 @@ namespace SolvaZo.Tests
         }
 
         [Fact]
+        public void TheLanguagePickedInTheIntroductionAfterLoginBecomesTheSdksLanguage()
+        {
+            using var servers = new Servers("held-refresh-token");
+            var project = Start.NewProject();
+            Start.RunWith(project, servers.Url, new[] { "window LoginIntroductionWindow", "click Login/ログイン", "deeplink com.unity3d.kharma:login/token=held-refresh-token",
+                "window SelectWindow", "set Language = 日本語", "click OK", "quit" }, "GateHost.dll");
+            Assert.Equal((int)UnityEngine.SystemLanguage.Japanese, (int)Prefs(project)["SolvaZo_TranslationSettings_Language"]);
+        }
+
+        [Fact]
         public void AStoredLoginOlderThanTheLimitIsLoggedOutAtStart()
         {
             var project = Start.NewProject();

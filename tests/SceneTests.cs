@@ -81,6 +81,16 @@ namespace SolvaZo.Tests
         }
 
         [Fact]
+        public void TheSceneOpenAtQuitIsOpenAgainWhenTheUpgradeSplitsATriggersLegacyCallScriptText()
+        {
+            var project = ProjectWithScene("{\"roots\":[{\"name\":\"Door\",\"components\":[{\"type\":\"ALVERIX.SolvaZo.Builder.Components.HEOActionTrigger\","
+                + "\"fields\":{\"_actionTrigger\":{\"actions\":[{\"$type\":\"ALVERIX.SolvaZo.Builder.Components.CallScript\",\"text\":\"Lamp,Toggle,on,off\"}]}}}]}]}");
+            Start.RunLoggedIn(project, "answer Assets/Old.unity", "menu File/Open Scene", "quit");
+            var output = Start.RunLoggedIn(project, "select Door", "inspect", "quit");
+            Assert.Contains("text field \"Component Name\" = Lamp\n    text field \"Function Name\" = Toggle\n    text field \"String Argument\" = on,off\n", output);
+        }
+
+        [Fact]
         public void LoggedOutAnInspectorShowsOnlyTheLoginAlert()
         {
             var project = ProjectWithScene("{\"roots\":[{\"name\":\"BasicSettings\",\"components\":[{\"type\":\"ALVERIX.SolvaZo.Builder.BaseSetting\"}]}]}");

@@ -150,7 +150,8 @@ namespace SolvaZo.Tests
             // The created world joins the upload window's list (WorldCreated), and its profile was shown before the upload.
             var list = output.Substring(output.IndexOf("dialog \"SolvaZo\": The world was created."));
             Assert.Contains("button \"Harbour\"", list.Substring(list.IndexOf("(AssetUploaderWindow)")));
-            Assert.Contains("label \"総ファイル容量\"", output);
+            // It measured the upload folder, the one sent, although nothing was built for release.
+            Assert.NotEqual("  label \"0.00 MB\"", output.Substring(output.IndexOf("label \"総ファイル容量\"")).Split('\n')[1]);
 
             using var http = new HttpClient();
             http.DefaultRequestHeaders.Authorization = new System.Net.Http.Headers.AuthenticationHeaderValue("Bearer", "any");
@@ -163,6 +164,17 @@ namespace SolvaZo.Tests
             // The upload built the scene into upload/ itself; nothing was built for release.
             Assert.True(Directory.Exists(Path.Combine(project, "upload", "data")));
             Assert.False(Directory.Exists(Path.Combine(project, "release")));
+        }
+
+        [Fact]
+        public void TheUploadBuildsWithoutTheEditorPreviewsAndShowsThemAgainAfterwards()
+        {
+            using var servers = new Servers(Token);
+            var project = LoggedInProject();
+            var output = Start.RunWith(project, servers.Url, new[] { "menu GameObject/Add Essential Objects", "select World", "menu GameObject/Cube", "inspect",
+                "menu SolvaZo/Upload", "hierarchy", "quit" }, "GateHost.dll");
+            Assert.DoesNotContain("PreviewObjectRoot", File.ReadAllText(Path.Combine(project, "upload", "data", "field", "World", "World.heo")));
+            Assert.Contains("    VKC Cube [HEOObject] (0.00, 0.00, 0.00)\n      PreviewObjectRoot", output.Substring(output.LastIndexOf("scene \"Untitled\"")));
         }
 
         [Fact]

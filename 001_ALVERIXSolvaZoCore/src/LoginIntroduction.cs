@@ -27,6 +27,13 @@ namespace ALVERIX.SolvaZo.Core
         {
             // 遅延呼び出しを使用して、ロード完了後にLoginIntroductionWindowを表示
             EditorApplication.delayCall += ShowLoginIntroductionWindow;
+            // The selector's choice (Japanese then English) becomes the SDK's language, and the
+            // menus are rebuilt in it, as the Language page does.
+            OnDecideLanguage += select =>
+            {
+                TranslationSettings.instance.SetLanguage(select == (int)ALVERIX.EditorTutorialSystem.SystemLanguage.Japanese ? UnityEngine.SystemLanguage.Japanese : UnityEngine.SystemLanguage.English);
+                if (LoginManager.isLogin) LoginManager.OnisLoginTrueCreateMenu(); else LoginManager.OnisLoginFalseCreateMenu();
+            };
         }
 
         /// <summary>

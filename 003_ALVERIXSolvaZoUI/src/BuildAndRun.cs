@@ -215,20 +215,7 @@ namespace ALVERIX.SolvaZo.UI
 
 			AnalyticsCounterData.AddBuildCount();
 
-			Selection.activeGameObject = null;
-
-
-
-			foreach (var preview in GetPreviewObjects())
-			{
-				preview.OnBuildingHidePreviewObject();
-			}
-
-			// The scene preview is cached and destroyed before export, then rebuilt from the cache
-			// in finally.
-			ScenePreviewPreserver scenePreserver = new ScenePreviewPreserver();
-			scenePreserver.PreserveScenePreview();
-			scenePreserver.DestroyScenePreview();
+			ScenePreviewPreserver scenePreserver = HidePreviewsForBuild();
 
 			progress = 0;
 
@@ -414,14 +401,40 @@ namespace ALVERIX.SolvaZo.UI
 
 
 
-				foreach (var preview in GetPreviewObjects())
-				{
-					preview.OnBuildShowPreviewObject();
-				}
-				scenePreserver.CreateScenePreviewFromCache();
+				ShowPreviewsAfterBuild(scenePreserver);
 
 				_pipelineRunning = false;
 			}
+		}
+
+		/// <summary>
+		/// Clears the selection, hides the preview objects and destroys the scene preview so that a
+		/// build exports none of them. ShowPreviewsAfterBuild brings them back.
+		/// </summary>
+		internal static ScenePreviewPreserver HidePreviewsForBuild()
+		{
+			Selection.activeGameObject = null;
+
+			foreach (var preview in GetPreviewObjects())
+			{
+				preview.OnBuildingHidePreviewObject();
+			}
+
+			// The scene preview is cached and destroyed before export, then rebuilt from the cache
+			// after it.
+			ScenePreviewPreserver scenePreserver = new ScenePreviewPreserver();
+			scenePreserver.PreserveScenePreview();
+			scenePreserver.DestroyScenePreview();
+			return scenePreserver;
+		}
+
+		internal static void ShowPreviewsAfterBuild(ScenePreviewPreserver scenePreserver)
+		{
+			foreach (var preview in GetPreviewObjects())
+			{
+				preview.OnBuildShowPreviewObject();
+			}
+			scenePreserver.CreateScenePreviewFromCache();
 		}
 
 		/// <summary>

@@ -12,8 +12,9 @@ namespace ALVERIX.SolvaZo.Pipeline
 {
     /// <summary>
     /// Upload of a world: trades the stored refresh token for an ID token, builds the open scene
-    /// into the upload folder, then hands the account's worlds to OnUploadBuildResult, from where
-    /// a world is picked and the zipped upload folder sent (UploadToWorld).
+    /// into the upload folder (its previews hidden as Build does), then hands the account's worlds
+    /// to OnUploadBuildResult, from where a world is picked and the zipped upload folder sent
+    /// (UploadToWorld).
     /// </summary>
     public static class AssetUploader
     {
@@ -68,6 +69,7 @@ namespace ALVERIX.SolvaZo.Pipeline
             if (!UI.BuildSetting.GetBool(UI.BuildSetting.VKETCLOUD_CUSTOM_RemoveUploadFolderBeforeUpload) && Directory.Exists(PathManager.GetUploadFolderPath))
                 Directory.Delete(PathManager.GetUploadFolderPath, true);
             PlayerPrefs.SetInt(_UPLOADING_FLAG, 1);
+            var scenePreserver = UI.BuildAndRun.HidePreviewsForBuild();
             try
             {
                 await BuildProcessSystem.Execute(true);
@@ -76,6 +78,7 @@ namespace ALVERIX.SolvaZo.Pipeline
             finally
             {
                 PlayerPrefs.SetInt(_UPLOADING_FLAG, 0);
+                UI.BuildAndRun.ShowPreviewsAfterBuild(scenePreserver);
             }
 
             var worlds = new Worlds(DalnevikLicenseApiBaseUrl, token.IdToken);

@@ -51,7 +51,8 @@ namespace ALVERIX.SolvaZo.Pipeline
                     if (GUILayout.Button(world.name))
                     {
                         var worlds = Worlds;
-                        WorldProfilerWindow.ShowWindow().ProfileWorld(world, true, async confirmed =>
+                        // The profiler measures the upload folder, the one that is sent.
+                        SceneSizeReader.MeasuringFolder(PathManager.GetUploadFolderPath, () => WorldProfilerWindow.ShowWindow().ProfileWorld(world, true, async confirmed =>
                         {
                             if (!confirmed) return;
                             try
@@ -62,7 +63,7 @@ namespace ALVERIX.SolvaZo.Pipeline
                             {
                                 EditorUtility.DisplayDialog("SolvaZo", TranslationDatabase.GetTranslation("WorldUpload_ProcessAborted") + "\n" + e.Message, "OK");
                             }
-                        });
+                        }));
                     }
                 }
                 EditorGUILayout.EndScrollView();

@@ -7,40 +7,53 @@ using UnityEngine;
 namespace ALVERIX.SolvaZo.Pipeline
 {
     /// <summary>
-    /// Sizes of what a built world loads, read from the release folder (in MB, two decimals), and
-    /// the triangle count of the open scene's meshes.
+    /// Sizes of what a built world loads, read from the release folder (in MB, two decimals), or
+    /// from the folder MeasuringFolder hands in, and the triangle count of the open scene's meshes.
     /// </summary>
     public static class SceneSizeReader
     {
+        private static string _root = PathManager.GetReleaseFolderPath;
+
+        /// <summary>
+        /// Runs measure with the sizes read from root, e.g. the upload folder the profiler measures
+        /// before an upload; release/ again afterwards.
+        /// </summary>
+        public static void MeasuringFolder(string root, Action measure)
+        {
+            _root = root;
+            try { measure(); }
+            finally { _root = PathManager.GetReleaseFolderPath; }
+        }
+
         private static readonly string[] ModelExtensions = { ".heo", ".glb", ".vrm", ".hrm" };
         private static readonly string[] TextureExtensions = { ".png", ".jpg", ".jpeg", ".ktx", ".ktx2", ".dds", ".webp" };
 
-        public static double GetAll3DModelFileSize() => SizeOf(PathManager.GetReleaseFolderPath + "data/", ModelExtensions);
+        public static double GetAll3DModelFileSize() => SizeOf(_root + "data/", ModelExtensions);
 
-        public static double GetTextureSize() => SizeOf(PathManager.GetReleaseFolderPath + "data/", TextureExtensions);
+        public static double GetTextureSize() => SizeOf(_root + "data/", TextureExtensions);
 
-        public static double GetWorldObjectHeoFilenameOnlySize() => SizeOf(PathManager.GetReleaseFieldFolderPath, ".heo");
+        public static double GetWorldObjectHeoFilenameOnlySize() => SizeOf(_root + "data/field/", ".heo");
 
         /// <summary>
         /// HEO files of the world outside the field folder (objects, particles).
         /// </summary>
         public static double GetSumOfHEOObjectFileSize()
         {
-            var field = Path.GetFullPath(PathManager.GetReleaseFieldFolderPath);
-            return ToMB(Files(PathManager.GetReleaseFolderPath + "data/", ".heo")
+            var field = Path.GetFullPath(_root + "data/field/");
+            return ToMB(Files(_root + "data/", ".heo")
                 .Where(f => !Path.GetFullPath(f).StartsWith(field, StringComparison.Ordinal))
                 .Sum(f => new FileInfo(f).Length));
         }
 
-        public static double GetWorldObjectAll3DModelFileSize() => SizeOf(PathManager.GetReleaseFolderPath + "data/", ".glb", ".vrm", ".hrm");
+        public static double GetWorldObjectAll3DModelFileSize() => SizeOf(_root + "data/", ".glb", ".vrm", ".hrm");
 
-        public static double GetAvatarsHrmFileSize() => SizeOf(PathManager.GetReleaseAvatarFolderPath);
+        public static double GetAvatarsHrmFileSize() => SizeOf(_root + "data/avatar/");
 
-        public static double GetWorldObjectAudioFileSize() => SizeOf(PathManager.GetReleaseSoundFolderPath);
+        public static double GetWorldObjectAudioFileSize() => SizeOf(_root + "data/sound/");
 
-        public static double GetAvatarSettingHemFileSize() => SizeOf(PathManager.GetReleaseMotionFolderPath);
+        public static double GetAvatarSettingHemFileSize() => SizeOf(_root + "data/motion/");
 
-        public static double GetWorldObjectTotalFileSize() => SizeOf(PathManager.GetReleaseFolderPath + "data/");
+        public static double GetWorldObjectTotalFileSize() => SizeOf(_root + "data/");
 
         /// <summary>
         /// The largest side in pixels of the PNG images the world loads, read from each file's
@@ -49,7 +62,7 @@ namespace ALVERIX.SolvaZo.Pipeline
         public static int GetWorldObjectMaxPngTextureResolution()
         {
             var max = 0;
-            foreach (var file in Files(PathManager.GetReleaseFolderPath + "data/", ".png"))
+            foreach (var file in Files(_root + "data/", ".png"))
             {
                 var head = new byte[24];
                 using (var stream = File.OpenRead(file))
@@ -67,7 +80,7 @@ namespace ALVERIX.SolvaZo.Pipeline
 
         public static double GetWorldObjectMaxVideoFileSize()
         {
-            var files = Files(PathManager.GetReleaseVideoFolderPath);
+            var files = Files(_root + "data/video/");
             return files.Length == 0 ? 0 : ToMB(files.Max(f => new FileInfo(f).Length));
         }
 

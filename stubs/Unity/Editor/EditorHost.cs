@@ -26,6 +26,7 @@ namespace UnityEditor
         static TextWriter Out => Debug.Output;
 
         public static bool IsQuitting => quitRequested;
+        static string LastScenePath => Path.Combine(Application.projectPath, "Library", "LastSceneManagerSetup.txt");
 
         internal static IEnumerable<Type> TypesOf(Assembly a)
         {
@@ -52,6 +53,9 @@ namespace UnityEditor
             foreach (var a in assemblies) Out.WriteLine("loaded " + a.GetName().Name);
 
             AssetDatabase.Refresh();
+            // The scene open at the last quit is open again before the load hooks run, as after Unity's launch or script reload.
+            var lastScene = File.Exists(LastScenePath) ? File.ReadAllText(LastScenePath) : "";
+            if (File.Exists(lastScene)) Guard(() => SceneManagement.EditorSceneManager.OpenScene(lastScene));
             Toolbar.Open();
             var types = ProjectTypes.ToList();
             foreach (var t in types.Where(t => t.GetCustomAttribute<InitializeOnLoadAttribute>() != null))
@@ -262,6 +266,7 @@ namespace UnityEditor
                     if (!EditorApplication.AskQuit()) { Out.WriteLine("quit cancelled"); break; }
                     EditorApplication.RaiseQuitting();
                     AssetDatabase.SaveAssets();
+                    File.WriteAllText(LastScenePath, SceneManager.GetActiveScene().path);
                     quitRequested = true;
                     // The editor's process ends on quit: work still pending gets a moment, then is abandoned.
                     Settle(2000);
