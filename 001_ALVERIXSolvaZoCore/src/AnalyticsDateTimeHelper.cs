@@ -69,7 +69,12 @@ namespace ALVERIX.SolvaZo.Core
                 ntpData[0] = 0x1B;
 
                 await socket.SendToAsync(new ArraySegment<byte>(ntpData), SocketFlags.None, ntpEndPoint).ConfigureAwait(false);
-                await socket.ReceiveAsync(new ArraySegment<byte>(ntpData), SocketFlags.None).ConfigureAwait(false);
+                Task<int> receiveTask = socket.ReceiveAsync(new ArraySegment<byte>(ntpData), SocketFlags.None);
+                if (await Task.WhenAny(receiveTask, Task.Delay(socket.ReceiveTimeout)).ConfigureAwait(false) != receiveTask)
+                {
+                    throw new TimeoutException("NTP server did not reply in time");
+                }
+                await receiveTask.ConfigureAwait(false);
 
                 ulong intPart = BitConverter.ToUInt32(ntpData, 40);
                 ulong fractPart = BitConverter.ToUInt32(ntpData, 44);
@@ -80,7 +85,7 @@ namespace ALVERIX.SolvaZo.Core
                 ulong milliseconds = (intPart * 1000ul) + (fractPart * 1000ul / 0x100000000L);
                 DateTime networkTime = new DateTime(1900, 1, 1).AddMilliseconds((long)milliseconds);
 
-                return networkTime.ToLocalTime();
+                return networkTime;
             }
         }
 
