@@ -148,6 +148,7 @@ namespace ALVERIX.SolvaZo.Core.AssetImport.AssetTypeHandlers
         /// </summary>
         public static void DiscoverHandlers()
         {
+            EnsureInitialized();
             var assemblies = AppDomain.CurrentDomain.GetAssemblies();
 
             foreach (var assembly in assemblies)
