@@ -471,6 +471,7 @@ namespace ALVERIX.SolvaZo.Core.AssetImport.UI.ViewModels
                 // failure.
                 ErrorMessage = null;
                 ImportProgress = 0f;
+                var asset = SelectedAsset;
 
                 // Cancel previous import if running
                 _importCancellationTokenSource?.Cancel();
@@ -509,7 +510,7 @@ namespace ALVERIX.SolvaZo.Core.AssetImport.UI.ViewModels
                     return;
                 }
 
-                Debug.Log($"Successfully imported {SelectedAsset.name} to {targetDirectory}");
+                Debug.Log($"Successfully imported {asset.name} to {targetDirectory}");
                 // Kept at 1 after the finally block, because ErrorMessage is still null on this
                 // path.
                 ImportProgress = 1f; // Import completed successfully
