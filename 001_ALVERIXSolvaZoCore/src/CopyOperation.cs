@@ -179,12 +179,14 @@ namespace ALVERIX.SolvaZo.Core
                 case ".hs":
                     extcopypath = isUpload ? PathManager.GetUploadScriptFolderPath : PathManager.GetReleaseScriptFolderPath;
                     string targetcopyhs = extcopypath + worldname + "/" + Path.GetFileName(filePath);
+                    Directory.CreateDirectory(extcopypath + worldname);
                     File.Copy(filePath, targetcopyhs, true);
                     NewlineNormalizer.NormalizeFileIfMixed(targetcopyhs, false);
                     break;
                 case ".hcsl":
                     extcopypath = isUpload ? PathManager.GetUploadShaderFolderPath : PathManager.GetReleaseShaderFolderPath;
                     string targetcopyhcsl = extcopypath+ worldname + "/" + Path.GetFileName(filePath);
+                    Directory.CreateDirectory(extcopypath + worldname);
                     File.Copy(filePath, targetcopyhcsl, true);
                     NewlineNormalizer.NormalizeFileIfMixed(targetcopyhcsl, false);
                     break;
