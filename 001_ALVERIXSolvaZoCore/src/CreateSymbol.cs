@@ -27,11 +27,10 @@ namespace ALVERIX.SolvaZo.Core
 
             if (System.Array.Find(symbol.Split(';'), n => n == name) == null) return;
 
-            // Removing the ";"-prefixed form first avoids leaving a stray separator when the
-            // symbol is not first. The second Replace also removes the name wherever it appears
-            // inside longer symbols, e.g. "DEEPLINK" inside "DEEPLINK2".
-            symbol = symbol.Replace(";" + name, "");
-            symbol = symbol.Replace(name, "");
+            // Only entries that exactly match the name are dropped; the remaining entries are
+            // rejoined with ';' so no stray separator is left. Longer symbols that contain the
+            // name, e.g. "DEEPLINK2" for "DEEPLINK", are kept intact.
+            symbol = string.Join(";", System.Array.FindAll(symbol.Split(';'), n => n != name));
 
 
             PlayerSettings.SetScriptingDefineSymbolsForGroup(group, symbol);
