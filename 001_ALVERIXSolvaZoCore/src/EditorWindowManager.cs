@@ -34,12 +34,14 @@ namespace ALVERIX.SolvaZo.Core
             foreach (var editor in openEditorWindowList)
             {
                 var type = editor.GetType();
-                // Type.Namespace is null for types in the global namespace, and this call would
-                // throw on such a window.
-                if (type.Namespace.StartsWith("UnityEditor"))
+                // Type.Namespace is null for types in the global namespace, so it is checked
+                // before use.
+                if (type.Namespace != null && type.Namespace.StartsWith("UnityEditor"))
                     continue;
 
                 editorWindowDataList.Add(new EditorWindowData(editor.GetType().AssemblyQualifiedName, true));
+                if (type.Namespace == null)
+                    continue;
 
                 // Matching goes by namespace suffix, and the first match wins.
                 // "DebugLogConsoleWindow" has to stay before "DebugLogConsole", otherwise the
@@ -74,7 +76,7 @@ namespace ALVERIX.SolvaZo.Core
             foreach (var editor in openEditorWindowList)
             {
                 var type = editor.GetType();
-                if (type.Namespace.StartsWith("UnityEditor"))
+                if (type.Namespace != null && type.Namespace.StartsWith("UnityEditor"))
                     continue;
                 editor.Close();
             }
