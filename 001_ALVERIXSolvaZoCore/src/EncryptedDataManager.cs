@@ -30,8 +30,8 @@ namespace ALVERIX.SolvaZo.Core
         private const string KEY = "YOUR_AES_KEY_16B";
 
         /// <summary>
-        /// Keys must not contain ":" or a tab, and values must not contain a tab. On reading, a
-        /// value is cut at its first colon, so "a:b:c" loads as key "a" with value "b".
+        /// Keys must not contain ":" or a tab, and values must not contain a tab. On reading, an
+        /// entry is split at its first colon only, so "a:b:c" loads as key "a" with value "b:c".
         /// </summary>
         public const string VALUE_SPLIT = ":";
 
@@ -42,20 +42,32 @@ namespace ALVERIX.SolvaZo.Core
         public static void SaveData(string key, string value)
         {
             // Updates memory first, then rewrites the whole file.
+            EnsureLoaded();
             _saveDatas[key] = value;
             SaveFile();
         }
 
         public static void SaveData(string key, int value)
         {
+            EnsureLoaded();
             _saveDatas[key] = value.ToString();
             SaveFile();
         }
 
         public static void SaveData(string key, long value)
         {
+            EnsureLoaded();
             _saveDatas[key] = value.ToString();
             SaveFile();
+        }
+
+        private static void EnsureLoaded()
+        {
+            if (!_initialized)
+            {
+                _initialized = true;
+                LoadFromFile();
+            }
         }
 
         /// <summary>
@@ -253,7 +265,7 @@ namespace ALVERIX.SolvaZo.Core
 
             foreach (string data in datas)
             {
-                var values = data.Split(VALUE_SPLIT.ToCharArray());
+                var values = data.Split(VALUE_SPLIT.ToCharArray(), 2);
                 var key = values[0];
                 // An entry with no colon throws here; the public readers catch it.
                 var value = values[1];
