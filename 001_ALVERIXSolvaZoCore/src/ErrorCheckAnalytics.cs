@@ -32,6 +32,11 @@ namespace ALVERIX.SolvaZo.Core
 
         private static void HandleLog(string condition, string stackTrace, LogType type)
         {
+            if (type != LogType.Error && type != LogType.Exception)
+            {
+                return;
+            }
+
             if (DateTime.Now < NextErrorUploadTime)
             {
                 return;
