@@ -198,8 +198,8 @@ namespace ALVERIX.SolvaZo.Core
 
             // マニフェストファイルを読み込み
             string manifestJson = File.ReadAllText(manifestPath);
-            // Only dependencies and scopedRegistries are modeled, so any other manifest fields are
-            // dropped when the file is rewritten.
+            // Only dependencies and scopedRegistries are modeled; any other manifest fields are
+            // carried through extension data when the file is rewritten.
             ManifestJson manifest = JsonConvert.DeserializeObject<ManifestJson>(manifestJson);
 
             // Registries are matched by name only. If one already exists, the dependency is left
@@ -240,6 +240,9 @@ namespace ALVERIX.SolvaZo.Core
         {
             public System.Collections.Generic.Dictionary<string, string> dependencies = new System.Collections.Generic.Dictionary<string, string>();
             public System.Collections.Generic.List<ScopedRegistry> scopedRegistries = new System.Collections.Generic.List<ScopedRegistry>();
+
+            [JsonExtensionData]
+            public System.Collections.Generic.Dictionary<string, Newtonsoft.Json.Linq.JToken> otherFields = new System.Collections.Generic.Dictionary<string, Newtonsoft.Json.Linq.JToken>();
         }
         #endregion
     }
