@@ -36,8 +36,8 @@ namespace ALVERIX.SolvaZo.Core
         {
             WWWForm form                                     = new WWWForm();
             TaskCompletionSource<AsyncOperation> completionSource = new TaskCompletionSource<AsyncOperation>();
-            // This path starts with "v2/" and no leading slash. The HEP and VRM fetches start with
-            // "/". With a base ending in "/", those produce a double slash.
+            // This path starts with "v2/" and no leading slash. The HEP and VRM fetches also use no
+            // leading slash, so a base ending in "/" joins cleanly.
             UnityWebRequest request                          = UnityWebRequest.Post($"{_oauthServer}v2/heo/compress", form);
             request.SetRequestHeader("Accept", "application/json");
             // The completion callback fills the task so the request can be awaited. SetResult
@@ -67,7 +67,7 @@ namespace ALVERIX.SolvaZo.Core
         {
             WWWForm form                                     = new WWWForm();
             TaskCompletionSource<AsyncOperation> completionSource = new TaskCompletionSource<AsyncOperation>();
-            UnityWebRequest request                          = UnityWebRequest.Post($"{_oauthServer}/hep/compress", form);
+            UnityWebRequest request                          = UnityWebRequest.Post($"{_oauthServer}hep/compress", form);
             // This request sets Content-Type where the other two fetches set Accept. The body is a
             // form either way.
             request.SetRequestHeader("Content-Type", "application/json");
@@ -92,7 +92,7 @@ namespace ALVERIX.SolvaZo.Core
         {
             WWWForm form                                     = new WWWForm();
             TaskCompletionSource<AsyncOperation> completionSource = new TaskCompletionSource<AsyncOperation>();
-            UnityWebRequest request                          = UnityWebRequest.Post($"{_oauthServer}/vrm/compress", form);
+            UnityWebRequest request                          = UnityWebRequest.Post($"{_oauthServer}vrm/compress", form);
             request.SetRequestHeader("Accept", "application/json");
             request.SendWebRequest().completed += (x) => completionSource.SetResult(x);
 
