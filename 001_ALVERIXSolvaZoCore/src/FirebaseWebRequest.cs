@@ -204,8 +204,10 @@ namespace ALVERIX.SolvaZo.Core
                 .ToArray());
 
             fileName += ".png";
-            // This path does not call SignInCheck, so the token is whatever an earlier call left
-            // behind.
+            var signIn = await SignInCheck();
+            if (signIn == false)
+                return (false, string.Empty);
+            // SignInCheck above makes sure a signed-in token is available for this request.
             var endPoint = $"{FeedbackUrl}{fileName}?auth={_authManager.Token}";
 
             using (MemoryStream stream = new MemoryStream(bytes))
