@@ -77,8 +77,8 @@ namespace ALVERIX.SolvaZo.Core
 
             if (EditorUtility.DisplayDialog("SolvaZo", message, "OK", "Cancel"))
             {
-                // Only materials imported or moved in this same batch are repointed; other
-                // materials still referencing the old textures are left as they are.
+                // Materials imported or moved in this same batch; other project materials
+                // referencing the old textures are added when repointing.
                 var materialPaths = paths
                     .Where(x => Path.GetExtension(x) == ".mat")
                     .ToArray();
@@ -123,10 +123,16 @@ namespace ALVERIX.SolvaZo.Core
             // Settings are copied before deletion because the source importer is needed; sources
             // are removed on a further delay after materials are repointed.
             CopyImportSettings(srcTexturePaths, destTexturePaths);
-            ReplaceTextures(materialPaths, srcTexturePaths, destTexturePaths);
+            var allMaterialPaths = materialPaths
+                .Union(AssetDatabase.FindAssets("t:Material")
+                    .Select(x => AssetDatabase.GUIDToAssetPath(x))
+                    .Where(x => Path.GetExtension(x) == ".mat"))
+                .ToArray();
+            ReplaceTextures(allMaterialPaths, srcTexturePaths, destTexturePaths);
 
             EditorApplication.delayCall = () =>
                 srcTexturePaths
+                    .Where((x, index) => !string.IsNullOrEmpty(destTexturePaths[index]))
                     .ToList()
                     .ForEach(x => AssetDatabase.DeleteAsset(x));
         }
@@ -196,8 +202,10 @@ namespace ALVERIX.SolvaZo.Core
             if (srcImporter == null)
                 throw new ArgumentException();
 
-            // An empty destination path from a skipped texture has no importer and throws here,
-            // stopping the rest of the copy and the material update.
+            // A skipped texture has an empty destination path and nothing to copy.
+            if (string.IsNullOrEmpty(destTexturePath))
+                return;
+
             if (destImporter == null)
                 throw new ArgumentException();
 
@@ -214,6 +222,7 @@ namespace ALVERIX.SolvaZo.Core
             destImporter.SetPlatformTextureSettings(@default);
             destImporter.SetPlatformTextureSettings(standalone);
             destImporter.SetPlatformTextureSettings(android);
+            destImporter.SaveAndReimport();
         }
 
         static void ReplaceTextures(string[] materialPaths, string[] srcTexturePaths, string[] destTexturePaths)
