@@ -26,8 +26,8 @@ namespace ALVERIX.SolvaZo.Core
     }
 
     /// <summary>
-    /// Builds an absolute path with the platform's separators; other OS families get an empty
-    /// string.
+    /// Builds an absolute path with the platform's separators; other OS families use forward
+    /// slashes.
     /// </summary>
     private static string GetFullPath(Texture2D texture)
     {
@@ -37,10 +37,9 @@ namespace ALVERIX.SolvaZo.Core
           var assetPath1 = AssetDatabase.GetAssetPath(texture);
           return Path.Combine(Directory.GetCurrentDirectory(), assetPath1).Replace("/", "\\");
         case OperatingSystemFamily.MacOSX:
+        default:
           var assetPath2 = AssetDatabase.GetAssetPath(texture);
           return Path.Combine(Directory.GetCurrentDirectory(), assetPath2).Replace("\\", "/");
-        default:
-          return string.Empty;
       }
     }
 
@@ -61,6 +60,7 @@ namespace ALVERIX.SolvaZo.Core
         // テクスチャ変更権限付与
         bool isReadable = importer.isReadable;
         importer.isReadable = true;
+        importer.SaveAndReimport();
         Texture2D source =
           new Texture2D(texture.width, texture.height, 
             importer.DoesSourceTextureHaveAlpha() ? TextureFormat.RGBA32 : TextureFormat.RGB24, false);
@@ -125,6 +125,7 @@ namespace ALVERIX.SolvaZo.Core
 
         // テクスチャ変更権限を戻す
         importer.isReadable = isReadable;
+        importer.SaveAndReimport();
         using FileStream fileStream = File.Open(exportPath, FileMode.Create);
         using BinaryWriter binary = new BinaryWriter(fileStream);
         // Returning here skips the unscaled copy below.
