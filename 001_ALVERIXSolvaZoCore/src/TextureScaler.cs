@@ -19,7 +19,8 @@ namespace ALVERIX.SolvaZo.Core
 
       FilterMode filterMode = original.filterMode;
       original.filterMode = mode ?? original.filterMode;
-      original.Apply();
+      if (original.isReadable)
+        original.Apply();
 
       RenderTexture temporary = RenderTexture.GetTemporary(newWidth, newHeight);
       // ReadPixels reads from the active render texture, so it is set before the read and cleared
@@ -36,7 +37,8 @@ namespace ALVERIX.SolvaZo.Core
       RenderTexture.active = (RenderTexture) null;
       RenderTexture.ReleaseTemporary(temporary);
       original.filterMode = filterMode;
-      original.Apply();
+      if (original.isReadable)
+        original.Apply();
       return texture2D;
     }
   }
