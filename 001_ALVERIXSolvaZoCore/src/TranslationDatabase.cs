@@ -114,12 +114,13 @@ namespace ALVERIX.SolvaZo.Core
         public static void createLangAsset(TextAsset importedCSV)
         {
             // Naive CSV parsing: quoted commas are not supported. Row 0 is the header, with a key
-            // column followed by one column per language. A trailing newline adds a one-cell row,
-            // which fails at csvDatas[j][i].
+            // column followed by one column per language. Blank lines, such as the one left by a
+            // trailing newline, are skipped.
             var lines = importedCSV.text.Split('\n');
             var csvDatas = new List<string[]>();
             for (int i = 0; i < lines.Length; i++)
             {
+                if (string.IsNullOrWhiteSpace(lines[i])) continue;
                 var splits = lines[i].Split(',');
                 csvDatas.Add(splits);
             }
