@@ -51,6 +51,11 @@ namespace ALVERIX.SolvaZo.Core
                 LocalizedMenuItemsLoader.InitializeCustomMenuItemsAtLoggedInState();
             }
 
+            if (prevEditor != null)
+            {
+                prevEditor.OnInspectorGUI();
+            }
+
             // Nothing in this method edits the SerializedObject; the language is saved by
             // SetLanguage instead.
             so.ApplyModifiedProperties();
