@@ -53,8 +53,11 @@ namespace ALVERIX.SolvaZo.Core
     private static void LoadPackageVersionInfo() =>
       _oldVersion = PlayerPrefs.GetString(VERSION_PATH, "0.0.0");
 
-    private static void WritePackageVersionInfo(string newVersion) =>
+    private static void WritePackageVersionInfo(string newVersion)
+    {
+      _oldVersion = newVersion;
       PlayerPrefs.SetString(VERSION_PATH, newVersion);
+    }
 
     private static void LoadPackageInfo()
     {
@@ -74,7 +77,7 @@ namespace ALVERIX.SolvaZo.Core
       if (DISPLAY_NAME != packageInfo.displayName || PACKAGE_NAME != packageInfo.name)
         return;
 
-      // _oldVersion is never reassigned, so this compares against the value loaded at startup.
+      // _oldVersion tracks the last stored version, so this compares against it.
       if (ThrowEvent(packageInfo.version, _oldVersion))
       {
         WritePackageVersionInfo(packageInfo.version);
@@ -97,7 +100,7 @@ namespace ALVERIX.SolvaZo.Core
       foreach (Assembly assembly in AppDomain.CurrentDomain.GetAssemblies())
       {
         // Scans every static method of every loaded type, so cost grows with loaded assemblies.
-        foreach (Type type in assembly.GetTypes())
+        foreach (Type type in GetLoadableTypes(assembly))
         {
           foreach (MethodInfo method in type.GetMethods(BindingFlags.Static
                                                         | BindingFlags.NonPublic |
@@ -119,6 +122,18 @@ namespace ALVERIX.SolvaZo.Core
         }
       }
       return true;
+    }
+
+    private static Type[] GetLoadableTypes(Assembly assembly)
+    {
+      try
+      {
+        return assembly.GetTypes();
+      }
+      catch (ReflectionTypeLoadException ex)
+      {
+        return Array.FindAll(ex.Types, t => t != null);
+      }
     }
 
     public void OnPackageRemoved(PackageInfo packageInfo)
