@@ -122,7 +122,6 @@ namespace ALVERIX.SolvaZo.Builder.Components
         {
             // Root motion is used only when both this flag and the Animator's own flag are on.
             if( !UseRootMotion || !_animtor.applyRootMotion ) return;
-            _animtor.ApplyBuiltinRootMotion();
 
             // Slerping from identity scales the turn by RotateFix.
             transform.rotation *= Quaternion.Slerp( Quaternion.identity , _animtor.deltaRotation , RotateFix );
