@@ -262,6 +262,7 @@ namespace ALVERIX.SolvaZo.Builder.Components
             var isReadable = importer.isReadable;
 
             importer.isReadable = true;
+            importer.SaveAndReimport();
 
             // Pixels are copied into a new uncompressed texture so scaling and EncodeToPNG work on
             // it; alpha is kept only when the source has it.
@@ -296,6 +297,7 @@ namespace ALVERIX.SolvaZo.Builder.Components
             }
 
             importer.isReadable = isReadable;
+            importer.SaveAndReimport();
 
             // FileMode.Create truncates an existing file, so a smaller PNG leaves no stale bytes.
             using (var fs = File.Open(exportPath, FileMode.Create))
