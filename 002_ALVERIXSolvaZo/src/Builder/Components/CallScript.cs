@@ -72,6 +72,8 @@ namespace ALVERIX.SolvaZo.Builder.Components
             Rect txt_sarg = new Rect(rect.x, rect.y + 100, rect.width, 18);
 
             EditorGUI.LabelField(label_rect1, TranslationDatabase.GetTranslation("HEOActionLabel_CallScript"));
+            int storedIndex = Array.IndexOf(this.categoryOptions, category);
+            if (storedIndex >= 0) this.categoryIndex = storedIndex;
 
             categoryIndex =
                 EditorGUI.Popup(txt_rect1, "Category", this.categoryIndex, this.categorylabels);
@@ -88,6 +90,13 @@ namespace ALVERIX.SolvaZo.Builder.Components
                     : "HEOAction_ItemName"),
             name);
 
+            if (componentName == null && functionName == null && stringArg == null && !string.IsNullOrEmpty(text))
+            {
+                string[] parts = text.Split(new[] { ',' }, 3);
+                componentName = parts[0];
+                functionName = parts.Length > 1 ? parts[1] : "";
+                stringArg = parts.Length > 2 ? parts[2] : "";
+            }
             componentName = EditorGUI.TextField(txt_component, TranslationDatabase.GetTranslation("HEOAction_ComponentName"), componentName);
             functionName = EditorGUI.TextField(txt_function, TranslationDatabase.GetTranslation("HEOAction_FunctionName"), functionName);
             stringArg = EditorGUI.TextField(txt_sarg, TranslationDatabase.GetTranslation("HEOAction_StringArgument"), stringArg);
