@@ -70,6 +70,8 @@ namespace ALVERIX.SolvaZo.Builder.Components
 
             EditorGUI.LabelField(label_rect1, TranslationDatabase.GetTranslation("HEOActionLabel_CallScript"));
 
+            int storedIndex = Array.IndexOf(this.categoryOptions, category);
+            if (storedIndex >= 0) categoryIndex = storedIndex;
             categoryIndex =
                 EditorGUI.Popup(txt_rect1, "Category", this.categoryIndex, this.categorylabels);
             category = this.categoryOptions[this.categoryIndex];
@@ -79,6 +81,13 @@ namespace ALVERIX.SolvaZo.Builder.Components
                 "HEOAction_ItemName"),
             name);
 
+            if (componentName == null && functionName == null && stringArg == null && !string.IsNullOrEmpty(text))
+            {
+                string[] parts = text.Split(new[] { ',' }, 3);
+                componentName = parts[0];
+                functionName = parts.Length > 1 ? parts[1] : "";
+                stringArg = parts.Length > 2 ? parts[2] : "";
+            }
             componentName = EditorGUI.TextField(txt_component, TranslationDatabase.GetTranslation("HEOAction_ComponentName"), componentName);
             functionName = EditorGUI.TextField(txt_function, TranslationDatabase.GetTranslation("HEOAction_FunctionName"), functionName);
             stringArg = EditorGUI.TextField(txt_sarg, TranslationDatabase.GetTranslation("HEOAction_StringArgument"), stringArg);
