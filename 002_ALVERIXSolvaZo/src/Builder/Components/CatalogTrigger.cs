@@ -30,9 +30,10 @@ namespace ALVERIX.SolvaZo.Builder.Components
 
         public CatalogTrigger.CatalogContents catalog = new CatalogTrigger.CatalogContents();
         /// <summary>
-        /// This list is not marked SerializeReference, unlike action lists elsewhere, so Unity does
-        /// not keep the concrete action types here.
+        /// This list is marked SerializeReference, like action lists elsewhere, so Unity
+        /// keeps the concrete action types here.
         /// </summary>
+        [SerializeReference]
         public List<IAction> actions = new List<IAction>();
     }
 }
