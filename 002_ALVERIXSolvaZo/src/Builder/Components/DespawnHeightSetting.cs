@@ -128,12 +128,11 @@ namespace ALVERIX.SolvaZo.Builder.Components
                 {
                     string path = Path.Combine(PathManager.GetGizmosPath, "DespawnHeightSettingMat.mat");
                     var mat = AssetDatabase.LoadAssetAtPath<Material>(path);
-                    s_despawnHeightMaterial = mat;
+                    if (mat != null) s_despawnHeightMaterial = Instantiate(mat);
                 }
-                // Returns a new copy on each call, so each gizmo draw leaves its own material
-                // instance instead of changing the shared asset; if the asset failed to load,
-                // Instantiate throws before the null check in OnDrawGizmos runs.
-                return Instantiate(s_despawnHeightMaterial);
+                // Returns one cached copy, so gizmo draws change that material instance
+                // instead of the shared asset; if the asset failed to load, null is returned.
+                return s_despawnHeightMaterial;
             }
         }
         
