@@ -204,9 +204,8 @@ namespace ALVERIX.SolvaZo.Builder.Components
 
         public IAction clone()
         {
-            // nodename is copied first. The targetNode setter then overwrites it with the node's
-            // name when a node is set, or with "" when none is set.
-            DisableClickableNode tmp = new DisableClickableNode() { nodename = nodename, target = target, targetNode = targetNode };
+            // targetNode is copied first, so the stored nodename assigned after it is kept.
+            DisableClickableNode tmp = new DisableClickableNode() { target = target, targetNode = targetNode, name = _name, nodename = _nodename, targetNodeInString = targetNodeInString, SelectMode = SelectMode };
             return tmp;
         }
     }
