@@ -200,9 +200,8 @@ namespace ALVERIX.SolvaZo.Builder.Components
 
         public IAction clone()
         {
-            // nodename is set first. It is then overwritten by the targetNode setter, which uses
-            // the node's name, or "" when there is no node.
-            DisableCollider tmp = new DisableCollider() { nodename = nodename, target = target, targetNode = targetNode };
+            // The targetNode setter replaces nodename, so the stored name is copied after it.
+            DisableCollider tmp = new DisableCollider() { target = target, targetNode = targetNode, _nodename = _nodename, _name = _name, targetNodeInString = targetNodeInString, SelectMode = SelectMode };
             return tmp;
         }
     }
