@@ -161,11 +161,22 @@ namespace ALVERIX.SolvaZo.Builder.Components
             Handles.EndGUI();
         }
 
+        private RenderTexture _previewTexture;
+
+        void OnDestroy()
+        {
+            if (_previewTexture != null) DestroyImmediate(_previewTexture);
+        }
+
         RenderTexture GetCameraPreview(UnityEngine.Camera camera)
         {
-            // A new 256x144 texture with a 16-bit depth buffer is created on every draw and is not
-            // released here.
-            var renderTexture = new RenderTexture((int)s_cameraWidth, (int)s_cameraHeight, 16);
+            // A 256x144 texture with a 16-bit depth buffer is created once and reused on every
+            // draw.
+            if (_previewTexture == null)
+            {
+                _previewTexture = new RenderTexture((int)s_cameraWidth, (int)s_cameraHeight, 16);
+            }
+            var renderTexture = _previewTexture;
             camera.targetTexture = renderTexture;
             camera.Render();
             // The target texture is cleared after rendering, so the camera goes back to rendering
