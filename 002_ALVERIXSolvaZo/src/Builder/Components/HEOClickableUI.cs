@@ -69,11 +69,12 @@ namespace ALVERIX.SolvaZo.Builder.Components
 
         public void SetClickableUI()
         {
-            // Only the center assignment depends on the TryGetComponent check. The size line runs
-            // regardless, and with no BoxCollider, coll is null.
+            // Both the center and size assignments depend on the TryGetComponent check.
             if (TryGetComponent<BoxCollider>(out BoxCollider coll))
+            {
                 clickableItems.Collider.Center = new float[] { coll.center.x, coll.center.y, coll.center.z };
-            clickableItems.Collider.Size = new float[] { coll.size.x, coll.size.y, coll.size.z };
+                clickableItems.Collider.Size = new float[] { coll.size.x, coll.size.y, coll.size.z };
+            }
             clickableItems.Name = gameObject.name;
             // The image list is rebuilt from scratch on every call, so entries are never
             // duplicated across exports.
