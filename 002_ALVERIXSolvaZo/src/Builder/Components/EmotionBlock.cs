@@ -40,7 +40,7 @@ namespace ALVERIX.SolvaZo.Builder.Components
             filename = setting.isDirWorldName ? PathManager.GeneratePath(hem, setting.worldname) : PathManager.GeneratePath(hem);
             if (!isUseAction)
             {
-                actions = new List<IAction>();
+                if (actions != null) actions.Clear(); else actions = new List<IAction>();
             }
         }
 

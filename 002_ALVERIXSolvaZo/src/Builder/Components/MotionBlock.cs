@@ -110,7 +110,14 @@ namespace ALVERIX.SolvaZo.Builder.Components
             // hidden. The isUpload argument is not read here.
             if (!isUseAction)
             {
-                actions = new List<IAction>();
+                if (actions != null)
+                {
+                    actions.Clear();
+                }
+                else
+                {
+                    actions = new List<IAction>();
+                }
             }
         }
         
