@@ -281,6 +281,7 @@ namespace ALVERIX.SolvaZo.Builder.Components
             // GetPixels needs a readable texture; the original flag is saved here and restored
             // after copying.
             textureImporter.isReadable = true;
+            if (!isReadable) textureImporter.SaveAndReimport();
 
             //まずはPOW解除のために一時テクスチャを作ります.
             //作ったこと無いフォーマットだとエラー出るかも
@@ -314,9 +315,10 @@ namespace ALVERIX.SolvaZo.Builder.Components
             {
                 tmp = TextureScaler.Scale(tmp, width, height);
             }
-            // The importer flag is put back before writing the file; only the importer property is
-            // changed, no reimport is started here.
+            // The importer flag is put back before writing the file, and the texture is reimported
+            // when the flag was changed.
             textureImporter.isReadable = isReadable;
+            if (!isReadable) textureImporter.SaveAndReimport();
 
             using (FileStream fs = File.Open(exportPath, FileMode.Create))
             {
