@@ -8,6 +8,7 @@ using ALVERIX.SolvaZo.Core;
 namespace ALVERIX.SolvaZo.Builder.Components
 {
     [System.Serializable]
+    [Overrides(20, "DorwLayoutSerializedObject", PropertyHeight = 20, SerializedMethodName = "DrowLayoutSerializedObject")]
     public class AudioOverrides : IOverRides, IExportable
     {
         /// <summary>
@@ -20,6 +21,11 @@ namespace ALVERIX.SolvaZo.Builder.Components
 
         [JsonIgnore]
         public int PropertyHeight => 20;
+
+        public static void DrowLayoutSerializedObject(SerializedProperty prop, Rect rect, bool isActive, bool isFocused)
+        {
+            new AudioOverrides().DrowLayoutSerializedObject(prop, rect, isActive, isFocused, null);
+        }
 
         public void DrowLayoutSerializedObject(SerializedProperty prop, Rect rect, bool isActive, bool isFocused, IOverRides content)
         {

@@ -300,7 +300,7 @@ namespace ALVERIX.SolvaZo.Builder.Components
 #if UNITY_EDITOR
 
     [Serializable]
-    [Overrides(20, "DorwLayoutSerializedObject", PropertyHeight = 80)]
+    [Overrides(20, "DorwLayoutSerializedObject", PropertyHeight = 80, SerializedMethodName = "DrowLayoutSerializedObject")]
     public class PlaneOverrides : IOverRides, IExportable
     {
         public string type = "texture";
@@ -310,6 +310,12 @@ namespace ALVERIX.SolvaZo.Builder.Components
         public string filename = "";
 
         [JsonIgnore] public int PropertyHeight => 80;
+
+        public static void DrowLayoutSerializedObject(SerializedProperty prop, Rect rect, bool isActive,
+            bool isFocused)
+        {
+            new PlaneOverrides().DrowLayoutSerializedObject(prop, rect, isActive, isFocused, null);
+        }
 
         public void DrowLayoutSerializedObject(SerializedProperty prop, Rect rect, bool isActive,
             bool isFocused,
@@ -380,6 +386,7 @@ namespace ALVERIX.SolvaZo.Builder.Components
     }
 
     [Serializable]
+    [Overrides(20, "DorwLayoutSerializedObject", PropertyHeight = 20, SerializedMethodName = "DrowLayoutSerializedObject")]
     public class VideoOverrides : IOverRides, IExportable
     {
         public string type = "video";
@@ -389,6 +396,12 @@ namespace ALVERIX.SolvaZo.Builder.Components
         public string filename = "";
 
         [JsonIgnore] public int PropertyHeight => 20;
+
+        public static void DrowLayoutSerializedObject(SerializedProperty prop, Rect rect, bool isActive,
+            bool isFocused)
+        {
+            new VideoOverrides().DrowLayoutSerializedObject(prop, rect, isActive, isFocused, null);
+        }
 
         public void DrowLayoutSerializedObject(SerializedProperty prop, Rect rect, bool isActive,
             bool isFocused,
