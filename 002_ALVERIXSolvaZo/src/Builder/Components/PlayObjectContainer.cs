@@ -187,7 +187,8 @@ namespace ALVERIX.SolvaZo.Builder.Components
                     // frame, once the controller is airborne.
                     _jumpAcc = JumpSpeed;
                     //アニメーション再生
-                    ObjectAnimator.SetTrigger("Jump");
+                    var animator = ObjectAnimator;
+                    if (animator != null) animator.SetTrigger("Jump");
                 }
                 else
                 {
