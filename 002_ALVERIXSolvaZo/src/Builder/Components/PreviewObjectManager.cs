@@ -2,7 +2,9 @@
 
 using System.Collections;
 using System.Collections.Generic;
+#if UNITY_EDITOR
 using UnityEditor;
+#endif
 using UnityEngine;
 using ALVERIX.SolvaZo.FileManagement;
 
@@ -62,6 +64,7 @@ namespace ALVERIX.SolvaZo.Builder.Components
             if (heo.AutoShowHEO) return;
             if (!heo.heoOrVrm) return;
 
+#if UNITY_EDITOR
             var preview = new HEOPreview(true);
 
             var parent = preview.CreateParentObject(transform, heo.name, HideFlags.None);
@@ -71,6 +74,7 @@ namespace ALVERIX.SolvaZo.Builder.Components
             string path = AssetDatabase.GetAssetPath(heo.heoOrVrm);
 
             preview.ReadHEOFile(parent, path);
+#endif
         }
 
         private void SetActivityPreview(HEOActivity activity)
