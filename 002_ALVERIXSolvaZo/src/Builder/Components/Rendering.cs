@@ -69,15 +69,18 @@ namespace ALVERIX.SolvaZo.Builder.Components
 
         /// <summary>
         /// The three top-level arrays are assigned by reference, so the clone and the source share
-        /// them: writing lightdir[0] on one changes both. Fields not listed, such as
-        /// lightintensity, lightmapintensity, shadowTypeIndex, ssao and tonemap, keep the values
-        /// from a fresh constructor.
+        /// them: writing lightdir[0] on one changes both. The other settings, including
+        /// lightintensity, lightmapintensity, shadowTypeIndex, ssao and tonemap, are copied too,
+        /// with ssao, tonemap and dof as separate instances.
         /// </summary>
         public Rendering Clone()
         {
             return new Rendering()
             {
                 pbr = this.pbr,
+                lightintensity = this.lightintensity,
+                lightmapintensity = this.lightmapintensity,
+                shadowTypeIndex = this.shadowTypeIndex,
                 lightdir = this.lightdir,
                 lightcolor = this.lightcolor,
                 bgcolor = this.bgcolor,
@@ -93,6 +96,11 @@ namespace ALVERIX.SolvaZo.Builder.Components
                 bloom = this.bloom.Clone(),
                 lightscattering = this.lightscattering.Clone(),
                 ibl = this.ibl.Clone(),
+                ssao = JsonConvert.DeserializeObject<SSAO>(JsonConvert.SerializeObject(this.ssao)),
+                tonemap = JsonConvert.DeserializeObject<ToneMap>(JsonConvert.SerializeObject(this.tonemap)),
+                dof = JsonConvert.DeserializeObject<DOF>(JsonConvert.SerializeObject(this.dof)),
+                mtoonuselightcolor = this.mtoonuselightcolor,
+                autolowresfpsthreshold = this.autolowresfpsthreshold,
             };
         }
 
