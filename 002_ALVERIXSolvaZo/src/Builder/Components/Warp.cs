@@ -140,14 +140,16 @@ namespace ALVERIX.SolvaZo.Builder.Components
         }
 
         /// <summary>
-        /// Only the target is copied, so a clone of an action in number mode starts with zero
-        /// position and zero rotation.
+        /// The target, the mode and the stored position and rotation are copied.
         /// </summary>
         public IAction clone()
         {
             var action = new Warp
             {
-                target = this.target
+                target = this.target,
+                target_mode = this.target_mode,
+                _posInEditor = this._posInEditor,
+                _rotateInEditor = this._rotateInEditor
             };
             return action;
         }
