@@ -48,8 +48,9 @@ namespace ALVERIX.SolvaZo.Builder.Components
                 {
                     dalnevikCloudSetting.AddComponent<DalnevikCloudSetting>();
                 }
-                // Reuses any existing object named World, so an existing World object is
+                // Reuses any existing object named World; only a newly created World object is
                 // registered for undo along with the created objects.
+                var worldExisted = GameObject.Find("World") != null;
                 var world = GetOrCreate<HEOField>("World");
                 var realSetting = dalnevikCloudSetting.GetComponent<DalnevikCloudSetting>();
                 var baseSetting = CreateAddEssentialSceneObject<BaseSetting>("BasicSettings", dalnevikCloudSetting, false);
@@ -69,7 +70,7 @@ namespace ALVERIX.SolvaZo.Builder.Components
                 Undo.RegisterCreatedObjectUndo(heoDespawn, CREATE_DALNEVIK_CLOUD_SETTING);
                 
                 Undo.RegisterCreatedObjectUndo(dalnevikCloudSetting, CREATE_DALNEVIK_CLOUD_SETTING);
-                Undo.RegisterCreatedObjectUndo(world, CREATE_DALNEVIK_CLOUD_SETTING);
+                if (!worldExisted) Undo.RegisterCreatedObjectUndo(world, CREATE_DALNEVIK_CLOUD_SETTING);
 
                 Undo.RegisterCreatedObjectUndo(dalnevikCloudSetting, CREATE_DALNEVIK_CLOUD_SETTING);
                 Undo.RegisterCreatedObjectUndo(baseSetting, CREATE_DALNEVIK_CLOUD_SETTING);
@@ -118,11 +119,11 @@ namespace ALVERIX.SolvaZo.Builder.Components
                 // where only the component goes.
                 if (heoObj.gameObject != despawnHeightSetting.gameObject)
                 {
-                    UnityEngine.Object.DestroyImmediate(heoObj.gameObject);
+                    Undo.DestroyObjectImmediate(heoObj.gameObject);
                 }
                 else
                 {
-                    UnityEngine.Object.DestroyImmediate(heoObj);
+                    Undo.DestroyObjectImmediate(heoObj);
                 }
             }
 
@@ -160,11 +161,11 @@ namespace ALVERIX.SolvaZo.Builder.Components
 
                 if (heoObj.gameObject != playerSetting.gameObject)
                 {
-                    UnityEngine.Object.DestroyImmediate(heoObj.gameObject);
+                    Undo.DestroyObjectImmediate(heoObj.gameObject);
                 }
                 else
                 {
-                    UnityEngine.Object.DestroyImmediate(heoObj);
+                    Undo.DestroyObjectImmediate(heoObj);
                 }
             }
             
@@ -281,7 +282,7 @@ namespace ALVERIX.SolvaZo.Builder.Components
                 
                 // The legacy world object is removed only after every value has been copied from
                 // it.
-                UnityEngine.Object.DestroyImmediate(worldSetting.gameObject);
+                Undo.DestroyObjectImmediate(worldSetting.gameObject);
                                                 
                 // Unsubscribes after the first successful migration, while the scene-opened hook
                 // stays attached.
