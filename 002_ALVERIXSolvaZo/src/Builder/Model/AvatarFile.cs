@@ -205,6 +205,7 @@ namespace ALVERIX.SolvaZo.Builder.Model
             // Readability is forced on so the pixels can be read, then restored at the end so the
             // importer setting is left as it was.
             textureImporter.isReadable = true;
+            textureImporter.SaveAndReimport();
 
             // RGB24 drops the alpha channel, so ARGB32 is used only when the source actually has
             // alpha.
@@ -234,6 +235,7 @@ namespace ALVERIX.SolvaZo.Builder.Model
             }
 
             textureImporter.isReadable = isReadable;
+            textureImporter.SaveAndReimport();
 
             // FileMode.Create truncates an existing file, so re-exporting replaces the previous
             // thumbnail.
@@ -250,9 +252,9 @@ namespace ALVERIX.SolvaZo.Builder.Model
         /// <summary>
         /// These fields are set only by the constructor. The properties expose them read-only.
         /// </summary>
-        [SerializeField] private readonly string _label;
-        [SerializeField] private readonly string _name;
-        [SerializeField] private readonly string _nameEn;
+        [SerializeField] private string _label;
+        [SerializeField] private string _name;
+        [SerializeField] private string _nameEn;
 
         public string Label
         {
