@@ -44,12 +44,12 @@ namespace ALVERIX.SolvaZo.Builder.Model
         }
         
         /// <summary>
-        /// Always drops the last element, not the selected one, and applies at once so the change
-        /// is saved.
+        /// Drops the selected element and applies at once so the change is saved.
         /// </summary>
         private static void OnRemove(ReorderableList list)
         {
-            list.serializedProperty.arraySize--;
+            list.serializedProperty.DeleteArrayElementAtIndex(list.index);
+            if (list.index >= list.serializedProperty.arraySize) list.index = list.serializedProperty.arraySize - 1;
             list.serializedProperty.serializedObject.ApplyModifiedProperties();
         }
         
