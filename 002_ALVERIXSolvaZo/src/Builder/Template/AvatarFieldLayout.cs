@@ -32,6 +32,7 @@ namespace ALVERIX.SolvaZo.Builder.Template
                 avatars.RemoveAt(avatars.Count - 1);
             }
             EditorGUI.EndDisabledGroup();
+            EditorGUILayout.EndHorizontal();
         }
     }
 }
