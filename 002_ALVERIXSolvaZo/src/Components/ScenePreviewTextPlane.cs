@@ -214,17 +214,17 @@ namespace ALVERIX.SolvaZo.Components
                     if (!_font.GetCharacterInfo(data.Text[i], out var info)) continue;
                     range += info.advance / rate;
                     // When the running width exceeds 1, a break is inserted before this character
-                    // and width resets.
+                    // and width restarts from this character.
                     if (range > 1f)
                     {
                         // Offset by earlier insertions because indexes come from the unmodified
                         // text.
                         str = str.Insert(i + inserted, "\n");
                         inserted++;
-                        range = 0f;
+                        range = info.advance / rate + data.CharaSpace;
                         continue;
                     }
-                    // Spacing is added only after a character that stayed on its row.
+                    // Spacing follows each character, including one moved to a new row.
                     range += data.CharaSpace;
                 }
             }
