@@ -46,8 +46,9 @@ public static class GUIExtention
         string pickedFilePath = string.Empty;
         using (new EditorGUILayout.HorizontalScope())
         {
+            bool changed = false;
             pickedFilePath = EditorGUILayout.TextField(label, filePath);
-            if (GUIExtention.ChangelessButton(new GUIContent(""), GUILayout.Width(BUTTON_WIDTH)))
+            if (GUIExtention.ChangelessButton(() => changed = true, new GUIContent(""), GUILayout.Width(BUTTON_WIDTH)))
             {
                 // The panel opens at the typed path when that file exists and at the project
                 // Assets folder otherwise.
@@ -59,6 +60,7 @@ public static class GUIExtention
                     pickedFilePath = folderPath;
                 }
             }
+            if (changed) GUI.changed = true;
         }
         return pickedFilePath;
     }
@@ -70,9 +72,11 @@ public static class GUIExtention
         var contentRect = new Rect(labelRect.xMax + EditorGUIUtility.standardVerticalSpacing, rect.y, rect.width - labelRect.width - BUTTON_WIDTH - EditorGUIUtility.standardVerticalSpacing, rect.height);
         var buttonRect = new Rect(contentRect.xMax + EditorGUIUtility.standardVerticalSpacing, rect.y, BUTTON_WIDTH - EditorGUIUtility.standardVerticalSpacing, rect.height);
 
-        // Only buttonRect is used below; the text field is still laid out by auto-layout.
-        string pickedFilePath = EditorGUILayout.TextField(label, filePath);
-        if (GUIExtention.ChangelessButton(buttonRect))
+        // The label, text field and button are drawn in their computed rects.
+        bool changed = false;
+        EditorGUI.LabelField(labelRect, label);
+        string pickedFilePath = EditorGUI.TextField(contentRect, filePath);
+        if (GUIExtention.ChangelessButton(buttonRect, () => changed = true))
         {
             string folderPath = System.IO.File.Exists(pickedFilePath) ? pickedFilePath : Application.dataPath;
             folderPath = EditorUtility.OpenFilePanel(title, folderPath, ext);
@@ -81,6 +85,7 @@ public static class GUIExtention
                 pickedFilePath = folderPath;
             }
         }
+        if (changed) GUI.changed = true;
         return pickedFilePath;
     }
     public static void DrawLimitedIntProperty(SerializedObject serializedObject, string propertyName, string tranlateName, int min = int.MinValue, int max = int.MaxValue)
