@@ -159,10 +159,10 @@ namespace ALVERIX.SolvaZo.UI
                         {
                             var tempPath = AssetDatabase.GetAssetPath(script);
                             // Stores a path relative to the JSON folder, e.g. root "Assets/A" and
-                            // "Assets/A/s/x.hs" give "./s/x.hs". This assumes the script sits
-                            // under that folder.
+                            // "Assets/A/s/x.hs" give "./s/x.hs". A script outside that folder
+                            // gets a path that steps up with "../".
                             temp.scripts[i] =
-                                "./" + tempPath[(root.Length + 1)..].Replace("\\", "/");
+                                "./" + Path.GetRelativePath(root, tempPath).Replace("\\", "/");
                         }
                     }
 
@@ -202,7 +202,7 @@ namespace ALVERIX.SolvaZo.UI
                         {
                             // Every "./" is removed, not only a leading one. Paths that don't
                             // resolve load as null entries.
-                            var hs = temp.scripts[i].Replace("./", "");
+                            var hs = (temp.scripts[i] ?? "").Replace("./", "");
                             var obj = AssetDatabase.LoadAssetAtPath<TextAsset>(Path.Combine(root, hs));
                             heliProp.InsertArrayElementAtIndex(i);
                             heliProp.GetArrayElementAtIndex(i).objectReferenceValue = obj;
@@ -345,7 +345,10 @@ namespace ALVERIX.SolvaZo.UI
                 InitialzeMotionList(out _motionList, _serObj, "Motions");
             }
 
-            _serObj.FindProperty("ScenePreview").boolValue = true;
+            if (_serObj.FindProperty("IsEditting").boolValue)
+            {
+                _serObj.FindProperty("ScenePreview").boolValue = true;
+            }
         }
         /// <summary>
         /// Saves textures that have no asset path as PNGs under Assets and repoints the materials
