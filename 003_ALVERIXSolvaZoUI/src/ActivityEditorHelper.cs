@@ -62,8 +62,8 @@ namespace ALVERIX.SolvaZo.UI
                 var exporter = copiedPreviewObjRoot.AddComponent<VKCActivityExporter>();
                 exporter.ReadPathFromJson(activity.json);
                 // Scripts already read from the JSON come first, followed by the non-null
-                // inspector scripts.
-                exporter.scripts = exporter.scripts.Concat(activity.HeliScripts.Where(t => t != null)).ToList();
+                // inspector scripts not already listed.
+                exporter.scripts = exporter.scripts.Concat(activity.HeliScripts.Where(t => t != null)).Distinct().ToList();
                 exporter.motions = activity.Motions.Where(t => t.hem != null).ToList();
 
                 ActivityPathHelper.CurrentExporter = exporter;
