@@ -42,6 +42,7 @@ namespace ALVERIX.SolvaZo.UI
 
         bool _showAdvancedSettings = false;
         Vector2 _scrollPosition = Vector2.zero;
+        bool _isCreating = false;
 
         readonly int MARGIN = 30;
 
@@ -144,9 +145,9 @@ namespace ALVERIX.SolvaZo.UI
             }
             EditorGUILayout.Space();
 
-            // Disables the create button until the form passes validation. It is reset straight
-            // after the button, so later controls are not greyed out.
-            GUI.enabled = IsFormValid();
+            // Disables the create button until the form passes validation and while a creation is
+            // running. It is reset straight after the button, so later controls are not greyed out.
+            GUI.enabled = IsFormValid() && !_isCreating;
             if (GUILayout.Button(TranslationDatabase.GetTranslation("WorldUpload_AddWorld_CreateWorld"), GUILayout.Height(40)))
             {
                 CreateWorld();
@@ -490,6 +491,8 @@ namespace ALVERIX.SolvaZo.UI
         /// </summary>
         async void CreateWorld()
         {
+            if (_isCreating) return;
+            _isCreating = true;
             try
             {
                 // Indexes the live User.licenese array with the static index that ShowWindow or
@@ -566,6 +569,10 @@ namespace ALVERIX.SolvaZo.UI
             catch (Exception ex)
             {
                 EditorUtility.DisplayDialog("Error", "Create World Error: " + ex.Message, "OK");
+            }
+            finally
+            {
+                _isCreating = false;
             }
         }
 
