@@ -23,6 +23,7 @@ namespace ALVERIX.SolvaZo.UI
         private int _toolbarSelectedIndex = 0;
         private UnityEditorInternal.ReorderableList _motionList, _emotionList, _objectAvatarList;
         private int _itemSelectedIndex = -1;
+        private Object _listsSource;
         
         private ReorderableList _avatarFileList;
         private ReorderableList _dummyAvatarList;
@@ -160,6 +161,11 @@ namespace ALVERIX.SolvaZo.UI
                     // rest of the row height that elementHeightCallback reserved.
                     if (index == _itemSelectedIndex && itemProp.objectReferenceValue)
                     {
+                        if (_listsSource != itemProp.objectReferenceValue)
+                        {
+                            _avatarFileList.index = index;
+                            _avatarFileList.onSelectCallback(_avatarFileList);
+                        }
                         SerializedObject serObj = new SerializedObject(itemProp.objectReferenceValue);
                         var secRect = new Rect(
                             rect.x,
@@ -204,16 +210,16 @@ namespace ALVERIX.SolvaZo.UI
                 _itemSelectedIndex = list.index;
                 var itemProp = _avatarFileList.serializedProperty.GetArrayElementAtIndex(_itemSelectedIndex);
                 if (!itemProp.objectReferenceValue) return;
+                _listsSource = itemProp.objectReferenceValue;
                         
                 var serObj = new SerializedObject(itemProp.objectReferenceValue);
                         
                 MotionFieldLayout.InitialzeMotionList(out _motionList, serObj, "motions");
                 MotionFieldLayout.InitializeEmotionList(out _emotionList, serObj);
                 var objectOnAvatar = serObj.FindProperty("objectOnAvatars");
-                // The sub-list is bound to this inspector's serializedObject, but the element
-                // callbacks read from and write to serObj, the avatar file's own SerializedObject
-                // captured here.
-                _objectAvatarList = new ReorderableList(serializedObject, objectOnAvatar)
+                // The sub-list and its element callbacks are bound to serObj, the avatar file's
+                // own SerializedObject captured here.
+                _objectAvatarList = new ReorderableList(serObj, objectOnAvatar)
                 {
                     drawElementCallback = (rect, index, isActive, isFocused) =>
                     {
@@ -283,7 +289,7 @@ namespace ALVERIX.SolvaZo.UI
                         if (asset is TextAsset asset1)
                         {
                             heoProp.objectReferenceValue = asset1;
-                            serializedObject.ApplyModifiedProperties();
+                            heoProp.serializedObject.ApplyModifiedProperties();
                         }
                     });
                 }
@@ -309,7 +315,7 @@ namespace ALVERIX.SolvaZo.UI
                         if (asset is TextAsset asset1)
                         {
                             hepProp.objectReferenceValue = asset1;
-                            serializedObject.ApplyModifiedProperties();
+                            hepProp.serializedObject.ApplyModifiedProperties();
                         }
                     });
                 }
@@ -353,7 +359,7 @@ namespace ALVERIX.SolvaZo.UI
 
             if (EditorGUI.EndChangeCheck())
             {
-                serializedObject.ApplyModifiedProperties();
+                cachedSerializedObject.ApplyModifiedProperties();
             }
         }
 
