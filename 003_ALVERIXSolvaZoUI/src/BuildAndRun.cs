@@ -222,6 +222,7 @@ namespace ALVERIX.SolvaZo.UI
 			string root = PathManager.GetReleaseFolderPath;
 
 			var worldSetting = UnityEngine.Object.FindObjectOfType<ComponentsWorldSetting>();
+			bool stagesCompleted = false;
 
 			try
 			{
@@ -342,6 +343,7 @@ namespace ALVERIX.SolvaZo.UI
 				{
 					await queues.Dequeue()();
 				}
+				stagesCompleted = true;
 
 				// A one-second pause happens before the build is counted as succeeded.
 				await Task.Delay(1000);
@@ -360,9 +362,9 @@ namespace ALVERIX.SolvaZo.UI
 				EncryptedDataManager.SaveFile();
 
 				EditorUtility.ClearProgressBar();
-				// Success is read from the stage flags, so an exception thrown before the stages
-				// leaves the outcome to whatever the flags currently hold.
-				if (BuildProcessSystem.isBuildProcessSucceed && ExportProcessSystem.isExportProcessSucceed)
+				// Success is read from the stage flags, and only once the stages of this run have
+				// completed.
+				if (stagesCompleted && BuildProcessSystem.isBuildProcessSucceed && ExportProcessSystem.isExportProcessSucceed)
 				{
 					if (isLaunchServerInExported)
 					{
