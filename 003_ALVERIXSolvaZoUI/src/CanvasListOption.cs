@@ -3,6 +3,7 @@ using UnityEditor;
 
 namespace ALVERIX.SolvaZo.UI
 {
+	[InitializeOnLoad]
 	public class CanvasListOption : UnityEditor.Editor
 	{
 		static bool _isChecked = false;
