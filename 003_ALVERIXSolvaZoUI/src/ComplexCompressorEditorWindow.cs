@@ -327,13 +327,20 @@ namespace ALVERIX.SolvaZo.UI
         }
 
         /// <summary>
-        /// Only the sublist at the removed index is dropped; sublists of later items keep their old
-        /// keys while those items move down one place.
+        /// After the item is removed, the sublists are registered again so that each group's key
+        /// matches its new index.
         /// </summary>
         private void OnRemoveCallback(ReorderableList list)
         {
             _subLists.Remove(list.index);
             _items.RemoveAt(list.index);
+            _subLists.Clear();
+            for (var index = 0; index < _items.Count; index++)
+            {
+                if (!_items[index].isGroup) continue;
+
+                RegisterNewSublistById(index, _items[index].files);
+            }
         }
 
         private bool IsAllowedToStart()
