@@ -129,11 +129,13 @@ namespace ALVERIX.SolvaZo.UI
         }
 
         /// <summary>
-        /// Scenes are processed one after another. Each open replaces the current scene without
-        /// asking to save changes, and each compose is awaited before the next scene opens.
+        /// Scenes are processed one after another. The user is asked to save changes to the current
+        /// scene before the first open, and each compose is awaited before the next scene opens.
         /// </summary>
         private async void OpenAndExport()
         {
+            if (!EditorSceneManager.SaveCurrentModifiedScenesIfUserWantsTo())
+            { return; }
             for (var i = 0; i < sceneAssets.Count; i++)
             {
                 EditorSceneManager.OpenScene(AssetDatabase.GetAssetPath(sceneAssets[i]), OpenSceneMode.Single);
