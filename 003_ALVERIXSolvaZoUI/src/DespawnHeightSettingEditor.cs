@@ -30,9 +30,9 @@ namespace ALVERIX.SolvaZo.UI
             // runs just when that field was edited.
             EditorGUI.BeginChangeCheck();
 
-            setting.areaSize = EditorGUILayout.Vector2Field(TranslationDatabase.GetTranslation("HEODespawnHeight_AreaSize"), setting.areaSize);
-
             Undo.RecordObject(setting, "Set value");
+
+            setting.areaSize = EditorGUILayout.Vector2Field(TranslationDatabase.GetTranslation("HEODespawnHeight_AreaSize"), setting.areaSize);
 
             if (EditorGUI.EndChangeCheck())
             {
@@ -41,7 +41,9 @@ namespace ALVERIX.SolvaZo.UI
                 // all of them.
                 foreach (var s in targets.OfType<DespawnHeightSetting>())
                 {
+                    Undo.RecordObject(s, "Set value");
                     s.areaSize = setting.areaSize;
+                    EditorUtility.SetDirty(s);
                 }
             }
         }
