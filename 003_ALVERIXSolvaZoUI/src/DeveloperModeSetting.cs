@@ -46,9 +46,9 @@ namespace ALVERIX.SolvaZo.UI
                     if (GUILayout.Button(TranslationDatabase.GetTranslation("HEOPreferences_DeveloperMode_On")))
                     {
                         _isDeveloperMode = true;
-                        // Replaces the whole define list of the selected group with the single
-                        // symbol DeveloperMode. Other build target groups are not changed.
-                        PlayerSettings.SetScriptingDefineSymbolsForGroup(EditorUserBuildSettings.selectedBuildTargetGroup, string.Join(";", "DeveloperMode"));
+                        // Adds the symbol DeveloperMode to the define list of the selected group.
+                        // Other build target groups are not changed.
+                        CreateSymbol.AddSymbol("DeveloperMode");
                         // Triggers a recompile so that code under the new define list takes
                         // effect.
                         CompilationPipeline.RequestScriptCompilation();
@@ -59,8 +59,8 @@ namespace ALVERIX.SolvaZo.UI
                     if (GUILayout.Button(TranslationDatabase.GetTranslation("HEOPreferences_DeveloperMode_Off")))
                     {
                         _isDeveloperMode = false;
-                        // Sets the define list of the selected group to empty.
-                        PlayerSettings.SetScriptingDefineSymbolsForGroup(EditorUserBuildSettings.selectedBuildTargetGroup, string.Empty);
+                        // Removes the symbol DeveloperMode from the define list of the selected group.
+                        CreateSymbol.RemoveSymbol("DeveloperMode");
                         CompilationPipeline.RequestScriptCompilation();
                         SetBool(VKETCLOUD_DEVELOPER_MODE, _isDeveloperMode);
                     }
