@@ -38,7 +38,7 @@ namespace ALVERIX.SolvaZo.UI
                     EditorGUI.LabelField(rect, TranslationDatabase.GetTranslation("HEOWorldSttting_Avatars_DummyAvatar"));
                 },
                 onAddCallback = list => list.list.Add(new DummyAvatar(null)),
-                onRemoveCallback = list => list.list.RemoveAt(list.list.Count - 1)
+                onRemoveCallback = list => ReorderableList.defaultBehaviours.DoRemoveButton(list)
             };
 
             dummyavatarList.drawElementCallback =
@@ -96,7 +96,7 @@ namespace ALVERIX.SolvaZo.UI
                     EditorGUI.LabelField(rect, TranslationDatabase.GetTranslation("HEOWorldSttting_Avatars_DummyAvatar"));
                 },
                 onAddCallback = list => list.list.Add(new DummyAvatar(null)),
-                onRemoveCallback = list => list.list.RemoveAt(list.list.Count - 1)
+                onRemoveCallback = list => ReorderableList.defaultBehaviours.DoRemoveButton(list)
             };
 
             dummyavatarList.drawElementCallback =
