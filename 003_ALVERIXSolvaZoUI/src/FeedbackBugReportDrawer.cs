@@ -126,6 +126,7 @@ namespace ALVERIX.SolvaZo.UI
                 FeedbackDialogDrawer.ClearProgressBar();
                 string error = TranslationDatabase.GetTranslation("Dialog_HEMAnimationConverter_Error");
                 Debug.Log($"{error}\n{e}");
+                FeedbackDialogDrawer.DrawErrorDialog();
             }
         }
     }

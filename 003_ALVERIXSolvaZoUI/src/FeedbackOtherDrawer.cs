@@ -111,7 +111,7 @@ namespace ALVERIX.SolvaZo.UI
         }
 
         /// <summary>
-        /// Shows a progress bar, uploads, then shows a success or error dialog; exceptions are only
+        /// Shows a progress bar, uploads, then shows a success or error dialog; exceptions are also
         /// logged.
         /// </summary>
         private async Task SendAsync()
@@ -134,8 +134,10 @@ namespace ALVERIX.SolvaZo.UI
             }
             catch (Exception e)
             {
+                FeedbackDialogDrawer.ClearProgressBar();
                 var title = TranslationDatabase.GetTranslation("Dialog_HEMAnimationConverter_Error");
                 Debug.Log($"{title}\n{e}");
+                FeedbackDialogDrawer.DrawErrorDialog();
             }
         }
     }
