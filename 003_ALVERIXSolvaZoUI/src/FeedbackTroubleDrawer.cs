@@ -101,7 +101,7 @@ namespace ALVERIX.SolvaZo.UI
         }
 
         /// <summary>
-        /// Shows progress, sends, then shows a result dialog; exceptions only go to the console.
+        /// Shows progress, sends, then shows a result dialog; exceptions are also logged to the console.
         /// </summary>
         private async Task SendAsync()
         {
@@ -123,6 +123,8 @@ namespace ALVERIX.SolvaZo.UI
             }
             catch (Exception e)
             {
+                FeedbackDialogDrawer.ClearProgressBar();
+                FeedbackDialogDrawer.DrawErrorDialog();
                 var title = TranslationDatabase.GetTranslation("Dialog_HEMAnimationConverter_Error");
                 Debug.Log($"{title}\n{e}");
             }
