@@ -282,6 +282,7 @@ public class FileDeploymentConfigEditor : Editor
                 string path = EditorUtility.OpenFilePanel(TranslationDatabase.GetTranslation("HEOPreferences_CustomLoadHeliodor"), Application.dataPath, "js");
                 if (!string.IsNullOrEmpty(path)) config.customMainhtml = path;
             }
+            if (EditorGUI.EndChangeCheck()) EditorUtility.SetDirty(target);
         }
         
         using (var horizontalScope = new EditorGUILayout.HorizontalScope())
@@ -294,6 +295,7 @@ public class FileDeploymentConfigEditor : Editor
                 string path = EditorUtility.OpenFolderPanel(TranslationDatabase.GetTranslation("HEOPreferences_CustomLoadCanvasDatas"), Application.dataPath, "");
                 if (!string.IsNullOrEmpty(path)) config.customCanvasData = path;
             }
+            if (EditorGUI.EndChangeCheck()) EditorUtility.SetDirty(target);
         }
         
         using (var horizontalScope = new EditorGUILayout.HorizontalScope())
@@ -306,6 +308,7 @@ public class FileDeploymentConfigEditor : Editor
                 string path = EditorUtility.OpenFolderPanel(TranslationDatabase.GetTranslation("HEOPreferences_CustomLoadGUIDatas"), Application.dataPath, "");
                 if (!string.IsNullOrEmpty(path)) config.customGUIData = path;
             }
+            if (EditorGUI.EndChangeCheck()) EditorUtility.SetDirty(target);
         }
             
     }
