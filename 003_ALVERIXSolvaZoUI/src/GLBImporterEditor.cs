@@ -16,6 +16,7 @@ namespace ALVERIX.SolvaZo.UI
         private GameObject _previewInstance;
         private Vector3 _offset;
         private HEOPreview _preview;
+        private bool _loading;
 
         public override bool HasPreviewGUI()
         {
@@ -28,16 +29,26 @@ namespace ALVERIX.SolvaZo.UI
         private async Task<bool> LoadPreviewObject()
         {
            // Loads once; later calls return as soon as an instance exists.
-           if (_previewInstance)
+           if (_previewInstance || _loading)
             {
                 return true;
             }
            
+           _loading = true;
            var path = AssetDatabase.GetAssetPath(target);
+           var renderUtility = _previewRenderUtility;
+           _preview?.Dispose();
            _preview = new HEOPreview();
            _previewInstance = await _preview.ReadHEOFile(path);
+           _loading = false;
            if (_previewInstance == null)
            {
+               return false;
+           }
+           if (renderUtility != _previewRenderUtility)
+           {
+               DestroyImmediate(_previewInstance);
+               _previewInstance = null;
                return false;
            }
            _previewInstance.name = "GLB Preview";
@@ -126,7 +137,8 @@ namespace ALVERIX.SolvaZo.UI
                             float t = (Mathf.Abs(scrollPos.z) - 1f) / 14f;
                             float num = Mathf.Lerp(0.005f, 0.01f, t);
                             _offset += camera.transform.TransformVector(new Vector3(delta.x, -delta.y, 0.0f) * num);
-                            _previewInstance.transform.position = _offset;
+                            if (_previewInstance)
+                                _previewInstance.transform.position = _offset;
                             current.Use();
                         }
                         else
@@ -166,7 +178,8 @@ namespace ALVERIX.SolvaZo.UI
             if (_previewRenderUtility != null)
             {
                 _previewRenderUtility.Cleanup();
-                _preview.Dispose();
+                _previewRenderUtility = null;
+                _preview?.Dispose();
                 DestroyImmediate(_previewInstance);
             }
         }
