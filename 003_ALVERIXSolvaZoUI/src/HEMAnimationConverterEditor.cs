@@ -719,7 +719,7 @@ namespace ALVERIX.SolvaZo.UI
                 ShowFBXWarning = false;
                 if (string.IsNullOrEmpty(_modelWarning))
                 {
-                    var extension = System.IO.Path.GetExtension(path);
+                    var extension = System.IO.Path.GetExtension(path).ToLowerInvariant();
                     // An .fbx source passes this step. A plain prefab source is rejected with a
                     // separate variant warning, and any other source is rejected as not an FBX.
                     if (extension.Contains("fbx"))
@@ -780,9 +780,9 @@ namespace ALVERIX.SolvaZo.UI
                     path = PrefabUtility.GetPrefabAssetPathOfNearestInstanceRoot(correspondModel);
                     //fbxから派生したものであれば .fbxファイルのパスを取得できるので
                     //パスの先に作成される .metaファイル内のModelタブのAnimation Type
-                    var extension = System.IO.Path.GetExtension(path);
-                    // The extension is tested with Contains rather than equality, so ".fbx" and
-                    // ".FBX" are handled differently. Any extension that contains "fbx" passes.
+                    var extension = System.IO.Path.GetExtension(path).ToLowerInvariant();
+                    // The extension is lower-cased and tested with Contains rather than equality,
+                    // so ".fbx" and ".FBX" are handled alike. Any extension that contains "fbx" passes.
                     _modelWarning = extension.Contains("fbx") ? string.Empty : _useFBXWarning;
                 }
                 else
@@ -858,8 +858,11 @@ namespace ALVERIX.SolvaZo.UI
                 }
             }
             // Entries whose clip is no longer in TargetAnimations are dropped. This step
-            // dereferences TargetAnimations even when it is null.
-            _animationsInfo = _animationsInfo.Where((info) => TargetAnimations.Contains((AnimationClip)info.So.targetObject)).ToList();
+            // runs only when TargetAnimations is set.
+            if (TargetAnimations != null)
+            {
+                _animationsInfo = _animationsInfo.Where((info) => TargetAnimations.Contains((AnimationClip)info.So.targetObject)).ToList();
+            }
         }
 
         private void UpdateLanguage()
@@ -1014,11 +1017,14 @@ namespace ALVERIX.SolvaZo.UI
 
         private void UpdateHierarhyToggle(int oldIdx)
         {
-            // The old index is used straight as a key position, but the popup index is offset by
-            // one for NONE, while the new index below subtracts 1. Both indexes depend on
+            // The popup index is offset by one for NONE, so both the old and the new index
+            // subtract 1. Both indexes depend on
             // Dictionary keys keeping the order in which they were inserted.
-            Transform targetOldIdxBone = _boneHierarchyDic.Keys.ToArray()[oldIdx];
-            _boneHierarchyDic[targetOldIdxBone] = false;
+            if (oldIdx != 0)
+            {
+                Transform targetOldIdxBone = _boneHierarchyDic.Keys.ToArray()[oldIdx - 1];
+                _boneHierarchyDic[targetOldIdxBone] = false;
+            }
             // Index 0 is NONE, so there is no bone to tick for it.
             if (RootBoneIdx != 0)
             {
@@ -1146,14 +1152,13 @@ namespace ALVERIX.SolvaZo.UI
                 }
             }
 
-            // Dropped items here are AnimationClips wrapped as ClipInfo, added to a list built for
+            // Dropped items here are TextAssets wrapped as HEMClipInfo, added to the list built for
             // HEMClipInfo entries.
-            if (DragAndDropAreaUtility.GetObjects(GUILayoutUtility.GetLastRect(), out List<AnimationClip> dropItems))
+            if (DragAndDropAreaUtility.GetObjects(GUILayoutUtility.GetLastRect(), out List<TextAsset> dropItems))
             {
-                dropItems = CheckDroppedAnimations(dropItems);
                 dropItems.ForEach(clip =>
                 {
-                    _reorderableList.list.Add(new ClipInfo(clip, true));
+                    _reorderableList.list.Add(new HEMClipInfo(clip, true));
                 });
             }
             SetAnimationWarning();
@@ -1646,11 +1651,10 @@ namespace ALVERIX.SolvaZo.UI
                 // suffix applied, so the raw clip name is used here. When it is off, the prefix
                 // and suffix are added at this point instead.
                 var filename = ExportAnimClip ? animClip.name : AssetUtility.AddPrefixSuffix(animClip.name, _prefix, _suffix);
-                // The existence check compares against FolderPath + "\\" + name + ".hem", so it
-                // only matches when Directory.GetFiles returns paths built with a backslash
-                // separator joined to FolderPath exactly as stored. When it matches,
+                // The existence check looks for name + ".hem" inside FolderPath on disk, whatever
+                // the path separator. When it matches,
                 // AddIncrementNum picks a new name so the earlier .hem is kept.
-                if (Directory.GetFiles(FolderPath).Contains(FolderPath + "\\" + filename + ".hem"))
+                if (File.Exists(Path.Combine(FolderPath, filename + ".hem")))
                 {
                     filename = AssetUtility.AddIncrementNum(FolderPath, filename, "hem");
                 }
