@@ -180,6 +180,11 @@ namespace ALVERIX.SolvaZo.UI
                 _isPlaying = !_isPlaying;
             }
 
+            if (_selectedClip == null || _anim == null)
+            {
+                return;
+            }
+
             if (_isPlaying)
             {
                 var currentTime = EditorApplication.timeSinceStartup;
@@ -247,6 +252,7 @@ namespace ALVERIX.SolvaZo.UI
             {
                 DestroyImmediate(_previewInstance);
                 _heoPreview.Dispose();
+                _anim = null;
             }
             _previewInstance = new GameObject("HEO Preview");
             // Not awaited, so the new model may appear after the camera is moved below.
