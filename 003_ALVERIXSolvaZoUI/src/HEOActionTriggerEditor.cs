@@ -65,13 +65,13 @@ namespace ALVERIX.SolvaZo.UI
 
             EditorGUI.BeginChangeCheck();
 
+            // Recording happens whether or not the toggle changed, so the snapshot is taken before
+            // EndChangeCheck decides.
+            Undo.RecordObjects(targets, "Set value");
             HEOActionTrigger.actionTrigger.enable =
                 EditorGUILayout.Toggle(TranslationDatabase.GetTranslation("HEOActionTrigger_Enable"),
                     HEOActionTrigger.actionTrigger.enable);
 
-            // Recording happens whether or not the toggle changed, so the snapshot is taken before
-            // EndChangeCheck decides.
-            Undo.RecordObject(HEOActionTrigger, "Set value");
             if (EditorGUI.EndChangeCheck())
             {
                 EditorUtility.SetDirty(HEOActionTrigger);
@@ -80,6 +80,7 @@ namespace ALVERIX.SolvaZo.UI
                 foreach (var HEOActionTriggerInstance in targets.OfType<HEOActionTrigger>())
                 {
                     HEOActionTriggerInstance.actionTrigger.enable = HEOActionTrigger.actionTrigger.enable;
+                    EditorUtility.SetDirty(HEOActionTriggerInstance);
                 }
             }
 
@@ -87,9 +88,9 @@ namespace ALVERIX.SolvaZo.UI
 
             EditorGUI.BeginChangeCheck();
 
+            Undo.RecordObjects(targets, "Set value");
             acField.ShowVariableActionField();
 
-            Undo.RecordObject(HEOActionTrigger, "Set value");
             if (EditorGUI.EndChangeCheck())
             {
                 EditorUtility.SetDirty(HEOActionTrigger);
@@ -98,6 +99,7 @@ namespace ALVERIX.SolvaZo.UI
                     // This assigns the same list instance to every selected trigger, so they share
                     // one list from then on.
                     HEOActionTriggerInstance.actionTrigger.actions = HEOActionTrigger.actionTrigger.actions;
+                    EditorUtility.SetDirty(HEOActionTriggerInstance);
                 }
             }
         }
