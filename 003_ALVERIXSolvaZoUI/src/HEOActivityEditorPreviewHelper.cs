@@ -120,6 +120,7 @@ namespace ALVERIX.SolvaZo.UI
                     // CreateActivityAreaCollider compare the raw type, so mixed-case types get no
                     // HEOObject or HEOField component and no area collider.
                     var type = item.type.ToLower();
+                    var childCountBefore = rootObject.transform.childCount;
                     if (type == c_field || type == c_object)
                     {
                         await CreateFieldOrObject(rootObject, folderPath, item);
@@ -136,10 +137,9 @@ namespace ALVERIX.SolvaZo.UI
                     {
                         CreateActivityAreaCollider(rootObject,folderPath,item);
                     }
-                    // The item just built is taken to be the last child; if an item adds no child,
-                    // the previous item's child gets this item's properties and components as
-                    // well.
-                    if (rootObject.transform.childCount > 0)
+                    // The item just built is taken to be the last child; an item that adds no child
+                    // gets no properties or components.
+                    if (rootObject.transform.childCount > childCountBefore)
                     {
                         var childTransform = rootObject.transform.GetChild(rootObject.transform.childCount - 1);
                         if (childTransform != null)
@@ -172,8 +172,8 @@ namespace ALVERIX.SolvaZo.UI
                 if (attribute is null) continue;
 
                 var itemPropertyValue = itemPropertyInfo.GetValue(item);
-                // A null property value throws here, and the exception stops the whole preview
-                // build in the caller's catch.
+                // A null property value has nothing to copy into, so it is skipped.
+                if (itemPropertyValue == null) continue;
                 var className = itemPropertyValue.GetType();
 
                 foreach (var fieldInfo in item.properties.GetType().GetFields(BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.Instance))
@@ -188,8 +188,8 @@ namespace ALVERIX.SolvaZo.UI
                     // field is copied as is.
                     if (classField.Name != "properties" && classField.FieldType.GetInterface("IList") != null && fieldInfo.FieldType.IsArray)  // List型のフィールドかどうか
                     {
-                        JArray oldList = fieldInfo.GetValue(item) as JArray;
-                        var newList = (System.Collections.IList)classField.GetValue(item);
+                        var oldList = (Array)fieldInfo.GetValue(item.properties);
+                        var newList = (System.Collections.IList)classField.GetValue(itemPropertyValue);
 
                         foreach (var jtoken in oldList)
                         {
@@ -199,7 +199,7 @@ namespace ALVERIX.SolvaZo.UI
                     }
                     else
                     {
-                        classField?.SetValue(itemPropertyValue, fieldInfo.GetValue(item));
+                        classField?.SetValue(itemPropertyValue, fieldInfo.GetValue(item.properties));
                     }
                 }
 
@@ -370,7 +370,7 @@ namespace ALVERIX.SolvaZo.UI
             // The 2x2 size is replaced by LoadImage; for raw data the byte count has to fit a 2x2
             // texture in the default format.
             var texture = new Texture2D(2, 2);
-            if (Path.GetExtension(path) == ".png")
+            if (new[] { ".png", ".jpg", ".jpeg" }.Contains(Path.GetExtension(path).ToLowerInvariant()))
             {
                 texture.LoadImage(textData);
             }
@@ -444,7 +444,7 @@ namespace ALVERIX.SolvaZo.UI
             sp.ClearArray();
             foreach (var item in scripts)
             {
-                var fileRelativePath = item.Replace("./", "");
+                var fileRelativePath = (item ?? "").Replace("./", "");
                 var fullPath = Path.Combine(folderPath, fileRelativePath);
                 var asset = AssetDatabase.LoadAssetAtPath(fullPath, typeof(TextAsset)) as TextAsset;
                 sp.arraySize++;
