@@ -356,6 +356,7 @@ namespace ALVERIX.SolvaZo.UI
                 // A new source is made on each start. StopAnimation is called first in OnChanged,
                 // so the old one is already cancelled.
                 _source = new System.Threading.CancellationTokenSource();
+                var token = _source.Token;
                 
                 var index = 0;
                 var preview = wrapper.Preview;
@@ -369,7 +370,7 @@ namespace ALVERIX.SolvaZo.UI
 
                 try
                 {
-                    while (!_source.Token.IsCancellationRequested)
+                    while (!token.IsCancellationRequested)
                     {
                         // Goes back to the first frame after the last one. For example, with 3
                         // frames the order is 0, 1, 2, 0, and so on.
@@ -391,8 +392,16 @@ namespace ALVERIX.SolvaZo.UI
                         preview.transform.localEulerAngles = elm.EulerAngles;
                         preview.transform.localScale = elm.Scale;
                         // Speed is in seconds per frame. For example, 0.5 gives a 500 ms delay; 0
-                        // or less makes Task.Delay throw, except for -1.
-                        await System.Threading.Tasks.Task.Delay((int) (speed * 1000), _source.Token);
+                        // waits for the next editor update instead, and below 0 Task.Delay throws, except for -1.
+                        var delay = (int) (speed * 1000);
+                        if (delay == 0)
+                        {
+                            await System.Threading.Tasks.Task.Yield();
+                        }
+                        else
+                        {
+                            await System.Threading.Tasks.Task.Delay(delay, token);
+                        }
                         index++;
                     }
                 }
