@@ -104,9 +104,9 @@ namespace ALVERIX.SolvaZo.UI
 
         public void SetClickGuide(GameObject guideFrame, GameObject areaCollider)
         {
-            // This writes the field directly while the other two go through serializedObject. The
-            // apply that follows does not carry the direct write.
-            _guide.IsClickGuid = true;
+            // All three values go through serializedObject and are written by the apply that
+            // follows.
+            serializedObject.FindProperty("IsClickGuid").boolValue = true;
             serializedObject.FindProperty("Guideframe").objectReferenceValue = guideFrame;
             serializedObject.FindProperty("Areacollider").objectReferenceValue = areaCollider;
             serializedObject.ApplyModifiedProperties();
