@@ -90,9 +90,11 @@ namespace ALVERIX.SolvaZo.UI
                 foreach (var item in targets.OfType<HEOCollider>())
                 {
                     // Copies the first target's type and target to every selected collider. Those
-                    // other objects are not recorded for Undo.
+                    // other objects are recorded for Undo and marked dirty.
+                    Undo.RecordObject(item, "Set value");
                     item.colliderType = data.colliderType;
                     item.colliderTarget = data.colliderTarget;
+                    EditorUtility.SetDirty(item);
                 }
             }
 
