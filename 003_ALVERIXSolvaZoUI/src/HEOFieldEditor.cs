@@ -55,6 +55,9 @@ namespace ALVERIX.SolvaZo.UI
             // Reached only when signed in; otherwise the base layout shows the login alert and
             // nothing is edited.
             var script = (target as HEOField)!;
+            // Undo is recorded for every selected field before the controls write to them, so the
+            // undo step captures the state before the edit.
+            Undo.RecordObjects(targets, "Set value");
             EditorGUI.BeginChangeCheck();
             
             // The export filename is rewritten on every repaint from the GameObject name, so
@@ -149,9 +152,6 @@ namespace ALVERIX.SolvaZo.UI
             
             
             
-            // Undo is recorded after the controls have already written to the object, so the undo
-            // step captures the state after the edit.
-            Undo.RecordObject(script, "Set value");
             if (EditorGUI.EndChangeCheck())
             {
                 EditorUtility.SetDirty(script);
@@ -166,6 +166,16 @@ namespace ALVERIX.SolvaZo.UI
                     heoField.UnLoadCollider = script.UnLoadCollider;
                     heoField.field.alphaanim = script.field.alphaanim;
                     heoField.field.overrides = script.field.overrides;
+                    heoField.field.show = script.field.show;
+                    heoField.dracoSettingType = script.dracoSettingType;
+                    heoField.Priority = script.Priority;
+                    heoField.field.clickable = script.field.clickable;
+                    heoField.field.collisiondetection = script.field.collisiondetection;
+                    heoField.field.showphotomode = script.field.showphotomode;
+                    heoField.field.forceraycastcheckcolliderdisable = script.field.forceraycastcheckcolliderdisable;
+                    heoField.field.forcedrawshadowonly = script.field.forcedrawshadowonly;
+                    heoField.field.occlusion = script.field.occlusion;
+                    EditorUtility.SetDirty(heoField);
                 }
             }
         }
