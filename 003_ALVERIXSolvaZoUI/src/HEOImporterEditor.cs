@@ -16,6 +16,7 @@ namespace ALVERIX.SolvaZo.UI
         private Vector3 _drag = Vector3.zero;
 
         private FileManagement.HEOPreview _preview;
+        private bool _isLoading;
 
         public override bool HasPreviewGUI()
         {
@@ -29,11 +30,13 @@ namespace ALVERIX.SolvaZo.UI
         {
             // Unity's overloaded equality makes a destroyed instance count as missing too, so the
             // model is reloaded.
-            if (_previewInstance == false)
+            if (_previewInstance == false && !_isLoading)
             {
                 _preview = new FileManagement.HEOPreview();
                 var path = AssetDatabase.GetAssetPath(target);
+                _isLoading = true;
                 _previewInstance = await _preview.ReadHEOFile(path);
+                _isLoading = false;
 
                 if (_previewInstance == null)
                 {
@@ -104,9 +107,9 @@ namespace ALVERIX.SolvaZo.UI
             if (_previewRenderUtility != null)
             {
                 _previewRenderUtility.Cleanup();
-                // This assumes a preview was loaded, because _preview is created only in
+                // A preview may not have been loaded, because _preview is created only in
                 // LoadPreviewObject.
-                _preview.Dispose();
+                _preview?.Dispose();
                 DestroyImmediate(_previewInstance);
             }
         }
@@ -163,7 +166,10 @@ namespace ALVERIX.SolvaZo.UI
                             var deep = (Mathf.Abs(scrollPos.z) - 1) / 14f;
                             var zoomValue = Mathf.Lerp(0.005f, 0.01f, deep);
                             _offset += cam.transform.TransformVector(new Vector3(drag.x,-drag.y, 0) * zoomValue);
-                            _previewInstance.transform.position = _offset;
+                            if (_previewInstance != null)
+                            {
+                                _previewInstance.transform.position = _offset;
+                            }
                             evt.Use();
                         }
                     }
