@@ -42,11 +42,10 @@ namespace ALVERIX.SolvaZo.UI
             };
             int current = (int)script.ExportLODLevel;
             current = EditorGUILayout.Popup(TranslationDatabase.GetTranslation("HEOLODLevel"), current, exportLODForDropDown);
+            // The undo state is recorded before the value is assigned, so it holds the
+            // previous level.
+            Undo.RecordObjects(targets, "Set value");
             script.ExportLODLevel = (HEOExporter.HEOComponent.LODLevel)current;
-
-            // The value is already assigned at this point, so the recorded undo state holds the
-            // new level.
-            Undo.RecordObject(script, "Set value");
             if (EditorGUI.EndChangeCheck())
             {
                 EditorUtility.SetDirty(script);
