@@ -69,6 +69,10 @@ namespace ALVERIX.SolvaZo.UI
             }
             
             var sceneview = SceneView.lastActiveSceneView;
+            if (sceneview == null)
+            {
+                return;
+            }
             var camera = sceneview.camera;
             // The previews follow the scene camera every editor tick while in edit mode.
             _preview.UpdatePreviews(camera);
