@@ -40,8 +40,7 @@ namespace ALVERIX.SolvaZo.UI
             particle = (HEOParticle)target;
             particleProperty = serializedObject.FindProperty("_particle");
 
-            // The transform copies below sit inside this scope, so they only persist when some
-            // other field changes in the same pass.
+            // The transform copies below are applied to each selected particle on every pass.
             using (var changed = new EditorGUI.ChangeCheckScope())
             {
                 VKCEditorUIHelper.DrawPropertyRelative(particleProperty, "show", "HEOItem_Show");
@@ -58,10 +57,16 @@ namespace ALVERIX.SolvaZo.UI
                 VKCEditorUIHelper.DrawPropertyRelative(particleProperty, "autoplay", "HEOParticle_Autoplay");
                 VKCEditorUIHelper.DrawPropertyRelative(particleProperty, "loop", "HEOParticle_Loop");
 
-                // Pos
-                SetVector3PropertyRelative(particleProperty, "pos", particle.transform.position);
-                // Rotate
-                SetVector3PropertyRelative(particleProperty, "rotate", particle.transform.eulerAngles);
+                foreach (var item in targets.OfType<HEOParticle>())
+                {
+                    var itemObject = new SerializedObject(item);
+                    var itemParticleProperty = itemObject.FindProperty("_particle");
+                    // Pos
+                    SetVector3PropertyRelative(itemParticleProperty, "pos", item.transform.position);
+                    // Rotate
+                    SetVector3PropertyRelative(itemParticleProperty, "rotate", item.transform.eulerAngles);
+                    itemObject.ApplyModifiedProperties();
+                }
 
                 // The foldout flag is written directly to the component, so it stays outside undo
                 // and the serialized change check.
@@ -132,11 +137,13 @@ namespace ALVERIX.SolvaZo.UI
         /// </summary>
         private void OnSelectFile(UnityEngine.Object file)
         {
+            Undo.RecordObjects(targets, "Set value");
             particle.hep = file as TextAsset;
             EditorUtility.SetDirty(particle);
             foreach (var item in targets.OfType<HEOParticle>())
             {
                 item.hep = particle.hep;
+                EditorUtility.SetDirty(item);
             }
         }
 
