@@ -41,6 +41,7 @@ namespace ALVERIX.SolvaZo.UI
             }
             HEOPlayer heoPlayer = (HEOPlayer)target;
             EditorGUI.BeginChangeCheck();
+            Undo.RecordObjects(targets, TranslationDatabase.GetTranslation("HEOPlayer_SetValue"));
             // Position and rotation are only shown here and cannot be edited.
             EditorGUILayout.LabelField(TranslationDatabase.GetTranslation("HEOPlayer_WorldPosition") + " " + heoPlayer.transform.position.x + ", " + heoPlayer.transform.position.y + ", " + heoPlayer.transform.position.z);
             EditorGUILayout.LabelField(TranslationDatabase.GetTranslation("HEOPlayer_WorldRotation") + " " + heoPlayer.transform.eulerAngles.x + ", " + heoPlayer.transform.eulerAngles.y + ", " + heoPlayer.transform.eulerAngles.z);
@@ -61,9 +62,6 @@ namespace ALVERIX.SolvaZo.UI
                 --EditorGUI.indentLevel;
             }
 
-            // The undo entry is recorded after the fields are assigned, so it may not hold the
-            // values from before this edit.
-            Undo.RecordObject(heoPlayer, TranslationDatabase.GetTranslation("HEOPlayer_SetValue"));
             if (EditorGUI.EndChangeCheck())
             {
                 EditorUtility.SetDirty(heoPlayer);
@@ -77,6 +75,7 @@ namespace ALVERIX.SolvaZo.UI
                     item.player.crpmode = heoPlayer.player.crpmode;
                     item.player.movespeed = heoPlayer.player.movespeed;
                     item.player.movespeedupratio = heoPlayer.player.movespeedupratio;
+                    EditorUtility.SetDirty(item);
                 }
             }
         }
