@@ -134,10 +134,10 @@ namespace ALVERIX.SolvaZo.UI
                 var fieldRect = rect;
                 fieldRect.width -= buttonWidth + buttonPadding;
                 fieldRect.height = lineHeight;
-                var assetName = componentNameProp.stringValue;
-                // An empty or null name means no asset is shown, rather than a lookup by an empty
-                // name.
-                var asset = assetName != null && assetName != string.Empty ? WorldSettingHSHelper.GetTextAssetByName(assetName) : null;
+                var assetIndex = selectedIndexProp.intValue;
+                // A negative or out-of-range index means no asset is shown, rather than a lookup
+                // outside the list.
+                var asset = assetIndex >= 0 && assetIndex < assets.Count ? assets[assetIndex] as TextAsset : null;
                 var currentAsset = (TextAsset)EditorGUI.ObjectField(fieldRect, label, asset, typeof(TextAsset), false);
                 if (currentAsset != asset)
                 {
