@@ -13,6 +13,7 @@ namespace ALVERIX.SolvaZo.UI
         {
             serializedObject.Update();
             EditorGUILayout.PropertyField(serializedObject.FindProperty("Text"));
+            serializedObject.ApplyModifiedProperties();
         }
     }
 }
