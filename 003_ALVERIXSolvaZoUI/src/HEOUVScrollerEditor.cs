@@ -72,6 +72,7 @@ namespace ALVERIX.SolvaZo.UI
 
             var _script = target as HEOUVScroller;
 
+            Undo.RecordObjects(targets, "Set value");
             EditorGUI.BeginChangeCheck();
             // These fields are written straight to the first target, not through serializedObject.
             _script.WaitTime = EditorGUILayout.FloatField(TranslationDatabase.GetTranslation("HEOUVScroller_WaitTime"), _script.WaitTime);
@@ -85,7 +86,6 @@ namespace ALVERIX.SolvaZo.UI
             reorderableList.DoLayoutList();
             serializedObject.ApplyModifiedProperties();
 
-            Undo.RecordObject(_script, "Set value");
             if (EditorGUI.EndChangeCheck())
             {
                 EditorUtility.SetDirty(_script);
@@ -97,6 +97,7 @@ namespace ALVERIX.SolvaZo.UI
                     script.WaitTime = _script.WaitTime;
                     script.ScrollTime = _script.ScrollTime;
                     script.StepUVList = _script.StepUVList;
+                    EditorUtility.SetDirty(script);
                     if (script.ScenePreview) ((IScenePreviewHandler)script).CreateScenePreviewIfNeeded();
                     else ((IScenePreviewHandler)script).DestroyScenePreview();
                 }
