@@ -22,6 +22,7 @@ namespace ALVERIX.SolvaZo.UI
         private Vector3 _drag = Vector3.zero;
         private Vector3 _offset;
         private HEOPreview _preview;
+        private bool _loading;
         public override bool HasPreviewGUI()
         {
             // The load is started without awaiting, so the preview may be blank on the first
@@ -33,11 +34,19 @@ namespace ALVERIX.SolvaZo.UI
         private async Task<bool> LoadPreviewObject()
         {
             // Unity's null check also treats a destroyed object as missing, which causes a reload.
-            if (!_previewInstance)
+            if (!_previewInstance && !_loading)
             {
+                _loading = true;
                 _preview = new HEOPreview();
                 string path = AssetDatabase.GetAssetPath(target);
-                _previewInstance = await _preview.ReadHEOFile(path);
+                try
+                {
+                    _previewInstance = await _preview.ReadHEOFile(path);
+                }
+                finally
+                {
+                    _loading = false;
+                }
                 // Returning before AddSingleGO means a failed read adds nothing, and the next call
                 // retries.
                 if(_previewInstance == null) return false;
@@ -139,7 +148,8 @@ namespace ALVERIX.SolvaZo.UI
                             var lerpValue = (Mathf.Abs(scrollPos.z) - 1) / (15 - 1);
                             float deltaDistance = Mathf.Lerp(0.005f, 0.01f, lerpValue);
                             _offset += camera.transform.TransformVector(new Vector3(move.x, -move.y, 0) * deltaDistance);
-                            _previewInstance.transform.position = _offset;
+                            if (_previewInstance)
+                                _previewInstance.transform.position = _offset;
                             evt.Use();
                         }
                     }
@@ -162,7 +172,7 @@ namespace ALVERIX.SolvaZo.UI
             if (_previewRenderUtility != null)
             {
                 _previewRenderUtility.Cleanup();
-                _preview.Dispose();
+                _preview?.Dispose();
                 DestroyImmediate(_previewInstance);
             }
         }
