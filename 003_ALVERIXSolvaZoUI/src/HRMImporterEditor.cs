@@ -22,6 +22,7 @@ namespace ALVERIX.SolvaZo.UI
         private Vector3 _drag = Vector3.zero;
         private Vector3 _offset;
         private HEOPreview _preview;
+        private bool _loading;
         public override bool HasPreviewGUI()
         {
             // Not awaited, so the first call returns before the model is loaded; later calls skip
@@ -33,11 +34,20 @@ namespace ALVERIX.SolvaZo.UI
         {
             // Unity's overloaded bool check also treats a destroyed instance as missing, which
             // triggers a reload.
-            if (!_previewInstance)
+            if (!_previewInstance && !_loading)
             {
                 string path = AssetDatabase.GetAssetPath(target);
+                _preview?.Dispose();
                 _preview = new HEOPreview();
-                _previewInstance = await _preview.ReadHEOFile(path);
+                _loading = true;
+                try
+                {
+                    _previewInstance = await _preview.ReadHEOFile(path);
+                }
+                finally
+                {
+                    _loading = false;
+                }
                 // On a failed read nothing is added to the preview scene, so the next
                 // HasPreviewGUI call tries again.
                 if(_previewInstance == null) return false;
@@ -148,7 +158,8 @@ namespace ALVERIX.SolvaZo.UI
                                 // The mouse delta is turned into world space by the camera, so
                                 // panning follows the view direction.
                                 _offset += camera.transform.TransformVector(new Vector3(move.x, -move.y, 0) * deltaDistance);
-                                _previewInstance.transform.position = _offset;
+                                if (_previewInstance)
+                                    _previewInstance.transform.position = _offset;
                                 evt.Use();
                             }
                         }
@@ -171,7 +182,7 @@ namespace ALVERIX.SolvaZo.UI
             if (_previewRenderUtility != null)
             {
                 _previewRenderUtility.Cleanup();
-                _preview.Dispose();
+                _preview?.Dispose();
                 DestroyImmediate(_previewInstance);
             }
         }
