@@ -50,9 +50,10 @@ namespace ALVERIX.SolvaZo.UI
                     missingOrNone += $"[ GameObject = {item.name}, HeliScript = {item.hsComponent} ]\n";
                     continue;
                 }
-                // setting comes from FindObjectOfType, so a scene with no DalnevikCloudSetting makes
-                // this line throw as soon as a valid script is found.
-                setting.AddHeliScript(item);
+                // setting comes from FindObjectOfType, so a scene with no DalnevikCloudSetting has
+                // nothing to add the script to.
+                if (setting != null)
+                    setting.AddHeliScript(item);
             }
             if (!string.IsNullOrEmpty(missingOrNone))
             {
