@@ -1625,6 +1625,13 @@ namespace ALVERIX.SolvaZo.UI
         /// </summary>
         private static AssetMetadata FindMatchingAssetInArray(AssetMetadata[] assets, HybridAssetMetadata hybridAsset)
         {
+            var exactIdMatch = assets.FirstOrDefault(a => a.id == hybridAsset.asset_id);
+            if (exactIdMatch != null)
+            {
+                ImportLogger.Log($"Found exact ID match: {exactIdMatch.id}");
+                return exactIdMatch;
+            }
+            
             foreach (var asset in assets)
             {
                 // Strategy 1: Exact ID match (primary)
