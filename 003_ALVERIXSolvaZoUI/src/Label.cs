@@ -130,7 +130,7 @@ namespace ALVERIX.SolvaZo.UI
             // The control name lets other code move keyboard focus to this field with
             // GUI.FocusControl.
             GUI.SetNextControlName("MyTextArea");
-            string textAreaString = EditorGUILayout.TextArea(_lastText, _textAreaLabelStyle, options);
+            string textAreaString = EditorGUILayout.TextArea(text, _textAreaLabelStyle, options);
             if (textAreaString != _lastText)
             { 
                 _lastText = text;
