@@ -195,9 +195,9 @@ namespace ALVERIX.SolvaZo.UI
             else if (SystemInfo.operatingSystemFamily == OperatingSystemFamily.MacOSX)
             {
                 process.StartInfo.FileName = "sh";
-                // Arguments are joined unquoted, so a data path containing spaces splits into
-                // several arguments.
-                process.StartInfo.Arguments = Path.GetFullPath(Core.PathManager.GetServerLauncherFolderPath + "sh/" + APP_NAME) + " " + datapath + " " + url + " " + port.ToString();
+                // The script and data paths are quoted so paths with spaces stay single
+                // arguments; the URL already carries its own quotes.
+                process.StartInfo.Arguments = "\"" + Path.GetFullPath(Core.PathManager.GetServerLauncherFolderPath + "sh/" + APP_NAME) + "\" \"" + datapath + "\" " + url + " " + port.ToString();
                 process.StartInfo.WindowStyle = ProcessWindowStyle.Normal;
                 process.StartInfo.UseShellExecute = true;
                 process.StartInfo.CreateNoWindow = false;
@@ -212,7 +212,7 @@ namespace ALVERIX.SolvaZo.UI
                 if (PlayerPrefs.GetInt("VKETCLOUD_USE_PYTHON_SERVER", 0) == 1)
                 {
                     process.Start();
-                    Application.OpenURL(url);
+                    Application.OpenURL(url.Trim('"'));
                 }
                 else
                 {
