@@ -217,7 +217,7 @@ namespace ALVERIX.SolvaZo.UI
 		{
 			// -1 means the material was not seen by ReadMaterial, for example a null slot or a
 			// renderer outside the array.
-			if(_matIndies.ContainsKey( material )){
+			if(material != null && _matIndies.ContainsKey( material )){
 				return _matIndies[material];
 			}
 			return -1;

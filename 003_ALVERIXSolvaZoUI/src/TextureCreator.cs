@@ -36,6 +36,7 @@ namespace ALVERIX.SolvaZo.UI
 			{
 				foreach (Material material in render.sharedMaterials)
 				{
+					if (material == null) continue;
 					string[] propertyNames = material.GetTexturePropertyNames();
 
 					foreach (string propName in propertyNames)
