@@ -47,6 +47,9 @@ namespace ALVERIX.SolvaZo.UI
             //		スプレビジュアルエディタ
             // ===============================
 
+            // UndoにUIを登録
+            Undo.RecordObjects(targets, TranslationDatabase.GetTranslation("HEOPlayer_SetValue"));
+
             EditorGUI.BeginChangeCheck();
 
             // Position and rotation are shown for reference only and cannot be edited here.
@@ -69,9 +72,6 @@ namespace ALVERIX.SolvaZo.UI
                 EditorGUI.indentLevel--;
             }
 
-            // UndoにUIを登録
-            Undo.RecordObject(setting, TranslationDatabase.GetTranslation("HEOPlayer_SetValue"));
-
             // 変更を保存
             if (EditorGUI.EndChangeCheck())
             {
@@ -86,6 +86,7 @@ namespace ALVERIX.SolvaZo.UI
                     hs.player.crpmode = setting.player.crpmode;
                     hs.player.movespeed = setting.player.movespeed;
                     hs.player.movespeedupratio = setting.player.movespeedupratio;
+                    EditorUtility.SetDirty(hs);
                 }
             }
         }
