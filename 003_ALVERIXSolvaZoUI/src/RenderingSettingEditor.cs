@@ -250,9 +250,9 @@ namespace ALVERIX.SolvaZo.UI
                     var newCount = iblmipmapcount.intValue;
 
                     //要素数が違ったら配列を補正する
-                    if (newCount != _iblSpecularList.count)
+                    if (newCount * 6 != _iblSpecularList.count)
                     {
-                        if (newCount < _iblSpecularList.count)
+                        if (newCount * 6 < _iblSpecularList.count)
                         {
                             // Each mip level takes six entries in the specular list, so shrinking
                             // cuts the array to newCount * 6. For example, a count of 3 keeps 18
@@ -498,7 +498,12 @@ namespace ALVERIX.SolvaZo.UI
                 {
                     int priority = EditorGUILayout.IntField(_Items[index].Priority, GUILayout.Width(30));
                     // Typed values are clamped so priority never goes below 0.
-                    _Items[index].Priority = priority < 0 ? 0 : priority;
+                    priority = priority < 0 ? 0 : priority;
+                    if (priority != _Items[index].Priority)
+                    {
+                        _Items[index].Priority = priority;
+                        EditorUtility.SetDirty(_Items[index] as MonoBehaviour);
+                    }
                 }
 
                 // The button is always drawn, but decrementing happens only while priority is
