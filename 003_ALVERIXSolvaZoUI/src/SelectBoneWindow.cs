@@ -153,13 +153,18 @@ namespace ALVERIX.SolvaZo.UI
         };
 
         /// <summary>
-        /// This is static, so every open window shares the fold state. It is reset only by Open.
+        /// This is static, so every open window shares the fold state. It is reset by Open, and
+        /// recreated by OnGUI when a script reload has cleared it.
         /// </summary>
         private static bool[] TypeFader;
 
         private Vector2 _scrollPos = Vector2.zero;
         private void OnGUI()
         {
+            if (TypeFader == null)
+            {
+                TypeFader = new bool[BoneTypeString.Length];
+            }
             using (var scrollView = new EditorGUILayout.ScrollViewScope(_scrollPos))
             {
                 _scrollPos = scrollView.scrollPosition;
