@@ -38,8 +38,8 @@ namespace ALVERIX.SolvaZo.UI
 			foreach (SkinnedMeshRenderer skin in ren)
 			{
 				Transform rootBone = skin.rootBone;
-				// Expects a rootBone to be set; a root bone outside the hierarchy gives -1.
-				int skeletonIndex = transforms.IndexOf(rootBone.transform);
+				// A missing root bone, or one outside the hierarchy, gives -1.
+				int skeletonIndex = rootBone != null ? transforms.IndexOf(rootBone) : -1;
 
 				Mesh mesh = skin.sharedMesh;
 
