@@ -49,7 +49,7 @@ namespace ALVERIX.SolvaZo.UI
 
             // Versionの取得
             UnityEditor.PackageManager.PackageInfo currentPackage = UnityEditor.PackageManager.PackageInfo.FindForAssembly(typeof(HeliScriptTemplateWindow).Assembly);
-            _version = currentPackage.version;
+            _version = currentPackage?.version;
         }
 
         private void OnGUI()

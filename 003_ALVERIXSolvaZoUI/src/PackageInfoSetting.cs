@@ -84,7 +84,7 @@ namespace ALVERIX.SolvaZo.UI
         {
             _infoDownloaded = false;
             PackageInfo packageInfo = PackageInfo.FindForAssembly(typeof(PackageInfoSetting).Assembly);
-            _version = new Version(packageInfo.version);
+            if (packageInfo != null) _version = new Version(packageInfo.version);
 
             SetLanguageCode();
 

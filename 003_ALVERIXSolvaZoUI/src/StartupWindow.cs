@@ -277,9 +277,13 @@ namespace ALVERIX.SolvaZo.UI
         /// </summary>
         private static bool GetIsAvailableLatestVersion()
         {
-            // FindForAssembly returns null when the assembly is not part of a package, and info
-            // would then be dereferenced.
+            // FindForAssembly returns null when the assembly is not part of a package, and no
+            // newer version is then known.
             var info = PackageInfo.FindForAssembly(typeof(StartupWindow).Assembly);
+            if (info == null)
+            {
+                return false;
+            }
             var version = new System.Version(info.version);
             // An empty latest string falls back to comparing against 4.2.0; for example, installed
             // 4.1.0 then counts as outdated.
