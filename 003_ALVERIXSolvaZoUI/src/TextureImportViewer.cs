@@ -673,6 +673,7 @@ namespace ALVERIX.SolvaZo.UI
         isLoadRawPixel = loadRawPixel;
         if(findSceneTextureOnly)
         {
+          var seenPaths = new HashSet<string>();
           for(var j = 0; j < SceneManager.sceneCount; j++)
           {
             // Dependencies come from the scene's asset path, so changes not yet saved may be
@@ -680,7 +681,7 @@ namespace ALVERIX.SolvaZo.UI
             var dependences = AssetDatabase.GetDependencies(SceneManager.GetSceneAt(j).path);
             for (int i = 0; i < dependences.Length; i++)
             {
-              if (VaridationTexture(dependences[i]))
+              if (VaridationTexture(dependences[i]) && seenPaths.Add(dependences[i]))
               {
                 // Progress covers only the current scene's dependencies and starts again from 0
                 // for each open scene.
