@@ -19,6 +19,8 @@ namespace ALVERIX.SolvaZo.UI
         private static GUIStyle _toolbarSearchField;
         private static GUIStyle _toolbarButton;
         private static GUIStyle _toolbarToggle;
+        private static Texture2D _successTexture;
+        private static Texture2D _errorTexture;
 
         /// <summary>
         /// 整数を入力できるToolbar用のTextField
@@ -47,19 +49,22 @@ namespace ALVERIX.SolvaZo.UI
             if (_toolbarButton == null)
             {
                 _toolbarButton = new GUIStyle(EditorStyles.toolbarButton);
-                switch (type)
-                {
-                    case AlertType.Success:
-                        // A 1x1 texture is stretched over the whole button as a flat fill colour.
-                        _toolbarButton.normal.background = MakeTexture(1, 1, new Color(0.09f, 0.48f, 0.29f, 1f));
-                        break;
-                    case AlertType.Error:
-                        _toolbarButton.normal.background = MakeTexture(1, 1, new Color(0.71f, 0.25f, 0.25f, 1f));
-                        break;
-                    default:
-                        _toolbarButton.normal.background = null;
-                        break;
-                }
+            }
+
+            switch (type)
+            {
+                case AlertType.Success:
+                    // A 1x1 texture is stretched over the whole button as a flat fill colour.
+                    if (_successTexture == null) _successTexture = MakeTexture(1, 1, new Color(0.09f, 0.48f, 0.29f, 1f));
+                    _toolbarButton.normal.background = _successTexture;
+                    break;
+                case AlertType.Error:
+                    if (_errorTexture == null) _errorTexture = MakeTexture(1, 1, new Color(0.71f, 0.25f, 0.25f, 1f));
+                    _toolbarButton.normal.background = _errorTexture;
+                    break;
+                default:
+                    _toolbarButton.normal.background = null;
+                    break;
             }
 
             return GUILayout.Button(text, _toolbarButton, options);
@@ -78,18 +83,21 @@ namespace ALVERIX.SolvaZo.UI
             if (_toolbarToggle == null)
             {
                 _toolbarToggle = new GUIStyle(EditorStyles.toolbarButton);
-                switch (type)
-                {
-                    case AlertType.Success:
-                        _toolbarToggle.normal.background = MakeTexture(1, 1, new Color(0.09f, 0.48f, 0.29f, 1f));
-                        break;
-                    case AlertType.Error:
-                        _toolbarToggle.normal.background = MakeTexture(1, 1, new Color(0.71f, 0.25f, 0.25f, 1f));
-                        break;
-                    default:
-                        _toolbarToggle.normal.background = null;
-                        break;
-                }
+            }
+
+            switch (type)
+            {
+                case AlertType.Success:
+                    if (_successTexture == null) _successTexture = MakeTexture(1, 1, new Color(0.09f, 0.48f, 0.29f, 1f));
+                    _toolbarToggle.normal.background = _successTexture;
+                    break;
+                case AlertType.Error:
+                    if (_errorTexture == null) _errorTexture = MakeTexture(1, 1, new Color(0.71f, 0.25f, 0.25f, 1f));
+                    _toolbarToggle.normal.background = _errorTexture;
+                    break;
+                default:
+                    _toolbarToggle.normal.background = null;
+                    break;
             }
 
             return GUILayout.Toggle(value, text, _toolbarToggle, options);
