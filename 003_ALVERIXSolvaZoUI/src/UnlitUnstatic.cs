@@ -16,8 +16,8 @@ namespace ALVERIX.SolvaZo.UI
             var MeshRenderers = FindObjectsOfType<MeshRenderer>();
             for (var i = 0; i < MeshRenderers.Length; i++)
             {
-                // A null slot in sharedMaterials would throw here before the check completes.
-                if (Array.Find(MeshRenderers[i].sharedMaterials, n => n.shader.name.Contains("Unlit")) != null)
+                // A null slot in sharedMaterials is skipped by the check.
+                if (Array.Find(MeshRenderers[i].sharedMaterials, n => n != null && n.shader.name.Contains("Unlit")) != null)
                 {
                     StaticEditorFlags staticFlags = GameObjectUtility.GetStaticEditorFlags(MeshRenderers[i].gameObject);
                     // Masking with these four keeps only occluder, occludee, batching and
