@@ -86,7 +86,8 @@ namespace ALVERIX.SolvaZo.UI
             using (new EditorGUILayout.HorizontalScope())
             {
                 path = EditorGUILayout.TextField(label, filePath);
-                if (ChangelessButton(new GUIContent(""), GUILayout.Width(BUTTON_WIDTH)))
+                var changed = false;
+                if (ChangelessButton(() => changed = true, new GUIContent(""), GUILayout.Width(BUTTON_WIDTH)))
                 {
                     // Starts the dialog at the current file when it exists, otherwise at the
                     // project's Assets folder.
@@ -96,6 +97,7 @@ namespace ALVERIX.SolvaZo.UI
                     if (!string.IsNullOrEmpty(directory))
                         path = directory;
                 }
+                if (changed) GUI.changed = true;
             }
 
             return path;
@@ -106,24 +108,25 @@ namespace ALVERIX.SolvaZo.UI
         public static string TextFieldWithFileDialogButton(Rect rect, string label, string filePath, string title,
             string ext)
         {
-            // labelRect is used only to work out the text width; the label is drawn by
-            // EditorGUILayout below, not inside rect.
+            // The label is drawn in labelRect, followed by the text field and the button inside rect.
             var labelRect = new Rect(rect.x, rect.y, EditorGUIUtility.labelWidth, rect.height);
-            var textRect = new Rect(rect.xMax + EditorGUIUtility.standardVerticalSpacing, rect.y,
+            var textRect = new Rect(labelRect.xMax + EditorGUIUtility.standardVerticalSpacing, rect.y,
                 rect.width - labelRect.width - BUTTON_WIDTH - EditorGUIUtility.standardVerticalSpacing, rect.height);
             var buttonRect = new Rect(textRect.xMax + EditorGUIUtility.standardVerticalSpacing, rect.y,
                 BUTTON_WIDTH - EditorGUIUtility.standardVerticalSpacing, rect.height);
 
-            var path = EditorGUILayout.TextField(label, filePath);
-            // The button is placed by buttonRect, while the text field above uses automatic
-            // layout.
-            if (ChangelessButton(buttonRect))
+            EditorGUI.LabelField(labelRect, label);
+            var path = EditorGUI.TextField(textRect, filePath);
+            // The button is placed by buttonRect, next to the text field above.
+            var changed = false;
+            if (ChangelessButton(buttonRect, () => changed = true))
             {
                 var directory = File.Exists(path) ? path : Application.dataPath;
                 directory = EditorUtility.OpenFilePanel(title, directory, ext);
                 if (!string.IsNullOrEmpty(directory))
                     path = directory;
             }
+            if (changed) GUI.changed = true;
 
             return path;
         }
