@@ -40,6 +40,10 @@ namespace ALVERIX.SolvaZo.UI
             {
                 // HumanoidFBX must be assigned before pressing the button, because its name is
                 // read here.
+                if (HumanoidFBX == null)
+                {
+                    return;
+                }
                 string path = EditorUtility.SaveFilePanel(
                     "Save VRM",
                     "",
@@ -183,9 +187,9 @@ namespace ALVERIX.SolvaZo.UI
                     for (int i = 0; i < bones.Length; i++)
                     {
                         Transform bone = bones[i];
-                        // New bind pose is relative to rootBone; a renderer with no rootBone
-                        // throws here, and the catch only logs it.
-                        bindPoses[i] = bone.worldToLocalMatrix * smr.rootBone.localToWorldMatrix;
+                        // RecalculateMesh baked the vertices into world space with the clone at
+                        // the origin, so the new bind pose is the bone's world-to-local alone.
+                        bindPoses[i] = bone.worldToLocalMatrix;
                     }
 
                     // 新しいバインドポーズをメッシュに適用
@@ -284,7 +288,7 @@ namespace ALVERIX.SolvaZo.UI
             // the order glTF requires.
             writeBinary.Write(0x46546C67); // "glTF"
             writeBinary.Write(2); //バージョン
-            byte[] jsonBytes = Encoding.UTF8.GetBytes(json);
+            byte[] jsonBytes = Encoding.UTF8.GetBytes(json + new string(' ', (4 - Encoding.UTF8.GetByteCount(json) % 4) % 4));
             byte[] dataBytes = bufferViewManager.Bytes;
             // Total length = 12-byte header + 8-byte JSON chunk header + JSON bytes + 8-byte BIN
             // chunk header + binary bytes; e.g. 1000 JSON bytes and 4000 data bytes give 12 + 8 +
