@@ -19,6 +19,8 @@ namespace ALVERIX.SolvaZo.UI
 
             HEOPreview _preview;
 
+            bool _loading;
+
             public override bool HasPreviewGUI()
             {
                 // Starts the async load without awaiting it; the preview appears on a later
@@ -32,11 +34,19 @@ namespace ALVERIX.SolvaZo.UI
 
                 // Loads only once; a destroyed instance also compares as false and is loaded
                 // again.
-                if (!_previewInstance)
+                if (!_previewInstance && !_loading)
                 {
+                    _loading = true;
                     _preview = new HEOPreview();
                     var path = AssetDatabase.GetAssetPath(target);
-                    _previewInstance = await _preview.ReadHEOFile(path);
+                    try
+                    {
+                        _previewInstance = await _preview.ReadHEOFile(path);
+                    }
+                    finally
+                    {
+                        _loading = false;
+                    }
                     if (_previewInstance == null)
                         return false;
                     _previewInstance.name = "VRM Preview";
@@ -157,7 +167,8 @@ namespace ALVERIX.SolvaZo.UI
                             _offset += cam.transform.TransformVector(new Vector3(evtDelta.x, -evtDelta.y, 0) * speedReducer);
                             // Panning moves the model rather than the camera, because the camera
                             // is positioned again on every repaint.
-                            _previewInstance.transform.position = _offset;
+                            if (_previewInstance)
+                                _previewInstance.transform.position = _offset;
                             evt.Use();
                         }
                         
@@ -179,9 +190,7 @@ namespace ALVERIX.SolvaZo.UI
                 if (_previewRenderUtility != null)
                 {
                     _previewRenderUtility.Cleanup();
-                    // Assumes _preview was created; if the preview never loaded, _preview is null
-                    // here.
-                    _preview.Dispose();
+                    _preview?.Dispose();
                     DestroyImmediate(_previewInstance);
                 }
             }
