@@ -19,7 +19,7 @@ public class VideoTriggerEventMapSelectionWindow : EditorWindow
     private Action<Vector4> _callback;
 
     /// <summary>
-    /// The window is fixed at the clip's pixel size; the selection field is a fixed 1280x720 area
+    /// The window is fixed at the clip's pixel size; the selection field is a clip-sized area
     /// starting at the window origin.
     /// </summary>
     public static void ShowWindow(VideoClip videoClip, Action<Vector4> selectRectCallback)
@@ -33,7 +33,7 @@ public class VideoTriggerEventMapSelectionWindow : EditorWindow
         window.wantsMouseEnterLeaveWindow = true;
         window.minSize = new Vector2(width, height);
         window.maxSize = new Vector2(width, height);
-        window._fieldRect = new Rect(0, 0, 1280, 720);
+        window._fieldRect = new Rect(0, 0, width, height);
         window._videoClip = videoClip;
         window._width = width;
         window._height = height;
