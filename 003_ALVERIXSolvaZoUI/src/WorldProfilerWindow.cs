@@ -182,30 +182,38 @@ namespace ALVERIX.SolvaZo.UI
             double size8 = SceneSizeReader.GetAvatarSettingHemFileSize();
             _profilingData["初回ロードモーション容量"] = new ProfileItemData((size8 + " MB"), GetLoadProfilerItemType(size8, 5, 10));
 
+            // RenderingSetting が無い場合は各項目を無効（Low）として扱う
+            bool hasRenderingSetting = _renderingSettingComponent != null;
+            bool shadowOn = hasRenderingSetting && _renderingSettingComponent.rendering.shadowtype == "normalshadowmap";
+            bool bloomOn = hasRenderingSetting && _renderingSettingComponent.rendering.bloom.use;
+            bool scatteringOn = hasRenderingSetting && _renderingSettingComponent.rendering.lightscattering.use;
+            bool iblOn = hasRenderingSetting && _renderingSettingComponent.rendering.ibl.use;
+            bool ssaoOn = hasRenderingSetting && _renderingSettingComponent.rendering.ssao.use;
+
             // "shadowtype" が "normalshadowmap" の場合は有効（Medium）、そうでなければ無効（Low）
             _profilingData["シャドウマップの使用"] = new ProfileItemData(
-                _renderingSettingComponent.rendering.shadowtype == "normalshadowmap" ? "有効" : "無効",
-                _renderingSettingComponent.rendering.shadowtype == "normalshadowmap" ? ProfilerItemType.Medium : ProfilerItemType.Low);
+                shadowOn ? "有効" : "無効",
+                shadowOn ? ProfilerItemType.Medium : ProfilerItemType.Low);
 
             // Bloomの有効化判定（有効ならHigh、無効ならLow）
             _profilingData["Bloomの有効化"] = new ProfileItemData(
-                _renderingSettingComponent.rendering.bloom.use ? "有効" : "無効",
-                _renderingSettingComponent.rendering.bloom.use ? ProfilerItemType.High : ProfilerItemType.Low);
+                bloomOn ? "有効" : "無効",
+                bloomOn ? ProfilerItemType.High : ProfilerItemType.Low);
 
             // Light拡散の有効化判定（有効ならMedium、無効ならLow）
             _profilingData["光拡散の有効化"] = new ProfileItemData(
-                _renderingSettingComponent.rendering.lightscattering.use ? "有効" : "無効",
-                _renderingSettingComponent.rendering.lightscattering.use ? ProfilerItemType.Medium : ProfilerItemType.Low);
+                scatteringOn ? "有効" : "無効",
+                scatteringOn ? ProfilerItemType.Medium : ProfilerItemType.Low);
 
             // IBLの有効化判定（有効ならHigh、無効ならLow）
             _profilingData["IBLの有効化"] = new ProfileItemData(
-                _renderingSettingComponent.rendering.ibl.use ? "有効" : "無効",
-                _renderingSettingComponent.rendering.ibl.use ? ProfilerItemType.High : ProfilerItemType.Low);
+                iblOn ? "有効" : "無効",
+                iblOn ? ProfilerItemType.High : ProfilerItemType.Low);
 
             // SSAOの有効化判定（有効ならHigh、無効ならLow）
             _profilingData["SSAOの有効化"] = new ProfileItemData(
-                _renderingSettingComponent.rendering.ssao.use ? "有効" : "無効",
-                _renderingSettingComponent.rendering.ssao.use ? ProfilerItemType.High : ProfilerItemType.Low);
+                ssaoOn ? "有効" : "無効",
+                ssaoOn ? ProfilerItemType.High : ProfilerItemType.Low);
 
             double size9 = SceneSizeReader.GetWorldObjectTotalFileSize();
             _profilingData["総ファイル容量"] = new ProfileItemData(size9.ToString("F2") + " MB", GetLoadProfilerItemType(size9, 125, 250, 500));
