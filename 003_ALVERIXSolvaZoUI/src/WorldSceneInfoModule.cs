@@ -15,8 +15,8 @@ namespace ALVERIX.SolvaZo.UI
 
         private readonly Dictionary<InformationType, bool> _infoToggles = new()
         {
-            { InformationType.TextureSize, true },
-            { InformationType.TriangleNumbers, true }
+            { InformationType.TextureSize, EditorPrefs.GetBool(InformationType.TextureSize.ToString(), true) },
+            { InformationType.TriangleNumbers, EditorPrefs.GetBool(InformationType.TriangleNumbers.ToString(), true) }
         };
 
         private Dictionary<InformationType, Texture2D> _infoIcons;
