@@ -140,6 +140,7 @@ namespace ALVERIX.SolvaZo.UI
                }
             };
 
+            var baseFooterHeight = list.footerHeight;
             list.drawFooterCallback = (rect) => {
                 // The shared static count is read here, so with several lists it is recomputed
                 // whenever the lists differ in size.
@@ -163,8 +164,9 @@ namespace ALVERIX.SolvaZo.UI
 
                     // Grows the footer by 1.5 lines so the warning box, which is drawn 1.5 lines
                     // down, fits above the default buttons.
-                    list.footerHeight = rect.height + EditorGUIUtility.singleLineHeight * FOOTER_HEIGHT_FACTOR;
+                    list.footerHeight = baseFooterHeight + EditorGUIUtility.singleLineHeight * FOOTER_HEIGHT_FACTOR;
                 }
+                else list.footerHeight = baseFooterHeight;
                 ReorderableList.defaultBehaviours.DrawFooter(rect, list);
             };
 
@@ -172,13 +174,12 @@ namespace ALVERIX.SolvaZo.UI
         }
 
         /// <summary>
-        /// Appends an element and clears its reference, because an inserted element can copy its
-        /// neighbour's value.
+        /// Clears the reference of the element just appended by the list, because an appended
+        /// element can copy its neighbour's value.
         /// </summary>
         private static void AddList(SerializedProperty prop)
         {
-            var p = prop.arraySize;
-            prop.InsertArrayElementAtIndex(p);
+            var p = prop.arraySize - 1;
             if (prop.GetArrayElementAtIndex(p).objectReferenceValue != null)
                 prop.GetArrayElementAtIndex(p).objectReferenceValue = null;
         }
@@ -449,12 +450,12 @@ namespace ALVERIX.SolvaZo.UI
                 if (ta == null) continue;
 
                 var m = MatchName(ta.text, "component");
-                // Checks the component name as the key but stores the asset name, so the two
-                // cached lists can fall out of step when the names differ.
+                // Keys the cache by component name, so a name declared twice keeps only its
+                // first asset.
                 if (!_name2HS.ContainsKey(m))
                 {
                     _hsName.Add(m);
-                    _name2HS.Add(ta.name, ta);
+                    _name2HS.Add(m, ta);
                     _hsAssetNames.Add(ta.name);
                 }
             }
