@@ -92,11 +92,13 @@ namespace SolvaZo.Tests
         [Fact]
         public void AnItemWhoseFileIsMissingIsReported()
         {
-            var project = ProjectWithActivity("{\"name\": \"Gone\", \"type\": \"object\", \"filename\": \"./data/field/Gone/Gone.heo\"}");
+            var project = ProjectWithActivity("{\"name\": \"Box\", \"type\": \"object\", \"filename\": \"./data/field/Cube/Cube.heo\"},"
+                + "{\"name\": \"Gone\", \"type\": \"object\", \"filename\": \"./data/field/Gone/Gone.heo\"}");
             var output = Start.RunLoggedIn(project, "answer Assets/A.unity", "menu File/Open Scene", "select Act", "inspect",
                 "set .json = Assets/act/act.json", "set Show Preview = true", "hierarchy", "quit");
             Assert.Contains("[Error] File not found: Assets/act/data/field/Gone/Gone.heo", output);
-            Assert.Contains("    PreviewObjectRoot [] (0.00, 0.00, 0.00)\n", output);
+            // The missing item builds nothing, and the item before it keeps only its own components.
+            Assert.Contains("    PreviewObjectRoot [] (0.00, 0.00, 0.00)\n      Cube [HEOObject, HEOProperty] (0.00, 0.00, 0.00)\n", output);
         }
 
         [Fact]

@@ -69,6 +69,19 @@ namespace SolvaZo.Tests
         }
 
         [Fact]
+        public void TheLanguagePageImportsACsvThatEndsWithANewline()
+        {
+            var project = ProjectWithOwnTranslations(out _);
+            Directory.CreateDirectory(Path.Combine(project, "Assets"));
+            File.WriteAllText(Path.Combine(project, "Assets", "Strings.csv"), "Key,English,Japanese\nGeneral_LanguageSetting_Title,Tongue,舌\n");
+
+            var output = Start.RunLoggedIn(project, "window Preferences/DalnevikCloud SDK/Language",
+                "set TranslationCSV = Assets/Strings.csv", "click Import", "window Preferences/DalnevikCloud SDK/Language", "quit");
+
+            Assert.Contains("popup \"Tongue\" = English", output);
+        }
+
+        [Fact]
         public void AValidatorBoundMenuItemRunsOnlyWhenItsValidatorSaysSo()
         {
             var output = Start.RunLoggedIn(Start.NewProject(), "menu GameObject/Export as HEO", "menu GameObject/Add Essential Objects", "select World", "menu GameObject/Export as HEO", "quit");
