@@ -24,7 +24,7 @@ public static class Conversion
         var jobs = new ConcurrentDictionary<int, Job>();
         var lastId = 0;
 
-        // The code joins its paths to the base in more than one way ("v2/heo/compress", "/hep/compress"), so the path
+        // The code joins its paths to the base in more than one way ("v2/heo/compress", "hep/compress"), so the path
         // is read by its non-empty segments.
         app.Map("/conversion-api.example/{**path}", async (HttpRequest request, string path) =>
         {
