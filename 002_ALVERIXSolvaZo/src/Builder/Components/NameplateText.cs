@@ -93,14 +93,14 @@ namespace ALVERIX.SolvaZo.Builder.Components
                 // step with the rectangles in ShowComponentLayout.
                 var height = 180;
                 #region SmallerFieldsInInspector
-                var IW = 331f;
+                var narrowInspectorWidth = 331f;
                 foreach (var window in Resources.FindObjectsOfTypeAll<EditorWindow>())
                     if (window.GetType().Name == "InspectorWindow")
                     {
                         // When the Inspector is narrower than 331 pixels, Unity wraps vector
                         // fields onto a second line, so the layout grows to 240. Only the first
                         // Inspector found is checked.
-                        if (window.position.width < IW)
+                        if (window.position.width < narrowInspectorWidth)
                             height = 240;
                         break;
                     }
@@ -112,46 +112,46 @@ namespace ALVERIX.SolvaZo.Builder.Components
         // ネームプレート編集画面
         public void ShowComponentLayout(Rect rect)
         {
-            var LYl = new Rect(rect.x, rect.y, rect.width, 20);
-            var FL1 = new Rect(rect.x, rect.y + 20, rect.width, 18);
-            var FL2 = new Rect(rect.x, rect.y + 40, rect.width, 18);
-            var FL3 = new Rect(rect.x, rect.y + 60, rect.width, 18);
-            var FL4 = new Rect(rect.x, rect.y + 80, rect.width, 18);
-            var FL5 = new Rect(rect.x, rect.y + 100, rect.width, 18);
-            var FL6 = new Rect(rect.x, rect.y + 120, rect.width, 18);
-            var FL7 = new Rect(rect.x, rect.y + 140, rect.width, 18);
-            var FL8 = new Rect(rect.x, rect.y + 160, rect.width, 18);
+            var labelRect = new Rect(rect.x, rect.y, rect.width, 20);
+            var nameRect = new Rect(rect.x, rect.y + 20, rect.width, 18);
+            var fontSizeRect = new Rect(rect.x, rect.y + 40, rect.width, 18);
+            var textureSizeRect = new Rect(rect.x, rect.y + 60, rect.width, 18);
+            var colorRect = new Rect(rect.x, rect.y + 80, rect.width, 18);
+            var textRect = new Rect(rect.x, rect.y + 100, rect.width, 18);
+            var posRect = new Rect(rect.x, rect.y + 120, rect.width, 18);
+            var scaleRect = new Rect(rect.x, rect.y + 140, rect.width, 18);
+            var zRect = new Rect(rect.x, rect.y + 160, rect.width, 18);
             #region SmallerFieldsInInspector
-            var IW = 331f;
+            var narrowInspectorWidth = 331f;
             // This has to give the same result as PropertyHeight. Here the three vector rows get
             // 36 pixels and the rows after them move down, so the last row ends at 238, inside
             // 240.
             foreach (var window in Resources.FindObjectsOfTypeAll<EditorWindow>())
                 if (window.GetType().Name == "InspectorWindow")
-                    if (window.position.width < IW)
+                    if (window.position.width < narrowInspectorWidth)
                     {
-                        LYl = new Rect(rect.x, rect.y, rect.width, 20);
-                        FL1 = new Rect(rect.x, rect.y + 20, rect.width, 18);
-                        FL2 = new Rect(rect.x, rect.y + 40, rect.width, 18);
-                        FL3 = new Rect(rect.x, rect.y + 60, rect.width, 36);
-                        FL4 = new Rect(rect.x, rect.y + 100, rect.width, 18);
-                        FL5 = new Rect(rect.x, rect.y + 120, rect.width, 18);
-                        FL6 = new Rect(rect.x, rect.y + 140, rect.width, 36);
-                        FL7 = new Rect(rect.x, rect.y + 180, rect.width, 36);
-                        FL8 = new Rect(rect.x, rect.y + 220, rect.width, 18);
+                        labelRect = new Rect(rect.x, rect.y, rect.width, 20);
+                        nameRect = new Rect(rect.x, rect.y + 20, rect.width, 18);
+                        fontSizeRect = new Rect(rect.x, rect.y + 40, rect.width, 18);
+                        textureSizeRect = new Rect(rect.x, rect.y + 60, rect.width, 36);
+                        colorRect = new Rect(rect.x, rect.y + 100, rect.width, 18);
+                        textRect = new Rect(rect.x, rect.y + 120, rect.width, 18);
+                        posRect = new Rect(rect.x, rect.y + 140, rect.width, 36);
+                        scaleRect = new Rect(rect.x, rect.y + 180, rect.width, 36);
+                        zRect = new Rect(rect.x, rect.y + 220, rect.width, 18);
                         break;
                     }
             #endregion
-            EditorGUI.LabelField(LYl, TranslationDatabase.GetTranslation("HEONameplate_Text_Label"));
-            name = EditorGUI.TextField(FL1, TranslationDatabase.GetTranslation("HEONameplate_Name"), name);
-            fontsize = EditorGUI.FloatField(FL2, TranslationDatabase.GetTranslation("HEONameplate_FontSize"), fontsize);
-            texturesizeInEditor = EditorGUI.Vector2Field(FL3, TranslationDatabase.GetTranslation("HEONameplate_TextureSize"), texturesizeInEditor);
-            colorInEditor = EditorGUI.ColorField(FL4, TranslationDatabase.GetTranslation("HEONameplate_Color"), colorInEditor);
-            text = EditorGUI.TextField(FL5, TranslationDatabase.GetTranslation("HEONameplate_Text"), text);
-            posInEditor = EditorGUI.Vector3Field(FL6, TranslationDatabase.GetTranslation("HEONameplate_Pos"), posInEditor);
-            scaleInEditor = EditorGUI.Vector3Field(FL7, TranslationDatabase.GetTranslation("HEONameplate_Scale"), scaleInEditor);
+            EditorGUI.LabelField(labelRect, TranslationDatabase.GetTranslation("HEONameplate_Text_Label"));
+            name = EditorGUI.TextField(nameRect, TranslationDatabase.GetTranslation("HEONameplate_Name"), name);
+            fontsize = EditorGUI.FloatField(fontSizeRect, TranslationDatabase.GetTranslation("HEONameplate_FontSize"), fontsize);
+            texturesizeInEditor = EditorGUI.Vector2Field(textureSizeRect, TranslationDatabase.GetTranslation("HEONameplate_TextureSize"), texturesizeInEditor);
+            colorInEditor = EditorGUI.ColorField(colorRect, TranslationDatabase.GetTranslation("HEONameplate_Color"), colorInEditor);
+            text = EditorGUI.TextField(textRect, TranslationDatabase.GetTranslation("HEONameplate_Text"), text);
+            posInEditor = EditorGUI.Vector3Field(posRect, TranslationDatabase.GetTranslation("HEONameplate_Pos"), posInEditor);
+            scaleInEditor = EditorGUI.Vector3Field(scaleRect, TranslationDatabase.GetTranslation("HEONameplate_Scale"), scaleInEditor);
             // Z is a plain label string, not a translation key.
-            z = EditorGUI.FloatField(FL8, "Z", z);
+            z = EditorGUI.FloatField(zRect, "Z", z);
         }
         public void OnUpdate(VersionInfo info)
         {
