@@ -448,15 +448,15 @@ namespace ALVERIX.SolvaZo.Builder.Components
                         // The thumbnail is first looked for at "<name>.Textures/Thumbnail.png"
                         // next to the VRM. For example, "Assets/a.vrm" gives
                         // "Assets/a.Textures/Thumbnail.png".
-                        string prefabPath = Path.Combine(path.Substring(0, path.Length - ".vrm".Length) + ".Textures","Thumbnail.png");
-                        if (File.Exists(prefabPath))
+                        string thumbnailPath = Path.Combine(path.Substring(0, path.Length - ".vrm".Length) + ".Textures","Thumbnail.png");
+                        if (File.Exists(thumbnailPath))
                         {
                             // If the file exists but cannot be loaded as a Texture2D, the cached
                             // texture is null and the not-found label is shown. The VRM itself is
                             // not parsed in that case.
-                            var prefab = AssetDatabase.LoadAssetAtPath<Texture2D>(prefabPath);
+                            var thumbnailTexture = AssetDatabase.LoadAssetAtPath<Texture2D>(thumbnailPath);
                             cachedAvatar = avatarAsset;
-                            cachedTexture = prefab;
+                            cachedTexture = thumbnailTexture;
                             hasCachedTexture = true;
                         }
                     }

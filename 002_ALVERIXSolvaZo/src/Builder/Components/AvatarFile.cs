@@ -273,17 +273,9 @@ namespace ALVERIX.SolvaZo.Builder.Components
             readableTexture.Apply();
 
 
-            // width takes the texture height and height the width; the Scale call below passes
-            // them back in swapped order, so each side is checked and scaled as its own axis.
-            var width = texture.height;
-            var height = texture.width;
+            var height = texture.height;
+            var width = texture.width;
             var isSquareAndPowOfTwo = true;
-
-            if (Mathf.IsPowerOfTwo(width) == false)
-            {
-                isSquareAndPowOfTwo = false;
-                width = importer.maxTextureSize;
-            }
 
             if (Mathf.IsPowerOfTwo(height) == false)
             {
@@ -291,9 +283,15 @@ namespace ALVERIX.SolvaZo.Builder.Components
                 height = importer.maxTextureSize;
             }
 
+            if (Mathf.IsPowerOfTwo(width) == false)
+            {
+                isSquareAndPowOfTwo = false;
+                width = importer.maxTextureSize;
+            }
+
             if (isSquareAndPowOfTwo == false)
             {
-                readableTexture = TextureScaler.Scale(readableTexture, height, width);
+                readableTexture = TextureScaler.Scale(readableTexture, width, height);
             }
 
             importer.isReadable = isReadable;

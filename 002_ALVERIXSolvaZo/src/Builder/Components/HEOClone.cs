@@ -27,9 +27,9 @@ namespace ALVERIX.SolvaZo.Builder.Components
             // Euler angles in degrees, in world space.
             var rotate = transform.eulerAngles;
             _clone.rotate = new[] { rotate.x, rotate.y, rotate.z };
-            // Uses world (lossy) scale despite the variable name, so parent scaling is included.
-            var localScale = transform.lossyScale;
-            _clone.scale = new[] { localScale.x, localScale.y, localScale.z };
+            // Uses world (lossy) scale, so parent scaling is included.
+            var lossyScale = transform.lossyScale;
+            _clone.scale = new[] { lossyScale.x, lossyScale.y, lossyScale.z };
 
             // _cloneSource must be assigned, for example through ApplyCloneSource; if it is null,
             // this line throws.

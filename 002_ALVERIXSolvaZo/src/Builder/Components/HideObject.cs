@@ -51,26 +51,26 @@ namespace ALVERIX.SolvaZo.Builder.Components
                 if (GUI.Button(r1, TranslationDatabase.GetTranslation("HEOAction_Select")))
                 {
                     var window = (FilteredSelector)(EditorWindow.GetWindow(typeof(FilteredSelector), true, TranslationDatabase.GetTranslation("HEOAction_Select")));
-                    var ragdolls = new List<string>();
+                    var objectNames = new List<string>();
                     // The picker offers every objectOnAvatars name across all avatars of the
                     // scene's DalnevikCloudSetting.
                     foreach (var i in UnityEngine.Object.FindObjectOfType<DalnevikCloudSetting>().avatars)
                     {
                         foreach (var j in i.objectOnAvatars)
                         {
-                            ragdolls.Add(j.name);
+                            objectNames.Add(j.name);
                         }
                     }
                     // Several avatars can carry objects with the same name, so duplicates are
                     // removed before listing.
-                    var paths = ragdolls.Distinct().ToList();
+                    var distinctNames = objectNames.Distinct().ToList();
 
                     // The callback runs later, when an entry is picked, and overwrites whatever
                     // was typed.
                     window.Set((asset) =>
                     {
                         name = asset;
-                    }, paths);
+                    }, distinctNames);
                 }
             }
         }

@@ -43,24 +43,24 @@ namespace ALVERIX.SolvaZo.Builder.Components
                 if (GUI.Button(r1, TranslationDatabase.GetTranslation("HEOAction_Select")))
                 {
                     var window = (FilteredSelector)(EditorWindow.GetWindow(typeof(FilteredSelector), true, TranslationDatabase.GetTranslation("HEOAction_Select")));
-                    var ragdolls = new List<string>();
+                    var motionNames = new List<string>();
                     // The list gathers motionName from the motions of every avatar in the scene's
                     // DalnevikCloudSetting.
                     foreach (var i in UnityEngine.Object.FindObjectOfType<DalnevikCloudSetting>().avatars)
                     {
                         foreach (var j in i.motions)
                         {
-                            ragdolls.Add(j.motionName);
+                            motionNames.Add(j.motionName);
                         }
                     }
                     // Avatars often share motions, so the same name is listed only once.
-                    var paths = ragdolls.Distinct().ToList();
+                    var distinctNames = motionNames.Distinct().ToList();
 
                     // Picking an entry replaces the typed name through this callback.
                     window.Set((asset) =>
                     {
                         name = asset;
-                    }, paths);
+                    }, distinctNames);
                 }
             }
         }
