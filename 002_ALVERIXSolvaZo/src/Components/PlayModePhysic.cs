@@ -21,8 +21,8 @@ namespace ALVERIX.SolvaZo.Components
             {
                 // HEOColliderが衝突コライダーでなければ処理しない
                 if (heoCollider.colliderType != HEOCollider.EHEOColliderType.Collider) continue;
-                // ターゲットが -1 以外の場合は処理しない
-                if ((int)heoCollider.colliderTarget != -1) continue;
+                // ターゲットが All 以外の場合は処理しない
+                if (heoCollider.colliderTarget != HEOCollider.EHEOColliderTarget.All) continue;
                 // 物理が使われていない場合処理する必要がないので
                 if (!heoCollider.usePhysics) continue;
                 // ボディーが使われていない場合処理する必要がないので

@@ -238,7 +238,7 @@ namespace ALVERIX.SolvaZo.Builder.Components
                             // Matching is a case-insensitive substring test on the search tag
                             // only, not on the label; a null tag makes ToString throw.
                             if (string.IsNullOrEmpty(SearchText) ||
-                                ((object) searchTag).ToString().ToLower().Contains(SearchText.ToLower()))
+                                searchTag.ToString().ToLower().Contains(SearchText.ToLower()))
                             {
                                 if (GUILayout.Button(label))
                                 {

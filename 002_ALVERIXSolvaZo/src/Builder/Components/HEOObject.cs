@@ -124,14 +124,10 @@ namespace ALVERIX.SolvaZo.Builder.Components
             //0-3 のいずれか
             var fileFlagSetterDict = new System.Collections.Generic.Dictionary<int, Action>()
             {
-                // heo
-                { 0, SetFilePathHeo },
-                // vrm
-                { 1, () => SetFilePathVrm(isUpload ) },
-                // hrm
-                { 2, SetFilePathHrm },
-                // glb
-                { 3, SetFilePathGlb },
+                { (int)FileModeType.heo, SetFilePathHeo },
+                { (int)FileModeType.vrm, () => SetFilePathVrm(isUpload ) },
+                { (int)FileModeType.hrm, SetFilePathHrm },
+                { (int)FileModeType.glb, SetFilePathGlb },
             };
 
             // fileMode has to be 0 to 3; any other value stops export with an exception.

@@ -32,7 +32,7 @@ namespace ALVERIX.SolvaZo.Builder.Components
                 // The stored name is rebuilt from the asset on every read, so a value given
                 // through the setter is overwritten the next time the getter runs. The scene needs
                 // a DalnevikCloudSetting, or this getter throws.
-                _filename = GameObject.FindObjectOfType<DalnevikCloudSetting>().isDirWorldName ? ALVERIX.SolvaZo.Core.PathManager.GeneratePath((UnityEngine.Object)hem, worldname) :　ALVERIX.SolvaZo.Core.PathManager.GeneratePath((UnityEngine.Object)hem);
+                _filename = GameObject.FindObjectOfType<DalnevikCloudSetting>().isDirWorldName ? ALVERIX.SolvaZo.Core.PathManager.GeneratePath(hem, worldname) :　ALVERIX.SolvaZo.Core.PathManager.GeneratePath(hem);
                 return _filename;
             }
 

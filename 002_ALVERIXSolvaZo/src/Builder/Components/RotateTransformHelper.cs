@@ -47,7 +47,7 @@ namespace ALVERIX.SolvaZo.Builder.Components
             var j1_coef = yawPitchRollMatrix.GetColumn(1);
             // Pitch turns the current up toward the object's up around the current x axis.
             var pitch_angle = VectorAngle(j1_coef, world_up, yawPitchRollMatrix.GetColumn(0));
-            yawPitchRollMatrix = Matrix4x4.Rotate(Quaternion.AngleAxis((float)pitch_angle,
+            yawPitchRollMatrix = Matrix4x4.Rotate(Quaternion.AngleAxis(pitch_angle,
                 yawPitchRollMatrix.GetColumn(0))) * yawPitchRollMatrix;
 
             // ヨーの調整
@@ -55,7 +55,7 @@ namespace ALVERIX.SolvaZo.Builder.Components
             // Yaw is measured only, not applied; it is the last angle.
             var yaw_angle = VectorAngle(k1_coef, obj.forward, yawPitchRollMatrix.GetColumn(1));
 
-            return new Vector3((float) pitch_angle, (float) yaw_angle, (float) roll_angle);
+            return new Vector3(pitch_angle, yaw_angle, (float) roll_angle);
         }
 
         /// <summary>

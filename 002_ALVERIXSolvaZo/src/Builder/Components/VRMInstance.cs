@@ -55,7 +55,7 @@ namespace ALVERIX.SolvaZo.Builder.Components
         public void Update()
         {
             //apply
-            if (!(bool) _parentObject) return;
+            if (!_parentObject) return;
             _parentObject.transform.SetPositionAndRotation(transform.position, transform.rotation);
         }
         
