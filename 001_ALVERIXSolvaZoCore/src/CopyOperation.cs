@@ -338,7 +338,7 @@ namespace ALVERIX.SolvaZo.Core
                     extcopypath = isUpload ? PathManager.GetUploadSceneFolderPath : PathManager.GetReleaseSceneFolderPath;
                     break;
                 default:
-                    Debug.LogError(((object)target)?.ToString() + " is not supported extension for DalnevikCloud.");
+                    Debug.LogError(target?.ToString() + " is not supported extension for DalnevikCloud.");
                     return;
             }
             // Shared tail for every case that breaks: ensure <root><worldname> exists, then copy
@@ -505,7 +505,7 @@ namespace ALVERIX.SolvaZo.Core
                     extcopypath = isUpload ? PathManager.GetUploadSceneFolderPath : PathManager.GetReleaseSceneFolderPath;
                     break;
                 default:
-                    Debug.LogError(((object)target)?.ToString() + " is not supported extension for DalnevikCloud.");
+                    Debug.LogError(target?.ToString() + " is not supported extension for DalnevikCloud.");
                     return;
             }
             if (!Directory.Exists(extcopypath))

@@ -21,7 +21,7 @@ namespace ALVERIX.SolvaZo.Core
       foreach (Transform transform in Selection.transforms)
       {
         SpriteRenderer component = transform.GetComponent<SpriteRenderer>();
-        if ((Object) component != (Object) null && (Object) component.sprite != (Object) null)
+        if (component != null && component.sprite != null)
           return true;
       }
       return false;
@@ -38,7 +38,7 @@ namespace ALVERIX.SolvaZo.Core
       foreach (Transform transform in Selection.transforms)
       {
         SpriteRenderer component = transform.GetComponent<SpriteRenderer>();
-        if ((Object) component != (Object) null)
+        if (component != null)
           SpriteToQuadConverter.CreateQuad(component);
       }
     }
@@ -46,10 +46,10 @@ namespace ALVERIX.SolvaZo.Core
     private static void CreateQuad(SpriteRenderer spriteRenderer)
     {
       var sprite = spriteRenderer.sprite;
-      if ((Object) sprite == (Object) null)
+      if (sprite == null)
         return;
       Texture2D texture = sprite.texture;
-      var texturePath = AssetDatabase.GetAssetPath((Object) texture);
+      var texturePath = AssetDatabase.GetAssetPath(texture);
       float pixelsPerUnit =
         ((TextureImporter) AssetImporter.GetAtPath(texturePath)).spritePixelsPerUnit;
       // Splits folder and base name: "Assets/Art/tree.png" gives "Assets/Art/" and "tree".
@@ -60,8 +60,8 @@ namespace ALVERIX.SolvaZo.Core
       // reduced size.
       Texture2D texture2D = new Texture2D(0, 0);
       ImageConversion.LoadImage(texture2D, File.ReadAllBytes(texturePath));
-      Vector2 vector2 = new Vector2((float) texture2D.width, (float) texture2D.height);
-      Object.DestroyImmediate((Object) texture2D);
+      Vector2 vector2 = new Vector2(texture2D.width, texture2D.height);
+      Object.DestroyImmediate(texture2D);
       string path = filePath + "Materials";
       if (!Directory.Exists(path))
       {
@@ -73,26 +73,26 @@ namespace ALVERIX.SolvaZo.Core
       // .mat path.
       Material material = new Material(Shader.Find("Unlit/Transparent"))
       {
-        mainTexture = (Texture) texture
+        mainTexture = texture
       };
-      AssetDatabase.CreateAsset((Object) material, path + "/" + fileName + ".mat");
+      AssetDatabase.CreateAsset(material, path + "/" + fileName + ".mat");
       GameObject gameObject = GameObject.CreatePrimitive(PrimitiveType.Quad);
-      ((Object) gameObject).name = ((Object) spriteRenderer).name + "_Quad";
-      Object.DestroyImmediate((Object) gameObject.GetComponent<MeshCollider>());
-      ((Renderer) gameObject.GetComponent<MeshRenderer>()).material = material;
-      if ((Object) ((Component) spriteRenderer).transform.parent != (Object) null)
-        gameObject.transform.SetParent(((Component) spriteRenderer).transform.parent);
+      gameObject.name = spriteRenderer.name + "_Quad";
+      Object.DestroyImmediate(gameObject.GetComponent<MeshCollider>());
+      gameObject.GetComponent<MeshRenderer>().material = material;
+      if (spriteRenderer.transform.parent != null)
+        gameObject.transform.SetParent(spriteRenderer.transform.parent);
       gameObject.transform.SetPositionAndRotation(
-        ((Component) spriteRenderer).transform.position,
-        ((Component) spriteRenderer).transform.rotation);
+        spriteRenderer.transform.position,
+        spriteRenderer.transform.rotation);
       // A Quad primitive is 1x1 unit, so its scale is pixels / pixelsPerUnit times the sprite's
       // scale. For example, 256x128 px at 100 PPU and scale 1 gives 2.56 x 1.28.
-      gameObject.transform.localScale = new Vector3(vector2.x / pixelsPerUnit * ((Component) spriteRenderer).transform.localScale.x,
-        vector2.y / pixelsPerUnit * ((Component) spriteRenderer).transform.localScale.y, 1f);
-      Debug.Log((object) ("Create Completed. : " + ((Object) gameObject).name));
+      gameObject.transform.localScale = new Vector3(vector2.x / pixelsPerUnit * spriteRenderer.transform.localScale.x,
+        vector2.y / pixelsPerUnit * spriteRenderer.transform.localScale.y, 1f);
+      Debug.Log("Create Completed. : " + gameObject.name);
       // Only the GameObject is registered, so undoing the creation leaves the material asset in
       // place.
-      Undo.RegisterCreatedObjectUndo((Object) gameObject, "Create New GameObject");
+      Undo.RegisterCreatedObjectUndo(gameObject, "Create New GameObject");
     }
   }
 }

@@ -142,7 +142,7 @@ namespace ALVERIX.SolvaZo.Core
 
       byte[] bytes1 = ImageConversion.EncodeToPNG(croppedTexture);
       File.WriteAllBytes(exportPath, bytes1);
-      Debug.Log((object) ("Texture saved to " + exportPath));
+      Debug.Log("Texture saved to " + exportPath);
     }
   }
 }

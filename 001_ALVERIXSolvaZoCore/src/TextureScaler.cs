@@ -26,15 +26,15 @@ namespace ALVERIX.SolvaZo.Core
       // ReadPixels reads from the active render texture, so it is set before the read and cleared
       // after.
       RenderTexture.active = temporary;
-      Graphics.Blit((Texture) original, temporary);
+      Graphics.Blit(original, temporary);
 
       Texture2D texture2D = new Texture2D(newWidth, newHeight);
-      Rect source = new Rect(0.0f, 0.0f, (float) newWidth, (float) newHeight);
+      Rect source = new Rect(0.0f, 0.0f, newWidth, newHeight);
       int destX = 0;
       int destY = 0;
       texture2D.ReadPixels(source, destX, destY);
       texture2D.Apply();
-      RenderTexture.active = (RenderTexture) null;
+      RenderTexture.active = null;
       RenderTexture.ReleaseTemporary(temporary);
       original.filterMode = filterMode;
       if (original.isReadable)

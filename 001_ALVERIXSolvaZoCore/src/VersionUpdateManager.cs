@@ -29,7 +29,7 @@ namespace ALVERIX.SolvaZo.Core
     static VersionUpdateManager()
     {
       // Registration is what lets Package Manager call OnPackageAddedOrUpdated on this instance.
-      PackageManagerExtensions.RegisterExtension((IPackageManagerExtension) new VersionUpdateManager());
+      PackageManagerExtensions.RegisterExtension(new VersionUpdateManager());
       LoadPackageInfo();
       LoadPackageVersionInfo();
       // The stored version is written only when handlers ran, i.e. the versions differed.
@@ -110,7 +110,7 @@ namespace ALVERIX.SolvaZo.Core
             {
               // Invoke passes exactly one VersionInfo; handlers with other signatures throw, and
               // the exception is logged.
-              if ((VersionUpdateAttribute) method.GetCustomAttribute<VersionUpdateAttribute>() !=
+              if (method.GetCustomAttribute<VersionUpdateAttribute>() !=
                   null)
                 method.Invoke(null, parameters);
             }
