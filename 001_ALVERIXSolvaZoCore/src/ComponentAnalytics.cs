@@ -7,7 +7,7 @@ namespace ALVERIX.SolvaZo.Core
 {
     public static class ComponentAnalytics
     {
-        private static readonly string s_targetNamespace = GetBaseNamespace(typeof(ComponentAnalytics), 2);
+        private static readonly string s_targetNamespace = GetBaseNamespace(typeof(ComponentAnalytics), s_depth);
 
         private const int s_depth = 2;
         public static Dictionary<string, int> GetSDKComponentMap()

@@ -30,9 +30,7 @@ namespace ALVERIX.SolvaZo.Core
 
       Texture2D texture2D = new Texture2D(newWidth, newHeight);
       Rect source = new Rect(0.0f, 0.0f, newWidth, newHeight);
-      int destX = 0;
-      int destY = 0;
-      texture2D.ReadPixels(source, destX, destY);
+      texture2D.ReadPixels(source, 0, 0);
       texture2D.Apply();
       RenderTexture.active = null;
       RenderTexture.ReleaseTemporary(temporary);

@@ -43,8 +43,7 @@ namespace ALVERIX.SolvaZo.Core
     /// </summary>
     public static void ActiveUpdate()
     {
-      string newVersion = PACKAGE_VERSION;
-      ThrowEvent(PACKAGE_VERSION, newVersion, false);
+      ThrowEvent(PACKAGE_VERSION, PACKAGE_VERSION, false);
     }
 
     /// <summary>
