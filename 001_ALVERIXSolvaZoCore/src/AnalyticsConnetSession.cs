@@ -45,14 +45,14 @@ namespace ALVERIX.SolvaZo.Core
         [AnalyticsExit]
         public static async void OnQuit()
         {
-            DateTime startTime = await AnalyticsDateTimeHelper.GetDateTime();
+            DateTime endTime = await AnalyticsDateTimeHelper.GetDateTime();
             if (_session == null)
             {
                 return;
             }
-            _session.EndingTime = startTime.ToString("G"); // 格式化时间成文本
-            string dataTime = $"{_session.StartTime.Year}/{_session.StartTime.Month}/{_session.StartTime:dd}";
-            await FirebaseDatabaseHelper.SaveAsync($"{SessionPath}/{dataTime}/{_session.StartTime:t}", _session);
+            _session.EndingTime = endTime.ToString("G"); // 格式化时间成文本
+            string datePath = $"{_session.StartTime.Year}/{_session.StartTime.Month}/{_session.StartTime:dd}";
+            await FirebaseDatabaseHelper.SaveAsync($"{SessionPath}/{datePath}/{_session.StartTime:t}", _session);
         }
     }
 

@@ -84,15 +84,15 @@ namespace ALVERIX.SolvaZo.Core
         public static async void CounterToolbar(string name)
         {
             string path = AnalyticsManager.BasePath + "/" + TOOLBAR_DATA + "/" + name;
-            string stat = await FirebaseDatabaseHelper.GetJsonAsync(path);
-            int Nstat;
+            string storedCount = await FirebaseDatabaseHelper.GetJsonAsync(path);
+            int count;
 
-            if (string.IsNullOrEmpty(stat) || !int.TryParse(stat.Replace("\"", ""), out Nstat))
+            if (string.IsNullOrEmpty(storedCount) || !int.TryParse(storedCount.Replace("\"", ""), out count))
             {
-                Nstat = 0;
+                count = 0;
             }
 
-            FirebaseDatabaseHelper.SetValueAsync(path, (Nstat + 1).ToString());
+            FirebaseDatabaseHelper.SetValueAsync(path, (count + 1).ToString());
         }
 
         [AnalyticsLoad]

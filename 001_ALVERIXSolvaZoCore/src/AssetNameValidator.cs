@@ -104,11 +104,11 @@ namespace ALVERIX.SolvaZo.Core
             return false;
         }
 
-        static bool Validation(string path)
+        static bool Validation(string fileName)
         {
             // Only ASCII letters, digits, hyphen, underscore, dot, parentheses and space pass; any
             // other character, such as Japanese text, fails.
-            return !Regex.IsMatch(path, "[^a-zA-Z0-9-_.() ]");
+            return !Regex.IsMatch(fileName, "[^a-zA-Z0-9-_.() ]");
         }
     }
 }

@@ -259,17 +259,17 @@ namespace ALVERIX.SolvaZo.Core
                     CopyDirectory(Directory.GetParent(filePath).ToString(), extcopypath, true, "bat", "sh", ".heo", ".vrm", ".png", ".hrm", "sh");
                     if (isUpload) 
                     {
-                        string targetcopyhrmupload = extcopypath + Path.GetFileName(filePath);
+                        string targetcopyheoupload = extcopypath + Path.GetFileName(filePath);
                         // The copied folder is zipped, uploaded, and the returned archive is
                         // extracted back into it.
-                        await ConvertFile(new FileConversion(SERVERURL), FileType.HEO, targetcopyhrmupload);
+                        await ConvertFile(new FileConversion(SERVERURL), FileType.HEO, targetcopyheoupload);
                     }
                     else if (PlayerPrefs.GetInt("VKETCLOUD_CUSTOM_MODEL_TEXTURE", 0) == 1)
                     {
                         EditorUtility.DisplayProgressBar("SolvaZo", TranslationDatabase.GetTranslation("HEOPreferences_OptimizeHEOTextureDialog") + "\n " + Path.GetFileName(filePath), progress);
                         {
-                            string targetcopyhrm = extcopypath + Path.GetFileName(filePath);
-                            await ConvertFile(new FileConversion(SERVERURL), FileType.HEO, targetcopyhrm);
+                            string targetcopyheo = extcopypath + Path.GetFileName(filePath);
+                            await ConvertFile(new FileConversion(SERVERURL), FileType.HEO, targetcopyheo);
                         }
                     }
                     return;
@@ -438,14 +438,14 @@ namespace ALVERIX.SolvaZo.Core
                     CopyDirectory(Directory.GetParent(filePath).ToString(), extcopypath, true, ".bat", "sh", ".heo", ".vrm", ".png", ".hrm");
                     if (isUpload)
                     {
-                        string targetcopyhrmupload = extcopypath + Path.GetFileName(filePath);
-                        await ConvertFile(new FileConversion(SERVERURL), FileType.HEO, targetcopyhrmupload);
+                        string targetcopyheoupload = extcopypath + Path.GetFileName(filePath);
+                        await ConvertFile(new FileConversion(SERVERURL), FileType.HEO, targetcopyheoupload);
                     }
                     else if (PlayerPrefs.GetInt("VKETCLOUD_CUSTOM_MODEL_TEXTURE", 0) == 1)
                     {
                         EditorUtility.DisplayProgressBar("SolvaZo", TranslationDatabase.GetTranslation("HEOPreferences_OptimizeHEOTextureDialog") + "\n " + Path.GetFileName(filePath), progress);
-                        string targetcopyhrm = extcopypath + Path.GetFileName(filePath);
-                        await ConvertFile(new FileConversion(SERVERURL), FileType.HEO, targetcopyhrm);
+                        string targetcopyheo = extcopypath + Path.GetFileName(filePath);
+                        await ConvertFile(new FileConversion(SERVERURL), FileType.HEO, targetcopyheo);
                     }
                     return;
                 case ".glb":
@@ -555,11 +555,11 @@ namespace ALVERIX.SolvaZo.Core
         }
 
         /// <summary>
-        /// Sends one file to the conversion service and writes the results beside localZipPath.
+        /// Sends one file to the conversion service and writes the results beside copiedFilePath.
         /// Every exception is caught and logged, so callers never see a failure and keep the
         /// unconverted copy.
         /// </summary>
-        private static async Task ConvertFile(FileConversion fileConversion, FileType conversionType, string localZipPath)
+        private static async Task ConvertFile(FileConversion fileConversion, FileType conversionType, string copiedFilePath)
         {
             try
             {
@@ -571,7 +571,7 @@ namespace ALVERIX.SolvaZo.Core
                     case FileType.HEO:
                         // HEO and HEP are sent as a zip of the file's whole parent folder, so
                         // sibling files in that folder go with it.
-                        ArchiveResultToZip.ArchiveFileParentFolderToZip(localZipPath, tempZipPath);
+                        ArchiveResultToZip.ArchiveFileParentFolderToZip(copiedFilePath, tempZipPath);
                         FileConversionWebAPI.HEOResult heoResult = await fileConversion.ConvertHEOAsync(tempZipPath);
 
                         Debug.Log("HEO Conversion Completed: " + heoResult.Heo_Compress_Request.Status);
@@ -582,42 +582,42 @@ namespace ALVERIX.SolvaZo.Core
                         {
                             // The returned archive is extracted over the folder holding the copy,
                             // replacing files with the same name.
-                            await DownloadAndExtractZip(heoResult.Heo_Compress_Request.Zip, Directory.GetParent(localZipPath).ToString());
+                            await DownloadAndExtractZip(heoResult.Heo_Compress_Request.Zip, Directory.GetParent(copiedFilePath).ToString());
                         }
                         break;
 
                     case FileType.HEP:
-                        ArchiveResultToZip.ArchiveFileParentFolderToZip(localZipPath, tempZipPath);
+                        ArchiveResultToZip.ArchiveFileParentFolderToZip(copiedFilePath, tempZipPath);
                         FileConversionWebAPI.HEPResult hepResult = await fileConversion.ConvertHEPAsync(tempZipPath);
 
                         Debug.Log("HEP Conversion Completed: " + hepResult.Hep_Compress_Request.Status);
 
                         if (!string.IsNullOrEmpty(hepResult.Hep_Compress_Request.Zip))
                         {
-                            await DownloadAndExtractZip(hepResult.Hep_Compress_Request.Zip, Directory.GetParent(localZipPath).ToString());
+                            await DownloadAndExtractZip(hepResult.Hep_Compress_Request.Zip, Directory.GetParent(copiedFilePath).ToString());
                         }
                         break;
                     case FileType.VRM:
                         // A VRM is uploaded as the file itself, not zipped. Up to three texture
                         // variants come back as separate URLs. For example, "avatar.vrm" can yield
                         // "avatar_png.hrm", "avatar_astc.hrm" and "avatar_etc2.hrm".
-                        FileConversionWebAPI.VRMResult vrmResult = await fileConversion.ConvertVRMAsync(localZipPath);
+                        FileConversionWebAPI.VRMResult vrmResult = await fileConversion.ConvertVRMAsync(copiedFilePath);
                         
                         Debug.Log("VRM Conversion Completed: " + vrmResult.Vrm_Compress_Request.Status);
 
                         if (!string.IsNullOrEmpty(vrmResult.Vrm_Compress_Request.HRM_PNG))
                         {
-                            await DownloadFile(vrmResult.Vrm_Compress_Request.HRM_PNG, Directory.GetParent(localZipPath).ToString(), Path.GetFileNameWithoutExtension(localZipPath), FileVRMType.png);
+                            await DownloadFile(vrmResult.Vrm_Compress_Request.HRM_PNG, Directory.GetParent(copiedFilePath).ToString(), Path.GetFileNameWithoutExtension(copiedFilePath), FileVRMType.png);
                         }
                         
                         if (!string.IsNullOrEmpty(vrmResult.Vrm_Compress_Request.HRM_ASTC))
                         {
-                            await DownloadFile(vrmResult.Vrm_Compress_Request.HRM_ASTC, Directory.GetParent(localZipPath).ToString(), Path.GetFileNameWithoutExtension(localZipPath), FileVRMType.astc);
+                            await DownloadFile(vrmResult.Vrm_Compress_Request.HRM_ASTC, Directory.GetParent(copiedFilePath).ToString(), Path.GetFileNameWithoutExtension(copiedFilePath), FileVRMType.astc);
                         }
                         
                         if (!string.IsNullOrEmpty(vrmResult.Vrm_Compress_Request.HRM_ETC2))
                         {
-                            await DownloadFile(vrmResult.Vrm_Compress_Request.HRM_ETC2, Directory.GetParent(localZipPath).ToString(), Path.GetFileNameWithoutExtension(localZipPath), FileVRMType.etc2);
+                            await DownloadFile(vrmResult.Vrm_Compress_Request.HRM_ETC2, Directory.GetParent(copiedFilePath).ToString(), Path.GetFileNameWithoutExtension(copiedFilePath), FileVRMType.etc2);
                         }
                         break;
                     default:

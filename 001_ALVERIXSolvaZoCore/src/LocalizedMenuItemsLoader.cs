@@ -15,16 +15,16 @@ namespace ALVERIX.SolvaZo.Core
     {
         public static void InitializeHEOCreativeObjectAtLoggedInState()
         {
-            foreach (var heoObject in AppDomain.CurrentDomain.GetAssemblies().SelectMany(assembly => assembly.GetTypes()).Where(type => type.GetCustomAttribute<LocalizedCreateMenuObjectAttribute>() != null))
+            foreach (var heoType in AppDomain.CurrentDomain.GetAssemblies().SelectMany(assembly => assembly.GetTypes()).Where(type => type.GetCustomAttribute<LocalizedCreateMenuObjectAttribute>() != null))
             {
-                var attribute = heoObject.GetCustomAttribute<LocalizedCreateMenuObjectAttribute>();
+                var attribute = heoType.GetCustomAttribute<LocalizedCreateMenuObjectAttribute>();
                 // An empty CustomMethodName selects the default create-object action.
                 if (attribute.CustomMethodName == "")
                 {
                     MenuLocalizationManager.Add(attribute.MenuPath, TranslationDatabase.GetTranslation(attribute.Name), attribute.Shortcut, false, attribute.Priority, () =>
                     {
-                        // heoObject is a foreach variable, so each lambda captures its own type.
-                        LocalizedCreateMenuObjectAttribute.CREATIVE_TYPE = heoObject;
+                        // heoType is a foreach variable, so each lambda captures its own type.
+                        LocalizedCreateMenuObjectAttribute.CREATIVE_TYPE = heoType;
                         LocalizedCreateMenuObjectAttribute.CreateHEOObject();
                     });
                 }
@@ -33,7 +33,7 @@ namespace ALVERIX.SolvaZo.Core
                     var methodName = attribute.CustomMethodName;
                     // Only static methods are looked up; if none is found, the menu item does
                     // nothing when clicked.
-                    var method = heoObject.GetMethod(methodName, System.Reflection.BindingFlags.Static | System.Reflection.BindingFlags.NonPublic |
+                    var method = heoType.GetMethod(methodName, System.Reflection.BindingFlags.Static | System.Reflection.BindingFlags.NonPublic |
                                                                 System.Reflection.BindingFlags.Public);
                     MenuLocalizationManager.Add(attribute.MenuPath, TranslationDatabase.GetTranslation(attribute.Name), attribute.Shortcut, false, attribute.Priority, () =>
                     {

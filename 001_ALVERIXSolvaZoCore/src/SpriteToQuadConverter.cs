@@ -53,14 +53,14 @@ namespace ALVERIX.SolvaZo.Core
       float pixelsPerUnit =
         ((TextureImporter) AssetImporter.GetAtPath(texturePath)).spritePixelsPerUnit;
       // Splits folder and base name: "Assets/Art/tree.png" gives "Assets/Art/" and "tree".
-      int num1 = texturePath.LastIndexOf('/') + 1;
-      string filePath = texturePath.Substring(0, num1);
-      string fileName = texturePath.Substring(num1, texturePath.LastIndexOf('.') - num1);
+      int nameStart = texturePath.LastIndexOf('/') + 1;
+      string filePath = texturePath.Substring(0, nameStart);
+      string fileName = texturePath.Substring(nameStart, texturePath.LastIndexOf('.') - nameStart);
       // Reads the raw file, so the size is the source image size, not the importer's possibly
       // reduced size.
       Texture2D texture2D = new Texture2D(0, 0);
       ImageConversion.LoadImage(texture2D, File.ReadAllBytes(texturePath));
-      Vector2 vector2 = new Vector2(texture2D.width, texture2D.height);
+      Vector2 textureSize = new Vector2(texture2D.width, texture2D.height);
       Object.DestroyImmediate(texture2D);
       string path = filePath + "Materials";
       if (!Directory.Exists(path))
@@ -87,8 +87,8 @@ namespace ALVERIX.SolvaZo.Core
         spriteRenderer.transform.rotation);
       // A Quad primitive is 1x1 unit, so its scale is pixels / pixelsPerUnit times the sprite's
       // scale. For example, 256x128 px at 100 PPU and scale 1 gives 2.56 x 1.28.
-      gameObject.transform.localScale = new Vector3(vector2.x / pixelsPerUnit * spriteRenderer.transform.localScale.x,
-        vector2.y / pixelsPerUnit * spriteRenderer.transform.localScale.y, 1f);
+      gameObject.transform.localScale = new Vector3(textureSize.x / pixelsPerUnit * spriteRenderer.transform.localScale.x,
+        textureSize.y / pixelsPerUnit * spriteRenderer.transform.localScale.y, 1f);
       Debug.Log("Create Completed. : " + gameObject.name);
       // Only the GameObject is registered, so undoing the creation leaves the material asset in
       // place.

@@ -46,14 +46,14 @@ namespace ALVERIX.SolvaZo.Core
     public static void TextureResizeCopy(Texture2D texture, string exportPath)
     {
       var texturePath = AssetDatabase.GetAssetPath(texture);
-      var (maxWidth, maxHeight) = GetImageDimensions(GetFullPath(texture));
+      var (sourceWidth, sourceHeight) = GetImageDimensions(GetFullPath(texture));
 
       // resize
       var importer = AssetImporter.GetAtPath(texturePath) as TextureImporter;
       // This is false only when the source file is square with sides equal to maxTextureSize. With
       // a 2048 limit, a 2048x1024 file gives true.
-      bool resizeFlag = importer.maxTextureSize != maxWidth || importer.maxTextureSize !=
-        maxHeight;
+      bool resizeFlag = importer.maxTextureSize != sourceWidth || importer.maxTextureSize !=
+        sourceHeight;
       if (!Mathf.IsPowerOfTwo(texture.height) || !Mathf.IsPowerOfTwo(texture.width)
                                          || resizeFlag)
       {

@@ -57,10 +57,10 @@ namespace ALVERIX.SolvaZo.Core
                 EditorGUILayout.BeginHorizontal();
                 EditorGUILayout.LabelField(content, GUILayout.Height(64), GUILayout.Width(64));
                 EditorGUILayout.BeginVertical();
-                var sets = TranslationSettings.instance;
+                var settings = TranslationSettings.instance;
                 // Only Japanese and English render user details. Other languages show just the
                 // logout button.
-                if (sets.Language == SystemLanguage.Japanese)
+                if (settings.Language == SystemLanguage.Japanese)
                 {
                     if (User.name_ja != null)
                     {
@@ -83,7 +83,7 @@ namespace ALVERIX.SolvaZo.Core
                         }
                     }
                 }
-                else if (sets.Language == SystemLanguage.English)
+                else if (settings.Language == SystemLanguage.English)
                 {
                     if (User.name_en != null)
                     {

@@ -22,15 +22,15 @@ namespace ALVERIX.SolvaZo.Editor.AnalyticsManager.AnalyticsDataFromGitHub
             // "0" is the default when nothing is stored, meaning first run. A stored value that is
             // not numeric makes long.Parse throw, and in an async void method that exception is
             // not observed by any caller.
-            var data = long.Parse(EncryptedDataManager.GetData(SAVED_TICK_TIME, "0"));
+            var savedTicks = long.Parse(EncryptedDataManager.GetData(SAVED_TICK_TIME, "0"));
 
             ActiveUser currentUssage = new ActiveUser();
             currentUssage.StartTime = dateTime.Ticks;
             // The span is a difference in ticks of 100 ns. For example, 36,000,000,000 ticks means
             // one hour between starts. On the first run the span is 0.
-            currentUssage.SpanTime = data == 0 ? 0 : dateTime.Ticks - data;
+            currentUssage.SpanTime = savedTicks == 0 ? 0 : dateTime.Ticks - savedTicks;
 
-            string date = ACTIVE_USER_HEAD + "/" + AnalyticsUserHelper.isDeveloperOrUser + "/" +
+            string path = ACTIVE_USER_HEAD + "/" + AnalyticsUserHelper.isDeveloperOrUser + "/" +
                           AnalyticsUserHelper.UserName;
 
             // The current start time is saved only after the span has been computed, so the next
