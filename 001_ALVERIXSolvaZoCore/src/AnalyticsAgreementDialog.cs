@@ -11,7 +11,7 @@ namespace ALVERIX.SolvaZo.Core
         private readonly string _agreeButton;
         private readonly string _cancel;
         
-        private Vector2 _v;
+        private Vector2 _scrollPosition;
         private SystemLanguage[] allowedLanguages;
         private string[] displayLanguages;
 
@@ -43,9 +43,9 @@ namespace ALVERIX.SolvaZo.Core
                 AnalyticsAgreementDialog.ShowAnalyticsAgreementDialog();
             }
 
-            using (EditorGUILayout.ScrollViewScope viewScope = new EditorGUILayout.ScrollViewScope(_v))
+            using (EditorGUILayout.ScrollViewScope viewScope = new EditorGUILayout.ScrollViewScope(_scrollPosition))
             {
-                _v = viewScope.scrollPosition;
+                _scrollPosition = viewScope.scrollPosition;
                 EditorStyles.textField.wordWrap = true;
                 using (new EditorGUI.DisabledGroupScope(true))
                 {

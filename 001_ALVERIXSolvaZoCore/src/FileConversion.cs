@@ -13,9 +13,9 @@ namespace ALVERIX.SolvaZo.Core
     {
         private readonly FileConversionWebAPI _webApi;
 
-        public FileConversion(string oauthServer)
+        public FileConversion(string serverUrl)
         {
-            _webApi = new FileConversionWebAPI(oauthServer);
+            _webApi = new FileConversionWebAPI(serverUrl);
         }
 
         /// <summary>

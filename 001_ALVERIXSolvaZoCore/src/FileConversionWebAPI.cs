@@ -16,15 +16,15 @@ namespace ALVERIX.SolvaZo.Core
     /// </summary>
     public class FileConversionWebAPI
     {
-        private readonly string _oauthServer;
+        private readonly string _serverUrl;
 
         /// <summary>
         /// The base address is joined directly to relative paths. The "start" and "information"
         /// calls add no slash, so the address must end with "/".
         /// </summary>
-        public FileConversionWebAPI(string oauthServer)
+        public FileConversionWebAPI(string serverUrl)
         {
-            this._oauthServer = oauthServer;
+            this._serverUrl = serverUrl;
         }
 
         /// <summary>
@@ -38,7 +38,7 @@ namespace ALVERIX.SolvaZo.Core
             TaskCompletionSource<AsyncOperation> completionSource = new TaskCompletionSource<AsyncOperation>();
             // This path starts with "v2/" and no leading slash. The HEP and VRM fetches also use no
             // leading slash, so a base ending in "/" joins cleanly.
-            UnityWebRequest request                          = UnityWebRequest.Post($"{_oauthServer}v2/heo/compress", form);
+            UnityWebRequest request                          = UnityWebRequest.Post($"{_serverUrl}v2/heo/compress", form);
             request.SetRequestHeader("Accept", "application/json");
             // The completion callback fills the task so the request can be awaited. SetResult
             // throws if it is called twice, so each request gets its own source.
@@ -67,7 +67,7 @@ namespace ALVERIX.SolvaZo.Core
         {
             WWWForm form                                     = new WWWForm();
             TaskCompletionSource<AsyncOperation> completionSource = new TaskCompletionSource<AsyncOperation>();
-            UnityWebRequest request                          = UnityWebRequest.Post($"{_oauthServer}hep/compress", form);
+            UnityWebRequest request                          = UnityWebRequest.Post($"{_serverUrl}hep/compress", form);
             // This request sets Content-Type where the other two fetches set Accept. The body is a
             // form either way.
             request.SetRequestHeader("Content-Type", "application/json");
@@ -92,7 +92,7 @@ namespace ALVERIX.SolvaZo.Core
         {
             WWWForm form                                     = new WWWForm();
             TaskCompletionSource<AsyncOperation> completionSource = new TaskCompletionSource<AsyncOperation>();
-            UnityWebRequest request                          = UnityWebRequest.Post($"{_oauthServer}vrm/compress", form);
+            UnityWebRequest request                          = UnityWebRequest.Post($"{_serverUrl}vrm/compress", form);
             request.SetRequestHeader("Accept", "application/json");
             request.SendWebRequest().completed += (x) => completionSource.SetResult(x);
 
@@ -163,7 +163,7 @@ namespace ALVERIX.SolvaZo.Core
             HttpRequestMessage httpRequestMessage = new HttpRequestMessage
             {
                 Method = HttpMethod.Put,
-                RequestUri = new Uri($"{_oauthServer}heo/compress/{assetId}/start"),
+                RequestUri = new Uri($"{_serverUrl}heo/compress/{assetId}/start"),
             };
             httpRequestMessage.Headers.Add("Accept", "application/json");
             
@@ -189,7 +189,7 @@ namespace ALVERIX.SolvaZo.Core
             HttpRequestMessage httpRequestMessage = new HttpRequestMessage
             {
                 Method = HttpMethod.Put,
-                RequestUri = new Uri($"{_oauthServer}hep/compress/{assetId}/start"),
+                RequestUri = new Uri($"{_serverUrl}hep/compress/{assetId}/start"),
             };
             httpRequestMessage.Headers.Add("Accept", "application/json");
             
@@ -214,7 +214,7 @@ namespace ALVERIX.SolvaZo.Core
             HttpRequestMessage httpRequestMessage = new HttpRequestMessage
             {
                 Method = HttpMethod.Put,
-                RequestUri = new Uri($"{_oauthServer}vrm/compress/{assetId}/start"),
+                RequestUri = new Uri($"{_serverUrl}vrm/compress/{assetId}/start"),
             };
             httpRequestMessage.Headers.Add("Accept", "application/json");
             
@@ -234,7 +234,7 @@ namespace ALVERIX.SolvaZo.Core
         public async Task<ProvideHandle<HEOResult>> GetConvertedHEOInformation(int assetId)
         {
             TaskCompletionSource<AsyncOperation> tcs     = new TaskCompletionSource<AsyncOperation>();
-            UnityWebRequest request                      = UnityWebRequest.Get($"{_oauthServer}heo/compress/{assetId}");
+            UnityWebRequest request                      = UnityWebRequest.Get($"{_serverUrl}heo/compress/{assetId}");
             request.SetRequestHeader("Accept", "application/json");
             request.SendWebRequest().completed += (x) => tcs.SetResult(x);
 
@@ -257,7 +257,7 @@ namespace ALVERIX.SolvaZo.Core
         public async Task<ProvideHandle<HEPResult>> GetConvertedHEPInformation(int assetId)
         {
             TaskCompletionSource<AsyncOperation> tcs     = new TaskCompletionSource<AsyncOperation>();
-            UnityWebRequest request                      = UnityWebRequest.Get($"{_oauthServer}hep/compress/{assetId}");
+            UnityWebRequest request                      = UnityWebRequest.Get($"{_serverUrl}hep/compress/{assetId}");
             request.SetRequestHeader("Accept", "application/json");
             request.SendWebRequest().completed += (x) => tcs.SetResult(x);
 
@@ -280,7 +280,7 @@ namespace ALVERIX.SolvaZo.Core
         public async Task<ProvideHandle<VRMResult>> GetConvertedVRMInformation(int assetId)
         {
             TaskCompletionSource<AsyncOperation> tcs     = new TaskCompletionSource<AsyncOperation>();
-            UnityWebRequest request                      = UnityWebRequest.Get($"{_oauthServer}vrm/compress/{assetId}");
+            UnityWebRequest request                      = UnityWebRequest.Get($"{_serverUrl}vrm/compress/{assetId}");
             request.SetRequestHeader("Accept", "application/json");
             request.SendWebRequest().completed += (x) => tcs.SetResult(x);
 
