@@ -203,7 +203,7 @@ namespace UnityEditor
             Out.WriteLine($"inspector \"{target.name}\"");
             foreach (var t in targets)
             {
-                if (t is Transform) { var tr = (Transform)t; Out.WriteLine($"  Transform position = {tr.localPosition} rotation = {tr.localEulerAngles} scale = {tr.localScale}"); continue; }
+                if (t is Transform tr) { Out.WriteLine($"  Transform position = {tr.localPosition} rotation = {tr.localEulerAngles} scale = {tr.localScale}"); continue; }
                 if (!inspectors.TryGetValue(t, out var editor) || !editor) inspectors[t] = editor = Editor.CreateEditor(t);
                 BeginScreen();
                 Guard(editor.OnInspectorGUI);

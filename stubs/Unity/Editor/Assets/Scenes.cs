@@ -282,7 +282,6 @@ namespace UnityEditor.SceneManagement
             var scene = new Scene(d);
             if (setup == NewSceneSetup.DefaultGameObjects)
             {
-                var keep = SceneManager.scenes.IndexOf(d);
                 var active = SceneManager.active;
                 var cam = new GameObject("Main Camera") { tag = "MainCamera" };
                 AddByName(cam, "UnityEngine.Camera"); AddByName(cam, "UnityEngine.AudioListener");
