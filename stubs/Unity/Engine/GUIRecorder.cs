@@ -55,8 +55,7 @@ namespace UnityEngine
             if (values.TryGetValue(key, out var text))
             {
                 values.Remove(key);
-                var parsed = Parse(text, typeof(T), value);
-                if (parsed is T t) { value = t; GUI.changed = true; }
+                if (Parse(text, typeof(T), value) is T t) { value = t; GUI.changed = true; }
             }
             Line(kind, label, (object)value ?? "");
             return value;

@@ -507,12 +507,7 @@ namespace UnityEditor
             if (TextExt.Contains(ext)) { Add(r, MainFileID, new TextAsset { name = name, data = File.ReadAllBytes(full) }); return; }
             if (ext == ".cs") { Add(r, MainFileID, new MonoScript { name = name, data = File.ReadAllBytes(full) }); return; }
             if (ext == ".unity") { Add(r, MainFileID, new SceneAsset { name = name }); return; }
-            if (ext == ".shader")
-            {
-                var shader = Shader.FromSource(File.ReadAllText(full));
-                Add(r, MainFileID, shader);
-                return;
-            }
+            if (ext == ".shader") { Add(r, MainFileID, Shader.FromSource(File.ReadAllText(full))); return; }
             if (ext == ".prefab") { LoadHierarchy(r, File.ReadAllText(full)); return; }
             if (ModelExt.Contains(ext))
             {
