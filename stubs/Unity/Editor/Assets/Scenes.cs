@@ -52,15 +52,15 @@ namespace UnityEditor
     public sealed class EditorBuildSettings
     {
         public static event Action sceneListChanged;
-        static string File_ => Path.Combine(Application.projectPath, "ProjectSettings", "EditorBuildSettings.asset");
+        static string SettingsFile => Path.Combine(Application.projectPath, "ProjectSettings", "EditorBuildSettings.asset");
         public static EditorBuildSettingsScene[] scenes
         {
             get
             {
                 try
                 {
-                    if (!File.Exists(File_)) return new EditorBuildSettingsScene[0];
-                    var doc = JObject.Parse(File.ReadAllText(File_));
+                    if (!File.Exists(SettingsFile)) return new EditorBuildSettingsScene[0];
+                    var doc = JObject.Parse(File.ReadAllText(SettingsFile));
                     return (doc["scenes"] as JArray ?? new JArray()).Select(s => new EditorBuildSettingsScene((string)s["path"], (bool?)s["enabled"] ?? true)).ToArray();
                 }
                 catch (JsonException) { return new EditorBuildSettingsScene[0]; }
@@ -68,8 +68,8 @@ namespace UnityEditor
             set
             {
                 var arr = new JArray((value ?? new EditorBuildSettingsScene[0]).Where(s => s != null).Select(s => new JObject { ["path"] = s.path, ["enabled"] = s.enabled, ["guid"] = AssetDatabase.AssetPathToGUID(s.path) }));
-                Directory.CreateDirectory(Path.GetDirectoryName(File_));
-                File.WriteAllText(File_, new JObject { ["scenes"] = arr }.ToString(Formatting.Indented) + "\n");
+                Directory.CreateDirectory(Path.GetDirectoryName(SettingsFile));
+                File.WriteAllText(SettingsFile, new JObject { ["scenes"] = arr }.ToString(Formatting.Indented) + "\n");
                 sceneListChanged?.Invoke();
             }
         }

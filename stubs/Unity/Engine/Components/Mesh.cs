@@ -89,23 +89,23 @@ namespace UnityEngine
         public void GetColors(List<Color> list) { list.Clear(); list.AddRange(m_Colors); }
 
         // ---- UV channels ----
-        Vector2[] GetUV2(int ch) => m_UVs[ch].data.Select(v => new Vector2(v.x, v.y)).ToArray();
+        Vector2[] UVsAsVector2(int channel) => m_UVs[channel].data.Select(v => new Vector2(v.x, v.y)).ToArray();
         void SetUV(int ch, IEnumerable<Vector4> data, int dim) => m_UVs[ch] = new UVSet { data = data?.ToArray() ?? new Vector4[0], dimension = dim };
-        public Vector2[] uv { get => GetUV2(0); set => SetUVs(0, value); }
-        public Vector2[] uv2 { get => GetUV2(1); set => SetUVs(1, value); }
-        public Vector2[] uv3 { get => GetUV2(2); set => SetUVs(2, value); }
-        public Vector2[] uv4 { get => GetUV2(3); set => SetUVs(3, value); }
-        public Vector2[] uv5 { get => GetUV2(4); set => SetUVs(4, value); }
-        public Vector2[] uv6 { get => GetUV2(5); set => SetUVs(5, value); }
-        public Vector2[] uv7 { get => GetUV2(6); set => SetUVs(6, value); }
-        public Vector2[] uv8 { get => GetUV2(7); set => SetUVs(7, value); }
+        public Vector2[] uv { get => UVsAsVector2(0); set => SetUVs(0, value); }
+        public Vector2[] uv2 { get => UVsAsVector2(1); set => SetUVs(1, value); }
+        public Vector2[] uv3 { get => UVsAsVector2(2); set => SetUVs(2, value); }
+        public Vector2[] uv4 { get => UVsAsVector2(3); set => SetUVs(3, value); }
+        public Vector2[] uv5 { get => UVsAsVector2(4); set => SetUVs(4, value); }
+        public Vector2[] uv6 { get => UVsAsVector2(5); set => SetUVs(5, value); }
+        public Vector2[] uv7 { get => UVsAsVector2(6); set => SetUVs(6, value); }
+        public Vector2[] uv8 { get => UVsAsVector2(7); set => SetUVs(7, value); }
         public void SetUVs(int channel, Vector2[] uvs) => SetUV(channel, uvs?.Select(v => new Vector4(v.x, v.y, 0, 0)), 2);
         public void SetUVs(int channel, List<Vector2> uvs) => SetUVs(channel, uvs?.ToArray());
         public void SetUVs(int channel, Vector3[] uvs) => SetUV(channel, uvs?.Select(v => new Vector4(v.x, v.y, v.z, 0)), 3);
         public void SetUVs(int channel, List<Vector3> uvs) => SetUVs(channel, uvs?.ToArray());
         public void SetUVs(int channel, Vector4[] uvs) => SetUV(channel, uvs, 4);
         public void SetUVs(int channel, List<Vector4> uvs) => SetUV(channel, uvs, 4);
-        public void GetUVs(int channel, List<Vector2> uvs) { uvs.Clear(); uvs.AddRange(GetUV2(channel)); }
+        public void GetUVs(int channel, List<Vector2> uvs) { uvs.Clear(); uvs.AddRange(UVsAsVector2(channel)); }
         public void GetUVs(int channel, List<Vector3> uvs) { uvs.Clear(); uvs.AddRange(m_UVs[channel].data.Select(v => new Vector3(v.x, v.y, v.z))); }
         public void GetUVs(int channel, List<Vector4> uvs) { uvs.Clear(); uvs.AddRange(m_UVs[channel].data); }
 
@@ -209,7 +209,7 @@ namespace UnityEngine
         }
         public void RecalculateTangents()
         {
-            var uv = GetUV2(0);
+            var uv = UVsAsVector2(0);
             var tan = new Vector3[m_Vertices.Length]; var bit = new Vector3[m_Vertices.Length];
             if (uv.Length == m_Vertices.Length)
                 foreach (var s in m_SubMeshes.Where(s => s.topology == MeshTopology.Triangles))
