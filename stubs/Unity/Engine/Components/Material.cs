@@ -157,8 +157,8 @@ namespace UnityEngine
         internal static int QueueFromTag(string tag)
         {
             var m = Regex.Match(tag ?? "", "^\\s*([A-Za-z]+)\\s*([+-]\\s*\\d+)?\\s*$");
-            if (!m.Success) return int.TryParse(tag, out var n) ? n : 2000;
-            int baseQueue = Enum.TryParse<RenderQueue>(m.Groups[1].Value, true, out var q) ? (int)q : 2000;
+            if (!m.Success) return int.TryParse(tag, out var n) ? n : (int)RenderQueue.Geometry;
+            int baseQueue = Enum.TryParse<RenderQueue>(m.Groups[1].Value, true, out var q) ? (int)q : (int)RenderQueue.Geometry;
             return baseQueue + (m.Groups[2].Success ? int.Parse(m.Groups[2].Value.Replace(" ", "")) : 0);
         }
 
@@ -277,7 +277,7 @@ namespace UnityEngine
         TexEntry TexFor(string n) { var t = TexAt(n); if (t == null) m_TexEnvs.Add(t = new TexEntry { name = n }); return t; }
         static string N(int id) => Shader.IDToName(id) ?? "";
 
-        public int renderQueue { get => m_CustomRenderQueue >= 0 ? m_CustomRenderQueue : (shader ? shader.renderQueue : 2000); set => m_CustomRenderQueue = value; }
+        public int renderQueue { get => m_CustomRenderQueue >= 0 ? m_CustomRenderQueue : (shader ? shader.renderQueue : (int)RenderQueue.Geometry); set => m_CustomRenderQueue = value; }
         public int rawRenderQueue => m_CustomRenderQueue;
         public bool enableInstancing { get => m_EnableInstancingVariants; set => m_EnableInstancingVariants = value; }
         public bool doubleSidedGI { get => m_DoubleSidedGI; set => m_DoubleSidedGI = value; }
