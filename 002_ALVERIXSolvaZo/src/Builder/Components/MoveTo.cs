@@ -68,7 +68,7 @@ namespace ALVERIX.SolvaZo.Builder.Components
             Rect r3 = new Rect(rect.x + rect.width - 62, rect.y + 40, 60, 18);
             Rect r4 = new Rect(rect.x, rect.y + 60, rect.width - 64, 18);
             Rect r5 = new Rect(rect.x + rect.width - 62, rect.y + 60, 60, 18);
-            Rect time = new Rect(rect.x, rect.y + 80, rect.width, 20);
+            Rect timeRect = new Rect(rect.x, rect.y + 80, rect.width, 20);
 
             EditorGUI.LabelField(left, TranslationDatabase.GetTranslation("HEOActionLabel_MoveTo"));
 
@@ -118,8 +118,7 @@ namespace ALVERIX.SolvaZo.Builder.Components
                 }
             }
 
-            // this.time is needed because the local Rect named time hides the field.
-            this.time = EditorGUI.FloatField(time, TranslationDatabase.GetTranslation("HEOAction_Time"), this.time);
+            this.time = EditorGUI.FloatField(timeRect, TranslationDatabase.GetTranslation("HEOAction_Time"), this.time);
         }
 
         public void onUpdate(VersionInfo info)

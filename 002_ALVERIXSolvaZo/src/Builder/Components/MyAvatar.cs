@@ -84,9 +84,9 @@ namespace ALVERIX.SolvaZo.Builder.Components
         public void InitialzeMotionList()
         {
             reorderbleMotions = new ReorderableList(this.motions, typeof(MotionBlock), true, true, true, true);
-            reorderbleMotions.drawHeaderCallback = buffer =>
+            reorderbleMotions.drawHeaderCallback = rect =>
             {
-                EditorGUI.LabelField(buffer, TranslationDatabase.GetTranslation("HEOWorldSetting_Avatars_Motion"));
+                EditorGUI.LabelField(rect, TranslationDatabase.GetTranslation("HEOWorldSetting_Avatars_Motion"));
             };
             reorderbleMotions.drawNoneElementCallback = (rect =>
             {
@@ -102,9 +102,9 @@ namespace ALVERIX.SolvaZo.Builder.Components
         public void InitialzeObjectList()
         {
             reorderbleObject = new ReorderableList(this.objects, typeof(ObjectOnAvatar), true, true, true, true);
-            reorderbleObject.drawHeaderCallback = buffer =>
+            reorderbleObject.drawHeaderCallback = rect =>
             {
-                EditorGUI.LabelField(buffer, TranslationDatabase.GetTranslation("HEOWorldSetting_Avatars_Objects"));
+                EditorGUI.LabelField(rect, TranslationDatabase.GetTranslation("HEOWorldSetting_Avatars_Objects"));
             };
             reorderbleObject.drawNoneElementCallback = (rect =>
             {
@@ -137,28 +137,28 @@ namespace ALVERIX.SolvaZo.Builder.Components
 
         /// <summary>
         /// Lays out rows top to bottom, each below the previous one's yMax. The file row and the
-        /// audio row f share one slot, since only one of them is drawn for a given object type.
+        /// audio row share one slot, since only one of them is drawn for a given object type.
         /// </summary>
         private void ObjectOnAvatarDrawCallback(Rect rect, int index)
         {
-            var o = new Rect(rect.x, rect.y + EditorGUIUtility.standardVerticalSpacing, rect.width,
+            var nameRect = new Rect(rect.x, rect.y + EditorGUIUtility.standardVerticalSpacing, rect.width,
                 EditorStyles.textField.lineHeight);
-            var objType = new Rect(rect.x, o.yMax + EditorGUIUtility.standardVerticalSpacing, rect.width,
+            var objType = new Rect(rect.x, nameRect.yMax + EditorGUIUtility.standardVerticalSpacing, rect.width,
                 EditorStyles.objectField.lineHeight);
-            var f = new Rect(rect.x, objType.yMax + EditorGUIUtility.standardVerticalSpacing, rect.width,
+            var audioFileRect = new Rect(rect.x, objType.yMax + EditorGUIUtility.standardVerticalSpacing, rect.width,
                 EditorStyles.objectField.lineHeight);
             var file = new Rect(rect.x, objType.yMax + EditorGUIUtility.standardVerticalSpacing,
                 rect.width - SELECT_BUTTON_WIDTH,
                 EditorStyles.objectField.lineHeight);
             var fileButtonRect = new Rect(file.xMax + EditorGUIUtility.standardVerticalSpacing, file.y,
                 SELECT_BUTTON_WIDTH, EditorStyles.objectField.lineHeight);
-            var p = new Rect(rect.x, file.yMax + EditorGUIUtility.standardVerticalSpacing, rect.width,
+            var posRect = new Rect(rect.x, file.yMax + EditorGUIUtility.standardVerticalSpacing, rect.width,
                 EditorStyles.objectField.lineHeight);
-            var r = new Rect(rect.x, p.yMax + EditorGUIUtility.standardVerticalSpacing, rect.width,
+            var rotateRect = new Rect(rect.x, posRect.yMax + EditorGUIUtility.standardVerticalSpacing, rect.width,
                 EditorStyles.objectField.lineHeight);
-            var t = new Rect(rect.x, r.yMax + EditorGUIUtility.standardVerticalSpacing, rect.width,
+            var targetRect = new Rect(rect.x, rotateRect.yMax + EditorGUIUtility.standardVerticalSpacing, rect.width,
                 EditorStyles.objectField.lineHeight);
-            objects[index].name = EditorGUI.TextField(o,
+            objects[index].name = EditorGUI.TextField(nameRect,
                 TranslationDatabase.GetTranslation("HEOWorldSetting_Avatars_Objects_Name"), objects[index].name);
             objects[index].objecttype = (ObjectType) EditorGUI.EnumPopup(objType,
                 TranslationDatabase.GetTranslation("HEOWorldSetting_Avatars_Objects_ObjectType"),
@@ -206,20 +206,20 @@ namespace ALVERIX.SolvaZo.Builder.Components
             else
             {
                 // Any other object type edits audioClip instead of heoOrHep.
-                objects[index].audioClip = EditorGUI.ObjectField(f,
+                objects[index].audioClip = EditorGUI.ObjectField(audioFileRect,
                     TranslationDatabase.GetTranslation("HEOWorldSetting_Avatars_Objects_File"),
                     objects[index].audioClip,
                     typeof(AudioClip),
                     false) as AudioClip;
             }
 
-            objects[index].posInEditor = EditorGUI.Vector3Field(p,
+            objects[index].posInEditor = EditorGUI.Vector3Field(posRect,
                 TranslationDatabase.GetTranslation("HEOWorldSetting_Avatars_Objects_Pos"),
                 objects[index].posInEditor);
-            objects[index].rotateInEditor = EditorGUI.Vector3Field(r,
+            objects[index].rotateInEditor = EditorGUI.Vector3Field(rotateRect,
                 TranslationDatabase.GetTranslation("HEOWorldSetting_Avatars_Objects_Rotate"),
                 objects[index].rotateInEditor);
-            objects[index].target = EditorGUI.TextField(t,
+            objects[index].target = EditorGUI.TextField(targetRect,
                 TranslationDatabase.GetTranslation("HEOWorldSetting_Avatars_Objects_Target"),
                 objects[index].target);
         }

@@ -172,12 +172,12 @@ namespace ALVERIX.SolvaZo.Builder.Components
             string label = TranslationDatabase.GetTranslation("HEOAction_Flag");
             int buttonValue = flag ? 1 : 0;
 
-            Rect where1 = new Rect(rect.x, rect.y, rect.width * 0.5f, 20);
-            Rect where2 = new Rect(rect.x + (rect.width * 0.5f), rect.y + 1, rect.width * 0.5f, 18);
+            Rect labelRect = new Rect(rect.x, rect.y, rect.width * 0.5f, 20);
+            Rect toolbarRect = new Rect(rect.x + (rect.width * 0.5f), rect.y + 1, rect.width * 0.5f, 18);
 
-            EditorGUI.LabelField(where1, label);
+            EditorGUI.LabelField(labelRect, label);
             // Toolbar index 1 is the "left" tab, so flag is true for left and false for right.
-            flag = (GUI.Toolbar(where2, buttonValue, toolbarTexts)) == 1;
+            flag = (GUI.Toolbar(toolbarRect, buttonValue, toolbarTexts)) == 1;
         }
 
         private static string FixName(string name)
