@@ -90,18 +90,18 @@ public static class GUIExtention
     }
     public static void DrawLimitedIntProperty(SerializedObject serializedObject, string propertyName, string tranlateName, int min = int.MinValue, int max = int.MaxValue)
     {
-        var spriority = serializedObject.FindProperty(propertyName);
+        var property = serializedObject.FindProperty(propertyName);
         var label = new GUIContent(TranslationDatabase.GetTranslation(tranlateName));
-        EditorGUILayout.PropertyField(spriority, label);
+        EditorGUILayout.PropertyField(property, label);
         // The value is clamped after drawing, so an entry out of range is pulled back to min or
         // max in the same pass.
-        if (spriority.intValue < min)
+        if (property.intValue < min)
         {
-            spriority.intValue = min;
+            property.intValue = min;
         }
-        else if (spriority.intValue > max)
+        else if (property.intValue > max)
         {
-            spriority.intValue = max;
+            property.intValue = max;
         }
     }
     public static void DrawLimitedIntProperty(SerializedProperty serializedProperty, string tranlateName, int min = int.MinValue, int max = int.MaxValue)

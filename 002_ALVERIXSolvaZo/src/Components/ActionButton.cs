@@ -30,7 +30,7 @@ namespace ALVERIX.SolvaZo.Components
             }
         }
 
-        private void PlayEmoto(string paramName, uint actionName)
+        private void PlayEmoto(string paramName, uint actionIndex)
         {
             var animatorContainer = FindObjectOfType<PlayObjectContainer>();
             if (animatorContainer == null) return;
@@ -38,9 +38,9 @@ namespace ALVERIX.SolvaZo.Components
             if(animator == null) return;
             
             // 再生中のアニメーションをキャンセルできるので、他が動画中でも関係ない
-            animator.SetInteger(paramName, (int)actionName);
+            animator.SetInteger(paramName, (int)actionIndex);
             
-            _currentActionIndex = (int)actionName;
+            _currentActionIndex = (int)actionIndex;
             _currentParamName = paramName;
             _currentFrame = Time.time;
         }

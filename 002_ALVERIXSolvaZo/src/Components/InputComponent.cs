@@ -25,13 +25,13 @@ namespace ALVERIX.SolvaZo.Components
             if (s_instance._inputDevices == null) return false;
             // Keyboard and mouse are always read; the gamepad is only added on top.
             var keyBoardMouse = s_instance._inputDevices[InputDeviceType.KeyboardMouse];
-            var tmp = keyBoardMouse.GetJump();
+            var keyBoardMouseJump = keyBoardMouse.GetJump();
             // With no setting found, gamepad input is still merged.
-            if(s_instance._setting != null && !s_instance._setting.BaseSetting.useGamePad) return tmp;
-            if (s_instance._currentInputDeviceType == InputDeviceType.Unsupported) return tmp;
+            if(s_instance._setting != null && !s_instance._setting.BaseSetting.useGamePad) return keyBoardMouseJump;
+            if (s_instance._currentInputDeviceType == InputDeviceType.Unsupported) return keyBoardMouseJump;
             // Needs the current device in the dictionary; Update adds it before it becomes current
             // for non-Unsupported types.
-            return tmp || s_instance._inputDevices[s_instance._currentInputDeviceType].GetJump();
+            return keyBoardMouseJump || s_instance._inputDevices[s_instance._currentInputDeviceType].GetJump();
         }
 
         public static Vector2 GetMoveDirection()
@@ -39,11 +39,11 @@ namespace ALVERIX.SolvaZo.Components
             if (s_instance == null) return Vector2.zero;
             if (s_instance._inputDevices == null) return Vector2.zero;
             var keyBoardMouse = s_instance._inputDevices[InputDeviceType.KeyboardMouse];
-            var tmp = keyBoardMouse.GetMoveDirection();
-            if(s_instance._setting != null && !s_instance._setting.BaseSetting.useGamePad) return tmp;
-            if (s_instance._currentInputDeviceType == InputDeviceType.Unsupported) return tmp;
+            var keyBoardMouseDirection = keyBoardMouse.GetMoveDirection();
+            if(s_instance._setting != null && !s_instance._setting.BaseSetting.useGamePad) return keyBoardMouseDirection;
+            if (s_instance._currentInputDeviceType == InputDeviceType.Unsupported) return keyBoardMouseDirection;
             // Both devices are summed, so keyboard and stick together can give a length above 1.
-            return tmp + s_instance._inputDevices[s_instance._currentInputDeviceType].GetMoveDirection();
+            return keyBoardMouseDirection + s_instance._inputDevices[s_instance._currentInputDeviceType].GetMoveDirection();
         }
 
         public static Vector2 GetCameraMove()
@@ -51,10 +51,10 @@ namespace ALVERIX.SolvaZo.Components
             if (s_instance == null) return Vector2.zero;
             if (s_instance._inputDevices == null) return Vector2.zero;
             var keyBoardMouse = s_instance._inputDevices[InputDeviceType.KeyboardMouse];
-            var tmp = keyBoardMouse.GetCameraMove();
-            if(s_instance._setting != null && !s_instance._setting.BaseSetting.useGamePad) return tmp;
-            if (s_instance._currentInputDeviceType == InputDeviceType.Unsupported) return tmp;
-            return tmp + s_instance._inputDevices[s_instance._currentInputDeviceType].GetCameraMove();
+            var keyBoardMouseCameraMove = keyBoardMouse.GetCameraMove();
+            if(s_instance._setting != null && !s_instance._setting.BaseSetting.useGamePad) return keyBoardMouseCameraMove;
+            if (s_instance._currentInputDeviceType == InputDeviceType.Unsupported) return keyBoardMouseCameraMove;
+            return keyBoardMouseCameraMove + s_instance._inputDevices[s_instance._currentInputDeviceType].GetCameraMove();
         }
 
         public static float GetScroll()
@@ -62,10 +62,10 @@ namespace ALVERIX.SolvaZo.Components
             if (s_instance == null) return 0;
             if (s_instance._inputDevices == null) return 0;
             var keyBoardMouse = s_instance._inputDevices[InputDeviceType.KeyboardMouse];
-            var tmp = keyBoardMouse.GetScroll();
-            if(s_instance._setting != null && !s_instance._setting.BaseSetting.useGamePad) return tmp;
-            if (s_instance._currentInputDeviceType == InputDeviceType.Unsupported) return tmp;
-            return tmp + s_instance._inputDevices[s_instance._currentInputDeviceType].GetScroll();
+            var keyBoardMouseScroll = keyBoardMouse.GetScroll();
+            if(s_instance._setting != null && !s_instance._setting.BaseSetting.useGamePad) return keyBoardMouseScroll;
+            if (s_instance._currentInputDeviceType == InputDeviceType.Unsupported) return keyBoardMouseScroll;
+            return keyBoardMouseScroll + s_instance._inputDevices[s_instance._currentInputDeviceType].GetScroll();
         }
         
         public void Awake()

@@ -51,7 +51,7 @@ namespace ALVERIX.SolvaZo.Components
         private bool IsVisible(MeshRenderer target)
         {
             var bounds = target.bounds;
-            bool flag = false;
+            bool occluded = false;
             for (var index = 0; index < 8; index++)
             {
                 var boundVertex = GetBoundVertex(bounds, index);
@@ -60,7 +60,7 @@ namespace ALVERIX.SolvaZo.Components
                 if (Physics.Raycast(ray, out var hitInfo, directionToTarget.magnitude) &&
                     hitInfo.collider != null && _colliders.Contains(hitInfo.collider))
                 {
-                    flag = true;
+                    occluded = true;
                 }
                 else
                 {
@@ -68,7 +68,7 @@ namespace ALVERIX.SolvaZo.Components
                     return true;
                 }
             }
-            return flag == false;
+            return occluded == false;
         }
         
         /// <summary>

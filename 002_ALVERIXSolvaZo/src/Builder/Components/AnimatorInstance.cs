@@ -214,10 +214,10 @@ namespace ALVERIX.SolvaZo.Builder.Components
 
         void CreateFaceAnimation( VRMChunk chunk )
         {
-            var bodies = BlendShapeAnimationHelper.CreateFaceClip( chunk , gameObject );
-            foreach( var ac in bodies )
+            var faceClips = BlendShapeAnimationHelper.CreateFaceClip( chunk , gameObject );
+            foreach( var clip in faceClips )
             {
-                _name2Clip.Add( ac.name , ac );
+                _name2Clip.Add( clip.name , clip );
             }
         }
 

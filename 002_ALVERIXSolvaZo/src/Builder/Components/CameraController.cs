@@ -90,27 +90,27 @@ namespace ALVERIX.SolvaZo.Builder.Components
             if( TryCameraCast( out RaycastHit hit ) )
             {
                 // Pulls the camera in front of what the ray hit, keeping CameraOffset clearance.
-                var mn = Mathf.Max( hit.distance , MinDistance );
-                maxDistance = Mathf.Min( mn - CameraOffset , maxDistance );
+                var hitDistance = Mathf.Max( hit.distance , MinDistance );
+                maxDistance = Mathf.Min( hitDistance - CameraOffset , maxDistance );
             }
 
             _currentDistance = Mathf.Clamp( _setDistance , MinDistance , maxDistance );
 
-            float c = Mathf.Abs( UnityEngine.Camera.main.transform.localPosition.z );
-            float sign = Mathf.Sign( _currentDistance - c );
+            float cameraDistance = Mathf.Abs( UnityEngine.Camera.main.transform.localPosition.z );
+            float sign = Mathf.Sign( _currentDistance - cameraDistance );
 
             // The camera moves out slowly but comes in almost at once, so it does not clip through
             // a wall it has just reached.
             if( sign > 0 )
             {
-                float distance = c + sign * MouseScrollSpeed * Time.deltaTime; //snap
+                float distance = cameraDistance + sign * MouseScrollSpeed * Time.deltaTime; //snap
                 if( distance > _currentDistance ) distance = _currentDistance;
                 UnityEngine.Camera.main.transform.localPosition = new Vector3( 0 , 0 , -distance );
             }
             else
             {
                 float fastSpeed = MouseScrollSpeed * 1000f;
-                float distance = c + sign * fastSpeed * Time.deltaTime;
+                float distance = cameraDistance + sign * fastSpeed * Time.deltaTime;
                 if( distance < _currentDistance ) distance = _currentDistance;
                 UnityEngine.Camera.main.transform.localPosition = new Vector3( 0 , 0 , -distance );
             }

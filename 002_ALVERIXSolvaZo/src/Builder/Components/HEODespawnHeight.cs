@@ -53,11 +53,11 @@ namespace ALVERIX.SolvaZo.Builder.Components
             // (100, 1, 100).
             tempAreaCollider.transform.localScale = new Vector3(areaSize.x, 1.0f, areaSize.y);
             tempAreaCollider.transform.position = this.transform.position;
-            HEOAreacollider temp = tempAreaCollider.AddComponent<HEOAreacollider>();
+            HEOAreacollider areaCollider = tempAreaCollider.AddComponent<HEOAreacollider>();
             // The order matters: the collider is disabled first so it cannot trigger again, then
             // the screen fades out, the player is warped, the screen fades back in, and the
             // collider is re-enabled.
-            temp.areacollider.actions = new System.Collections.Generic.List<IAction>
+            areaCollider.areacollider.actions = new System.Collections.Generic.List<IAction>
             {
                 new DisableCollider()
                 {

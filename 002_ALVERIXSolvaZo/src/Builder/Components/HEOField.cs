@@ -135,24 +135,24 @@ namespace ALVERIX.SolvaZo.Builder.Components
             foreach (var actionTrigger in clickables.OfType<HEOActionTrigger>())
             {
                 //クリッカブルに動画を追加する
-                var tempVideo = clickables.OfType<HEOVideoTrigger>().Where(x => x.name == actionTrigger.name).Select(x => x);
+                var matchingVideoTriggers = clickables.OfType<HEOVideoTrigger>().Where(x => x.name == actionTrigger.name).Select(x => x);
 
                 // Only the first video match is used; further videos with the same name stay in
                 // the list and are added as separate nodes.
-                if (tempVideo.Count() > 0 && actionTrigger.name == tempVideo.ElementAt(0).name)
+                if (matchingVideoTriggers.Count() > 0 && actionTrigger.name == matchingVideoTriggers.ElementAt(0).name)
                 {
                     field.clickablenodes.Add(new VideoTriggerWithAction()
                     {
                         name = actionTrigger.name, actions = actionTrigger.actionTrigger.actions,
                         enable = actionTrigger.actionTrigger.enable,
-                        autoplay = tempVideo.ElementAt(0).videoTrigger.autoplay,
-                        videomaterial = tempVideo.ElementAt(0).videoTrigger.videomaterial,
-                        itemname = tempVideo.ElementAt(0).videoTrigger.itemname,
-                        videourl = tempVideo.ElementAt(0).videoTrigger.videourl
+                        autoplay = matchingVideoTriggers.ElementAt(0).videoTrigger.autoplay,
+                        videomaterial = matchingVideoTriggers.ElementAt(0).videoTrigger.videomaterial,
+                        itemname = matchingVideoTriggers.ElementAt(0).videoTrigger.itemname,
+                        videourl = matchingVideoTriggers.ElementAt(0).videoTrigger.videourl
                     });
                     //追加済みのものは消す
                     removeList.Add(actionTrigger);
-                    removeList.Add(tempVideo.ElementAt(0));
+                    removeList.Add(matchingVideoTriggers.ElementAt(0));
                 }
             }
 

@@ -256,14 +256,14 @@ namespace ALVERIX.SolvaZo.Builder.Components
         /// <summary>
         /// フォルター名で区別するかどうか
         /// </summary>
-        /// <param name="path"></param>
+        /// <param name="asset"></param>
         /// <param name="worldName"></param>
         /// <returns></returns>
-        private string GeneratePath(UnityEngine.Object path, string worldName)
+        private string GeneratePath(UnityEngine.Object asset, string worldName)
         {
             // A null asset gives a null path instead of calling PathManager.
-            if (path == null) return null;
-            return GetIsDirWorldName() ? PathManager.GeneratePath(path, worldName) : PathManager.GeneratePath(path);
+            if (asset == null) return null;
+            return GetIsDirWorldName() ? PathManager.GeneratePath(asset, worldName) : PathManager.GeneratePath(asset);
         }
         /// <summary>
         /// 直下がworldのプロジェクトで作った場合フォルダを分けるかどうか

@@ -70,32 +70,32 @@ namespace ALVERIX.SolvaZo.Builder.Components
             var emotionsProp = serObj.FindProperty("emotions");
 
             // The flags turn on dragging, the header, and the add and remove buttons.
-            ReorderableList listMotion = new ReorderableList(serObj, emotionsProp, true, true, true, true);
-            listMotion.drawHeaderCallback = (Rect rect) =>
+            ReorderableList emotionList = new ReorderableList(serObj, emotionsProp, true, true, true, true);
+            emotionList.drawHeaderCallback = (Rect rect) =>
             {
                 EditorGUI.LabelField(rect, new GUIContent(TranslationDatabase.GetTranslation("HEOWorldSetting_Avatars_Emotion")));
             };
 
-            listMotion.drawNoneElementCallback = (Rect rect) =>
+            emotionList.drawNoneElementCallback = (Rect rect) =>
             {
                 EditorGUI.LabelField(rect, TranslationDatabase.GetTranslation("HEOActionTrigger_ListIsEmpty"));
             };
 
-            listMotion.elementHeightCallback = (index) => EmotionBlockHeightCallBack(index, emotionsProp);
+            emotionList.elementHeightCallback = (index) => EmotionBlockHeightCallBack(index, emotionsProp);
             
-            listMotion.drawElementCallback = (rect, index, selected, focused) =>
+            emotionList.drawElementCallback = (rect, index, selected, focused) =>
                 EmotionBlockDrawCallback(rect, index, serObj, emotionsProp);
 
-            listMotion.onAddCallback = onAddEmotion;
+            emotionList.onAddCallback = onAddEmotion;
 
             // This fires on add, remove and reorder, so subscribers can refresh the actions they
             // show.
-            listMotion.onChangedCallback = (list) =>
+            emotionList.onChangedCallback = (list) =>
             {
                 OnActionSelected();
             };
 
-            listEmotion = listMotion;
+            listEmotion = emotionList;
             isEmotion = true;
         }
         private static void onAddMotion(ReorderableList list)

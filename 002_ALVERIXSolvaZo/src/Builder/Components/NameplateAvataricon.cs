@@ -56,14 +56,14 @@ namespace ALVERIX.SolvaZo.Builder.Components
 
             // Only the first window named InspectorWindow is checked. If none is found, the wide
             // heights are used.
-            foreach (EditorWindow obj2 in
+            foreach (EditorWindow window in
                     Resources.FindObjectsOfTypeAll<EditorWindow>())
                 {
-                    if (obj2.GetType().Name == "InspectorWindow")
+                    if (window.GetType().Name == "InspectorWindow")
                     {
                         // The values are 280 narrow or 180 wide with adjustment on, and 160 or 120
                         // with it off.
-                        if (obj2.position.width < width)
+                        if (window.position.width < width)
                             if (posadjust == true)
                                 return 280;
                             else
@@ -216,12 +216,12 @@ namespace ALVERIX.SolvaZo.Builder.Components
 
             }
 
-            foreach (EditorWindow obj2 in
+            foreach (EditorWindow window in
                 Resources.FindObjectsOfTypeAll<EditorWindow>())
             {
-                if (obj2.GetType().Name == "InspectorWindow")
+                if (window.GetType().Name == "InspectorWindow")
                 {
-                    if (obj2.position.width < width)
+                    if (window.position.width < width)
                     {
                         if (posadjust == true)
                         {

@@ -44,10 +44,10 @@ namespace ALVERIX.SolvaZo.Builder.Components
                 // Animation clips are built from the VRM JSON chunk of the parsed file.
                 var vrmChunk = JsonConvert.DeserializeObject<VRMChunk>(chunk.JSONText);
 
-                var animator = anim.gameObject.AddComponent<AnimatorInstance>();
-                animator.Controller = GetComponent<CharacterController>();
+                var animatorInstance = anim.gameObject.AddComponent<AnimatorInstance>();
+                animatorInstance.Controller = GetComponent<CharacterController>();
 
-                animator.InitAllClip(vrmChunk);
+                animatorInstance.InitAllClip(vrmChunk);
                 // Layer 1 is set to full weight.
                 anim.SetLayerWeight(1, 1);
             }

@@ -83,23 +83,23 @@ namespace ALVERIX.SolvaZo.Builder.Model
             if (PlayerPrefs.GetInt("VKETCLOUD_CUSTOM_VRM_FILES", 0) == 1 | isUpload)
             {
                 DalnevikCloudSetting dalnevikCloudSetting = FindObjectOfType<DalnevikCloudSetting>();
-                // For example, a vrm at "Assets/A/foo.vrm" gives rn "foo", so filename_png becomes
-                // the avatar folder plus "foo_png.hrm", or "<worldname>/foo_png.hrm" when
+                // For example, a vrm at "Assets/A/foo.vrm" gives vrmName "foo", so filename_png
+                // becomes the avatar folder plus "foo_png.hrm", or "<worldname>/foo_png.hrm" when
                 // isDirWorldName is set.
-                var rn = Path.GetFileNameWithoutExtension(AssetDatabase.GetAssetPath(vrm)) ?? "";
+                var vrmName = Path.GetFileNameWithoutExtension(AssetDatabase.GetAssetPath(vrm)) ?? "";
                 if (dalnevikCloudSetting.isDirWorldName)
                 {
                     filename = null;
-                    filename_png = Path.Combine(PathManager.GetAvaterFolderRelativePath, worldname + "/" + rn + "_png.hrm");
-                    filename_astc = Path.Combine(PathManager.GetAvaterFolderRelativePath, worldname + "/" + rn + "_astc.hrm");
-                    filename_etc2 = Path.Combine(PathManager.GetAvaterFolderRelativePath, worldname + "/" + rn + "_etc2.hrm");
+                    filename_png = Path.Combine(PathManager.GetAvaterFolderRelativePath, worldname + "/" + vrmName + "_png.hrm");
+                    filename_astc = Path.Combine(PathManager.GetAvaterFolderRelativePath, worldname + "/" + vrmName + "_astc.hrm");
+                    filename_etc2 = Path.Combine(PathManager.GetAvaterFolderRelativePath, worldname + "/" + vrmName + "_etc2.hrm");
                 }
                 else
                 {
                     filename = null;
-                    filename_png = Path.Combine(PathManager.GetAvaterFolderRelativePath, rn + "_png.hrm");
-                    filename_astc = Path.Combine(PathManager.GetAvaterFolderRelativePath, rn + "_astc.hrm");
-                    filename_etc2 = Path.Combine(PathManager.GetAvaterFolderRelativePath, rn + "_etc2.hrm");
+                    filename_png = Path.Combine(PathManager.GetAvaterFolderRelativePath, vrmName + "_png.hrm");
+                    filename_astc = Path.Combine(PathManager.GetAvaterFolderRelativePath, vrmName + "_astc.hrm");
+                    filename_etc2 = Path.Combine(PathManager.GetAvaterFolderRelativePath, vrmName + "_etc2.hrm");
                 }
             }
             else
