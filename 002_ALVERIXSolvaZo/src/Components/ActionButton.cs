@@ -19,7 +19,7 @@ namespace ALVERIX.SolvaZo.Components
         
         private int _currentActionIndex = -1;
         private string _currentParamName = "";
-        private float _currentFrame = 0;
+        private float _clickTime = 0;
 
         public void Start()
         {
@@ -42,7 +42,7 @@ namespace ALVERIX.SolvaZo.Components
             
             _currentActionIndex = (int)actionIndex;
             _currentParamName = paramName;
-            _currentFrame = Time.time;
+            _clickTime = Time.time;
         }
 
         public void Update()
@@ -51,7 +51,7 @@ namespace ALVERIX.SolvaZo.Components
             if(_currentActionIndex == -1) return;
             // Skips the frame of the click, so the parameter stays set for at least one frame
             // before it is reset to -1.
-            if(Mathf.Approximately(Time.time - _currentFrame, 0)) return;
+            if(Mathf.Approximately(Time.time - _clickTime, 0)) return;
             
             var animatorContainer = FindObjectOfType<PlayObjectContainer>();
             if (animatorContainer == null) return;

@@ -30,7 +30,7 @@ namespace ALVERIX.SolvaZo.Components
         /// Local position for each anchor on a unit plane, e.g. UpperLeft sits at the plane's
         /// top-left corner (-0.5, 0.5).
         /// </summary>
-        readonly Dictionary<TextAnchor, Vector3> _map = new Dictionary<TextAnchor, Vector3>
+        readonly Dictionary<TextAnchor, Vector3> _anchorPositions = new Dictionary<TextAnchor, Vector3>
         {
             { TextAnchor.UpperLeft, new Vector3(-0.5f, 0.5f, 0f) },
             { TextAnchor.MiddleLeft, new Vector3(-0.5f, 0f, 0f) },
@@ -293,7 +293,7 @@ namespace ALVERIX.SolvaZo.Components
 
         void FetchTransform(TextAnchor anchor, Vector2 textureSize)
         {
-            transform.localPosition = _map[anchor];
+            transform.localPosition = _anchorPositions[anchor];
             // A zero dimension leaves the scale unchanged to avoid division by zero.
             if (textureSize.x == 0f || textureSize.y == 0f) return;
             // Scale maps 512 pixels to one unit, e.g. a 1024-wide texture gives scale 0.5.

@@ -87,10 +87,10 @@ namespace ALVERIX.SolvaZo.Builder.Components
 				// must be set right before the text field it names.
 				var controlName = $"{GetType().Name}_{GUIUtility.GetControlID(FocusType.Passive)}";
 				GUI.SetNextControlName(controlName);
-				var newManualFilterText = GUILayout.TextField(_manualFilterTexter);
-				if (newManualFilterText != _manualFilterTexter)
+				var newManualFilterText = GUILayout.TextField(_manualFilterText);
+				if (newManualFilterText != _manualFilterText)
 				{
-					_manualFilterTexter = newManualFilterText;
+					_manualFilterText = newManualFilterText;
 				}
 				// Runs every frame, so a sort button pressed this frame shows up on the next
 				// repaint.
@@ -160,7 +160,7 @@ namespace ALVERIX.SolvaZo.Builder.Components
 		}
 		private void RefreshManualFilter()
 		{
-			if (string.IsNullOrEmpty(_manualFilterTexter))
+			if (string.IsNullOrEmpty(_manualFilterText))
 			{
 				// With no filter the filtered list aliases the full list rather than copying it.
 				_filteredComponents = _components;
@@ -169,7 +169,7 @@ namespace ALVERIX.SolvaZo.Builder.Components
 			{
 				// Case-insensitive substring match on the object name; an empty result leaves the
 				// list blank.
-				_filteredComponents = _components.Where(x => x.name.ToLower().Contains(_manualFilterTexter.ToLower())).ToList();
+				_filteredComponents = _components.Where(x => x.name.ToLower().Contains(_manualFilterText.ToLower())).ToList();
 			}
 			_pageCount = (_filteredComponents.Count + FilesInPage - 1) / FilesInPage;
 		}
@@ -179,7 +179,7 @@ namespace ALVERIX.SolvaZo.Builder.Components
 
 		private OnSelectObject<GameObject> _onSelectObject;
 
-		private string _manualFilterTexter;
+		private string _manualFilterText;
 		private Vector2 _scrollPosition;
 		
 		/// <summary>
