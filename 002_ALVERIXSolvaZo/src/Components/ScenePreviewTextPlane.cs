@@ -265,8 +265,7 @@ namespace ALVERIX.SolvaZo.Components
             if (anchor == TextAnchor.MiddleLeft || anchor == TextAnchor.MiddleCenter || anchor == TextAnchor.MiddleRight)
             {
                 var center = (yRange.y + yRange.x) / 2f;
-                var y = _fontTexSize / 2 - center;
-                return y;
+                return _fontTexSize / 2 - center;
             }
             return -yRange.x;
         }

@@ -204,8 +204,7 @@ namespace ALVERIX.SolvaZo.Builder.Components
             parentProp.InsertArrayElementAtIndex(parentProp.arraySize);
 
             var currentProp = parentProp.GetArrayElementAtIndex(parentProp.arraySize - 1);
-            var overrides = new PlaneOverrides();
-            currentProp.managedReferenceValue = overrides;
+            currentProp.managedReferenceValue = new PlaneOverrides();
         }
 
         private void AddElementAudioSerialized(ReorderableList list)
@@ -213,8 +212,7 @@ namespace ALVERIX.SolvaZo.Builder.Components
             var parentProp = list.serializedProperty;
             parentProp.InsertArrayElementAtIndex(parentProp.arraySize);
             var currentProp = parentProp.GetArrayElementAtIndex(parentProp.arraySize - 1);
-            var overrides = new AudioOverrides();
-            currentProp.managedReferenceValue = overrides;
+            currentProp.managedReferenceValue = new AudioOverrides();
         }
 
         private void AddElementTextSerialized(ReorderableList list)
@@ -222,8 +220,7 @@ namespace ALVERIX.SolvaZo.Builder.Components
             var parentProp = list.serializedProperty;
             parentProp.InsertArrayElementAtIndex(parentProp.arraySize);
             var currentProp = parentProp.GetArrayElementAtIndex(parentProp.arraySize - 1);
-            var overrides = new TextOverrides();
-            currentProp.managedReferenceValue = overrides;
+            currentProp.managedReferenceValue = new TextOverrides();
         }
 
         private void AddElementVideoSerialized(ReorderableList list)
@@ -231,8 +228,7 @@ namespace ALVERIX.SolvaZo.Builder.Components
             var parentProp = list.serializedProperty;
             parentProp.InsertArrayElementAtIndex(parentProp.arraySize);
             var currentProp = parentProp.GetArrayElementAtIndex(parentProp.arraySize - 1);
-            var overrides = new VideoOverrides();
-            currentProp.managedReferenceValue = overrides;
+            currentProp.managedReferenceValue = new VideoOverrides();
         }
 
         private void AddElementActivitySerialized(ReorderableList list)
@@ -240,8 +236,7 @@ namespace ALVERIX.SolvaZo.Builder.Components
             var parentProp = list.serializedProperty;
             parentProp.InsertArrayElementAtIndex(parentProp.arraySize);
             var currentProp = parentProp.GetArrayElementAtIndex(parentProp.arraySize - 1);
-            var overrides = new ActivityOverrides();
-            currentProp.managedReferenceValue = overrides;
+            currentProp.managedReferenceValue = new ActivityOverrides();
         }
 
         private void AddElementAudio(ReorderableList list)

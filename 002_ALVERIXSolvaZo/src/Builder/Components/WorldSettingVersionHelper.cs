@@ -28,8 +28,7 @@ namespace ALVERIX.SolvaZo.Builder.Components
         private static HEOWorldSetting GetWorldSetting()
         {
             // Only the first legacy world setting found in the open scenes is migrated per call.
-            var worldSetting = UnityEngine.Object.FindObjectOfType<HEOWorldSetting>();
-            return worldSetting;
+            return UnityEngine.Object.FindObjectOfType<HEOWorldSetting>();
         }
 
         [Obsolete]
