@@ -18,7 +18,7 @@ namespace ALVERIX.SolvaZo.UI
             // Both Open overloads recreate the fold state, so every open starts with all body-part
             // groups collapsed. OnGUI indexes this array, so it must be sized before the window
             // can draw.
-            TypeFader = new bool[BoneTypeString.Length];
+            TypeFoldouts = new bool[BoneTypeString.Length];
             var window = GetWindow<SelectBoneWindow>(
                 true,
                 TranslationDatabase.GetTranslation("HEOWorldSetting_Avatars_SelectBone")
@@ -33,7 +33,7 @@ namespace ALVERIX.SolvaZo.UI
 
         public static void Open(SerializedProperty targetProp, int index)
         {
-            TypeFader = new bool[BoneTypeString.Length];
+            TypeFoldouts = new bool[BoneTypeString.Length];
             var window = GetWindow<SelectBoneWindow>(
                 true,
                 TranslationDatabase.GetTranslation("HEOWorldSetting_Avatars_SelectBone")
@@ -138,7 +138,7 @@ namespace ALVERIX.SolvaZo.UI
 
         /// <summary>
         /// These are translation keys, one per BoneType value and in the same order. The array
-        /// length sets both the foldout count and the size of TypeFader.
+        /// length sets both the foldout count and the size of TypeFoldouts.
         /// </summary>
         private static string[] BoneTypeString = new string[]
         {
@@ -156,14 +156,14 @@ namespace ALVERIX.SolvaZo.UI
         /// This is static, so every open window shares the fold state. It is reset by Open, and
         /// recreated by OnGUI when a script reload has cleared it.
         /// </summary>
-        private static bool[] TypeFader;
+        private static bool[] TypeFoldouts;
 
         private Vector2 _scrollPos = Vector2.zero;
         private void OnGUI()
         {
-            if (TypeFader == null)
+            if (TypeFoldouts == null)
             {
-                TypeFader = new bool[BoneTypeString.Length];
+                TypeFoldouts = new bool[BoneTypeString.Length];
             }
             using (var scrollView = new EditorGUILayout.ScrollViewScope(_scrollPos))
             {
@@ -173,8 +173,8 @@ namespace ALVERIX.SolvaZo.UI
                 {
                     // The assignment keeps the foldout's new open or closed state and tests it in
                     // the same expression.
-                    if (TypeFader[i] =
-                        EditorGUILayout.Foldout(TypeFader[i], TranslationDatabase.GetTranslation(BoneTypeString[i]))
+                    if (TypeFoldouts[i] =
+                        EditorGUILayout.Foldout(TypeFoldouts[i], TranslationDatabase.GetTranslation(BoneTypeString[i]))
                        )
                     {
                         DrowPartsButton(i);
