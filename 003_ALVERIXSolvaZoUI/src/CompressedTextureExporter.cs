@@ -84,8 +84,8 @@ namespace ALVERIX.SolvaZo.UI
                 TextureImporter srcImporter = (TextureImporter)AssetImporter.GetAtPath(AssetDatabase.GetAssetPath(sources[i]));
                 // A normal map is switched to Default and reimported before the blit, then its
                 // import type is restored afterwards.
-                bool bSrc = srcImporter.textureType == TextureImporterType.NormalMap;
-                if (bSrc)
+                bool isNormalMap = srcImporter.textureType == TextureImporterType.NormalMap;
+                if (isNormalMap)
                 {
                     srcImporter.textureType = TextureImporterType.Default;
                     AssetDatabase.ImportAsset(AssetDatabase.GetAssetPath(sources[i]));
@@ -114,7 +114,7 @@ namespace ALVERIX.SolvaZo.UI
                 // Refresh makes the new PNG an asset before the importer lookup and load below.
                 AssetDatabase.Refresh();
 
-                if (bSrc)
+                if (isNormalMap)
                 {
                     srcImporter.textureType = TextureImporterType.NormalMap;
                     AssetDatabase.ImportAsset(AssetDatabase.GetAssetPath(sources[i]));

@@ -289,21 +289,20 @@ namespace ALVERIX.SolvaZo.UI
                 ClearDataCache.clearCache();
             }
 
-            // Reuses the port label variable name, but this holds the auto clear cache label.
-            string ForceKeepPortLabel = TranslationDatabase.GetTranslation("ToolBar_AutoClearCash");
+            string autoClearCacheLabel = TranslationDatabase.GetTranslation("ToolBar_AutoClearCash");
             Color defaultBackground = GUI.backgroundColor;
             if (BuildAndRun.autoClearCacheMode)
             {
-                ForceKeepPortLabel = "[✓]" + ForceKeepPortLabel;
+                autoClearCacheLabel = "[✓]" + autoClearCacheLabel;
                 GUI.backgroundColor = Color.green;
             }
             else
             {
-                ForceKeepPortLabel = "[　]" + ForceKeepPortLabel;
+                autoClearCacheLabel = "[　]" + autoClearCacheLabel;
                 GUI.backgroundColor = defaultBackground;
             }
 
-            if (GUILayout.Button(ForceKeepPortLabel))
+            if (GUILayout.Button(autoClearCacheLabel))
             {
                 ClearDataCache.autoClearCache();
             }

@@ -61,8 +61,8 @@ namespace ALVERIX.SolvaZo.UI
 
         private void OnGUI()
         {
-            var t1 = TranslationDatabase.GetTranslation("DracoSetting_Toggle");
-            _enableDraco = EditorGUILayout.ToggleLeft(t1, _enableDraco);
+            var toggleLabel = TranslationDatabase.GetTranslation("DracoSetting_Toggle");
+            _enableDraco = EditorGUILayout.ToggleLeft(toggleLabel, _enableDraco);
 
             if (_enableDraco)
             {

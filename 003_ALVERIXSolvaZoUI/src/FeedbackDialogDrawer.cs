@@ -22,8 +22,8 @@ namespace ALVERIX.SolvaZo.UI
 
         public static void DrawSuccessDialog()
         {
-            string progressBar = TranslationDatabase.GetTranslation("FEEDBACK_SEND");
-            EditorUtility.DisplayDialog("SolvaZo", progressBar, "OK");
+            string message = TranslationDatabase.GetTranslation("FEEDBACK_SEND");
+            EditorUtility.DisplayDialog("SolvaZo", message, "OK");
         }
 
         public static void DrawErrorDialog()

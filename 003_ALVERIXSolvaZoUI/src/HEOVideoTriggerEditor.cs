@@ -200,9 +200,9 @@ namespace ALVERIX.SolvaZo.UI
         
         private void DrawAccessVKCItemObject()
         {
-            var isVideoInHEOObject = TranslationDatabase.GetTranslation("HEOVideoTrigger_IsVideoInHEOObject");
+            var isVideoInHEOObjectLabel = TranslationDatabase.GetTranslation("HEOVideoTrigger_IsVideoInHEOObject");
             var isVideoInHEOObjectProp = _videoTrigger.FindPropertyRelative("_isVideoInHEOObject");
-            isVideoInHEOObjectProp.boolValue = EditorGUILayout.Toggle(isVideoInHEOObject, isVideoInHEOObjectProp.boolValue);
+            isVideoInHEOObjectProp.boolValue = EditorGUILayout.Toggle(isVideoInHEOObjectLabel, isVideoInHEOObjectProp.boolValue);
             
             if (isVideoInHEOObjectProp.boolValue)
             {

@@ -476,10 +476,10 @@ namespace ALVERIX.SolvaZo.UI
                     if (GUI.changed) EditorUtility.SetDirty(worldSetting);
                 }
 
-                var uname = TranslationDatabase.GetTranslation("HEOWorldSetting_Create_AvatarFile");
-                if (GUILayout.Button(uname))
+                var createAvatarFileLabel = TranslationDatabase.GetTranslation("HEOWorldSetting_Create_AvatarFile");
+                if (GUILayout.Button(createAvatarFileLabel))
                 {
-                    var filepath = EditorUtility.SaveFilePanel(uname, Application.dataPath, "avatarfile", "asset");
+                    var filepath = EditorUtility.SaveFilePanel(createAvatarFileLabel, Application.dataPath, "avatarfile", "asset");
                     if (!string.IsNullOrEmpty(filepath))
                     {
                         var index = filepath.IndexOf("Assets");

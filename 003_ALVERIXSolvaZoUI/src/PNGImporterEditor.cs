@@ -85,12 +85,12 @@ namespace ALVERIX.SolvaZo.UI
         {
             var tex = new Texture2D(width, height);
             
-            using (var heh = new FileStream(assetPath, FileMode.Open, FileAccess.Read))
+            using (var stream = new FileStream(assetPath, FileMode.Open, FileAccess.Read))
             {
-                var datas = new byte[heh.Length];
+                var datas = new byte[stream.Length];
                 // A single Read call is relied on to fill the buffer, and the count it returns is
                 // not checked.
-                heh.Read(datas, 0, datas.Length);
+                stream.Read(datas, 0, datas.Length);
                 BinaryHelper.HeadExchange(datas);
                 tex.LoadImage(datas);
                 return tex;

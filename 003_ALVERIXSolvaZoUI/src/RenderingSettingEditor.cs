@@ -264,12 +264,12 @@ namespace ALVERIX.SolvaZo.UI
                             // When growing, only indices at or past the current count get a new
                             // entry. Each new entry is filled with the default specular cubemap
                             // path so no slot is left with an empty path.
-                            for (var iii = 0; iii < newCount * 6; iii++)
+                            for (var i = 0; i < newCount * 6; i++)
                             {
-                                if (iii >= _iblSpecularList.count)
+                                if (i >= _iblSpecularList.count)
                                 {
-                                    _iblSpecularList.serializedProperty.InsertArrayElementAtIndex(iii);
-                                    _iblSpecularList.serializedProperty.GetArrayElementAtIndex(iii).stringValue = WorldSettingRenderingIBLHelper.CUBEMAP_SPECULAR_PATH;
+                                    _iblSpecularList.serializedProperty.InsertArrayElementAtIndex(i);
+                                    _iblSpecularList.serializedProperty.GetArrayElementAtIndex(i).stringValue = WorldSettingRenderingIBLHelper.CUBEMAP_SPECULAR_PATH;
                                 }
                             }
                         }

@@ -162,9 +162,9 @@ namespace ALVERIX.SolvaZo.UI
 
                             // Maps the zoom range -1..-15 onto 0..1, so panning moves 0.005 per
                             // pixel when close and 0.01 when far.
-                            var degreeOfTransparency = (Mathf.Abs(scrollPos.z) - 1) / (15 - 1);
-                            var speedReducer = Mathf.Lerp(0.005f, 0.001f * 10f, degreeOfTransparency);
-                            _offset += cam.transform.TransformVector(new Vector3(evtDelta.x, -evtDelta.y, 0) * speedReducer);
+                            var zoomFraction = (Mathf.Abs(scrollPos.z) - 1) / (15 - 1);
+                            var panSpeed = Mathf.Lerp(0.005f, 0.001f * 10f, zoomFraction);
+                            _offset += cam.transform.TransformVector(new Vector3(evtDelta.x, -evtDelta.y, 0) * panSpeed);
                             // Panning moves the model rather than the camera, because the camera
                             // is positioned again on every repaint.
                             if (_previewInstance)

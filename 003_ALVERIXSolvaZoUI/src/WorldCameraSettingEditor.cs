@@ -91,7 +91,7 @@ namespace ALVERIX.SolvaZo.UI
                 EditorGUILayout.Slider(cameraSetting.FindPropertyRelative("cameraspeed"), 0, 2, TranslationDatabase.GetTranslation("HEOWorldSetting_Camera_CameraSpped"));
 
                 // Computed but not read afterwards in this method.
-                int tpsCamerAPIangleType = CameraTPSType.Length;
+                int tpsTypeCount = CameraTPSType.Length;
                 GUILayoutOption[] option = new GUILayoutOption[]
                 {
                     GUILayout.Width(96),
@@ -99,12 +99,12 @@ namespace ALVERIX.SolvaZo.UI
                 SerializedProperty defaultCameraType = cameraSetting.FindPropertyRelative("_defaultCameraType");
                 // The grid row (0 to 3) is stored here, and the column is stored in
                 // _defaultCameraType.
-                SerializedProperty defaultCameraApiType = cameraSetting.FindPropertyRelative("_defaultTpsCamerApiTchangleType");
+                SerializedProperty defaultCameraRow = cameraSetting.FindPropertyRelative("_defaultTpsCamerApiTchangleType");
                 using (new EditorGUILayout.VerticalScope())
                 {
                     EditorGUILayout.LabelField(TranslationDatabase.GetTranslation("HEOWorldSetting_Camera_Default_TPS"));
                     // Row loop: 0 is top, 1 is middle and 2 is bottom.
-                    for (int apiIndex = 0; apiIndex < 3; apiIndex++)
+                    for (int rowIndex = 0; rowIndex < 3; rowIndex++)
                     {
                         using (new EditorGUILayout.HorizontalScope())
                         {
@@ -114,13 +114,13 @@ namespace ALVERIX.SolvaZo.UI
                                 // A cell shows as on only when both its column and row match the
                                 // stored values. Clicking any cell sets both, so exactly one cell
                                 // stays selected.
-                                if (GUILayout.Toggle(index == defaultCameraType.intValue && apiIndex == defaultCameraApiType.intValue, string.Format("{0}", CameraTPSType[index + apiIndex * 3]), TabStyles.TabButtonStyle, option))
+                                if (GUILayout.Toggle(index == defaultCameraType.intValue && rowIndex == defaultCameraRow.intValue, string.Format("{0}", CameraTPSType[index + rowIndex * 3]), TabStyles.TabButtonStyle, option))
                                 {
                                     // Toggle returns true on every frame for the selected cell as
                                     // well. The rewrite sets the same values again, so the change
                                     // check is raised only by real edits.
                                     defaultCameraType.intValue = index;
-                                    defaultCameraApiType.intValue = apiIndex;
+                                    defaultCameraRow.intValue = rowIndex;
                                 }
                             }
                             GUILayout.FlexibleSpace();

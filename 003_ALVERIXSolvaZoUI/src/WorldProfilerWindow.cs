@@ -154,33 +154,33 @@ namespace ALVERIX.SolvaZo.UI
             _detailData.Clear();
 
             // Scene容量のチェック
-            double size1 = SceneSizeReader.GetAll3DModelFileSize();
+            double modelSize = SceneSizeReader.GetAll3DModelFileSize();
             // The label names a file count, yet the value is a size shown in MB and judged against
             // the MB thresholds 50/100.
-            _profilingData["初回ロードファイル数"] = new ProfileItemData((size1 + " MB"), GetLoadProfilerItemType(size1, 50, 100));
+            _profilingData["初回ロードファイル数"] = new ProfileItemData((modelSize + " MB"), GetLoadProfilerItemType(modelSize, 50, 100));
 
-            double size2 = SceneSizeReader.GetTextureSize();
-            _profilingData["初回ロードテクスチャ容量"] = new ProfileItemData((size2 + " MB"), GetLoadProfilerItemType(size2, 10, 30));
+            double initialLoadTextureSize = SceneSizeReader.GetTextureSize();
+            _profilingData["初回ロードテクスチャ容量"] = new ProfileItemData((initialLoadTextureSize + " MB"), GetLoadProfilerItemType(initialLoadTextureSize, 10, 30));
 
-            double size3 = SceneSizeReader.GetWorldObjectHeoFilenameOnlySize();
-            double size4 = SceneSizeReader.GetSumOfHEOObjectFileSize();
-            double sizeSum = size3 + size4;
-            UnityEngine.Debug.Log($"[WorldProfilerWindow] 初回ロードメッシュ容量 - filenameベース: {size3}MB, オブジェクトベース: {size4}MB, 合計: {sizeSum}MB");
+            double fieldHeoSize = SceneSizeReader.GetWorldObjectHeoFilenameOnlySize();
+            double objectHeoSize = SceneSizeReader.GetSumOfHEOObjectFileSize();
+            double sizeSum = fieldHeoSize + objectHeoSize;
+            UnityEngine.Debug.Log($"[WorldProfilerWindow] 初回ロードメッシュ容量 - filenameベース: {fieldHeoSize}MB, オブジェクトベース: {objectHeoSize}MB, 合計: {sizeSum}MB");
             // Mesh size is the sum of the filename-based and object-based totals, each logged so
             // the two sources can be compared.
             _profilingData["初回ロードメッシュ容量"] = new ProfileItemData((sizeSum.ToString("F2") + " MB"), GetLoadProfilerItemType(sizeSum, 20, 50));
 
-            double size5 = SceneSizeReader.GetWorldObjectAll3DModelFileSize();
-            _profilingData["初回ロードNPC容量"] = new ProfileItemData((size5 + " MB"), GetLoadProfilerItemType(size5, 5, 15));
+            double npcModelSize = SceneSizeReader.GetWorldObjectAll3DModelFileSize();
+            _profilingData["初回ロードNPC容量"] = new ProfileItemData((npcModelSize + " MB"), GetLoadProfilerItemType(npcModelSize, 5, 15));
 
-            double size6 = SceneSizeReader.GetAvatarsHrmFileSize();
-            _profilingData["プリセットアバター容量"] = new ProfileItemData((size6 + " MB"), GetLoadProfilerItemType(size6, 5, 10));
+            double presetAvatarSize = SceneSizeReader.GetAvatarsHrmFileSize();
+            _profilingData["プリセットアバター容量"] = new ProfileItemData((presetAvatarSize + " MB"), GetLoadProfilerItemType(presetAvatarSize, 5, 10));
 
-            double size7 = SceneSizeReader.GetWorldObjectAudioFileSize();
-            _profilingData["初回ロードオーディオ容量"] = new ProfileItemData((size7 + " MB"), GetLoadProfilerItemType(size7, 10, 25));
+            double audioSize = SceneSizeReader.GetWorldObjectAudioFileSize();
+            _profilingData["初回ロードオーディオ容量"] = new ProfileItemData((audioSize + " MB"), GetLoadProfilerItemType(audioSize, 10, 25));
 
-            double size8 = SceneSizeReader.GetAvatarSettingHemFileSize();
-            _profilingData["初回ロードモーション容量"] = new ProfileItemData((size8 + " MB"), GetLoadProfilerItemType(size8, 5, 10));
+            double motionSize = SceneSizeReader.GetAvatarSettingHemFileSize();
+            _profilingData["初回ロードモーション容量"] = new ProfileItemData((motionSize + " MB"), GetLoadProfilerItemType(motionSize, 5, 10));
 
             // RenderingSetting が無い場合は各項目を無効（Low）として扱う
             bool hasRenderingSetting = _renderingSettingComponent != null;
@@ -215,24 +215,24 @@ namespace ALVERIX.SolvaZo.UI
                 ssaoOn ? "有効" : "無効",
                 ssaoOn ? ProfilerItemType.High : ProfilerItemType.Low);
 
-            double size9 = SceneSizeReader.GetWorldObjectTotalFileSize();
-            _profilingData["総ファイル容量"] = new ProfileItemData(size9.ToString("F2") + " MB", GetLoadProfilerItemType(size9, 125, 250, 500));
+            double totalFileSize = SceneSizeReader.GetWorldObjectTotalFileSize();
+            _profilingData["総ファイル容量"] = new ProfileItemData(totalFileSize.ToString("F2") + " MB", GetLoadProfilerItemType(totalFileSize, 125, 250, 500));
 
-            int size10 = SceneSizeReader.GetTotalTriangles();
+            int triangleCount = SceneSizeReader.GetTotalTriangles();
             // An explicit 0 for `high` means the polygon count never reaches Fatal.
-            _profilingData["総ポリゴン数"] = new ProfileItemData(size10.ToString(), GetLoadProfilerItemType(size10, 300000, 800000, 0));
+            _profilingData["総ポリゴン数"] = new ProfileItemData(triangleCount.ToString(), GetLoadProfilerItemType(triangleCount, 300000, 800000, 0));
 
             // Same source as the initial-load texture figure, but judged against wider limits
             // (10/50 rather than 10/30).
-            double size11 = SceneSizeReader.GetTextureSize();
-            _profilingData["テクスチャ容量"] = new ProfileItemData(size11.ToString("F2") + " MB", GetLoadProfilerItemType(size11, 10, 50));
+            double textureSize = SceneSizeReader.GetTextureSize();
+            _profilingData["テクスチャ容量"] = new ProfileItemData(textureSize.ToString("F2") + " MB", GetLoadProfilerItemType(textureSize, 10, 50));
 
-            int size12 = SceneSizeReader.GetWorldObjectMaxPngTextureResolution();
+            int maxTextureResolution = SceneSizeReader.GetWorldObjectMaxPngTextureResolution();
             // Resolution in pixels: 512 or less is Low, up to 1024 Medium, above 2048 Fatal.
-            _profilingData["最大テクスチャ解像度"] = new ProfileItemData((size12 + " px"), GetLoadProfilerItemType(size12, 512, 1024, 2048));
+            _profilingData["最大テクスチャ解像度"] = new ProfileItemData((maxTextureResolution + " px"), GetLoadProfilerItemType(maxTextureResolution, 512, 1024, 2048));
 
-            double size13 = SceneSizeReader.GetWorldObjectMaxVideoFileSize();
-            _profilingData["最大動画容量"] = new ProfileItemData((size13 + " MB"), GetLoadProfilerItemType(size13, 20, 50));
+            double maxVideoSize = SceneSizeReader.GetWorldObjectMaxVideoFileSize();
+            _profilingData["最大動画容量"] = new ProfileItemData((maxVideoSize + " MB"), GetLoadProfilerItemType(maxVideoSize, 20, 50));
 
             IEnumerable<BaseSetting> baseSetting = DebugLogDataHelper.GetAllComponentsInScene<BaseSetting>();
             if (baseSetting != null && baseSetting.Count() > 0)

@@ -272,9 +272,9 @@ namespace ALVERIX.SolvaZo.UI
                 names.Add(name);
 
                 // 文字列キャシュに重複が無いことを確認して文字列を更新する
-                var doNeedSave = cacheProp.arraySize;
-                cacheProp.InsertArrayElementAtIndex(doNeedSave);
-                cacheProp.GetArrayElementAtIndex(doNeedSave).stringValue = name;
+                var newIndex = cacheProp.arraySize;
+                cacheProp.InsertArrayElementAtIndex(newIndex);
+                cacheProp.GetArrayElementAtIndex(newIndex).stringValue = name;
             }
         }
 
