@@ -116,7 +116,7 @@ namespace ALVERIX.SolvaZo.UI
             {
                 case EventType.MouseDown:
                     // Ignores clicks when the preview is 50 pixels wide or narrower.
-                    if (position.Contains(current.mousePosition) && (double) position.width > 50.0)
+                    if (position.Contains(current.mousePosition) && position.width > 50.0)
                     {
                         GUIUtility.hotControl = controlID;
                         current.Use();

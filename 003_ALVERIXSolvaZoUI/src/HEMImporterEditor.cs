@@ -269,7 +269,7 @@ namespace ALVERIX.SolvaZo.UI
             {
                 case EventType.MouseDown: {
                         // Drags start only inside the rect and when it is wider than 50 pixels.
-                        if( position.Contains( current.mousePosition ) && ( double ) position.width > 50.0 ) {
+                        if( position.Contains( current.mousePosition ) && position.width > 50.0 ) {
                             GUIUtility.hotControl = id;
                             current.Use();
                             EditorGUIUtility.SetWantsMouseJumping( 1 );

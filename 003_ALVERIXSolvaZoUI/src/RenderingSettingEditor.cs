@@ -477,9 +477,7 @@ namespace ALVERIX.SolvaZo.UI
                 return CompareHierarchy(a.transform, b.transform); 
             });
             // OfType casts the sorted components back to IItem without changing their order.
-            var enumrable = objects.OfType<IItem>();
-
-            _Items = new List<IItem>(enumrable);
+            _Items = new List<IItem>(objects.OfType<IItem>());
         }
 
         private void DrowPriorityListElement(int index)
