@@ -728,7 +728,7 @@ namespace ALVERIX.SolvaZo.UI {
         /// returned and must be passed back in on the next call.
         /// </summary>
         public static int DrawReorderList(Rect rect, ReorderableList motions , ReorderableList emotions, ReorderableList objectOnAvatars , SerializedObject cachedSerializedObject, int selection) {
-            Rect tagRect = new Rect(rect.x, rect.y + EditorGUIUtility.standardVerticalSpacing, rect.width, 15);
+            Rect tagRect = new Rect(rect.x, rect.y + EditorGUIUtility.standardVerticalSpacing, rect.width, ReorderablelistLayout.RADIO_BUTTON_HEIGHT);
 
             var tagTiles = new string[]{
                 TranslationDatabase.GetTranslation("HEOWorldSetting_Avatars_AvatarVRM"),

@@ -345,7 +345,7 @@ namespace ALVERIX.SolvaZo.UI
                 using (new EditorGUILayout.VerticalScope(GUILayout.Width(128f), GUILayout.ExpandHeight(true)))
                 {
                     GUILayout.FlexibleSpace();
-                    EditorGUILayout.LabelField(new GUIContent(_mergeIcon), GUILayout.Width(128), GUILayout.Height(128));
+                    EditorGUILayout.LabelField(new GUIContent(_mergeIcon), GUILayout.Width(ICON_SIZE), GUILayout.Height(ICON_SIZE));
                 }
                 //２項目目
                 using (new EditorGUILayout.VerticalScope())
@@ -599,7 +599,7 @@ namespace ALVERIX.SolvaZo.UI
                 using (new EditorGUILayout.VerticalScope(GUILayout.Width(128f), GUILayout.ExpandHeight(true)))
                 {
                     GUILayout.FlexibleSpace();
-                    EditorGUILayout.LabelField(new GUIContent(_mergeIcon), GUILayout.Width(128), GUILayout.Height(128));
+                    EditorGUILayout.LabelField(new GUIContent(_mergeIcon), GUILayout.Width(ICON_SIZE), GUILayout.Height(ICON_SIZE));
                 }
                 //２項目目
                 DrawHumanoidModelArea(ref HumanoidObj);
