@@ -27,7 +27,7 @@ public static class ScopedRegistryAdder
             string json = await Task.Run(() => File.ReadAllText(manifestPath));
             JObject manifestJson = JObject.Parse(json);
             // A manifest with no scopedRegistries key starts from an empty array, which is written
-            // back on line 273.
+            // back when the new registry is added below.
             JArray scopedRegistries = (JArray)manifestJson["scopedRegistries"] ?? new JArray();
 
             bool registryExists = false;
