@@ -50,7 +50,7 @@ namespace ALVERIX.SolvaZo.UI
         /// Exports a copy of PreviewObjectRoot so the scene object is left unchanged. The copy is
         /// destroyed even if the export throws.
         /// </summary>
-        public static void UpdateActivity(HEOActivity activity)
+        public static async void UpdateActivity(HEOActivity activity)
         {
             var previewObjRoot = activity.transform.Find("PreviewObjectRoot");
             if (previewObjRoot == null) return;
@@ -75,7 +75,7 @@ namespace ALVERIX.SolvaZo.UI
                 // Root is two folders above the JSON file, e.g. "Assets/P/a/b.json" gives root
                 // "Assets/P".
                 var root = Path.GetDirectoryName(Path.GetDirectoryName(path));
-                editor!.ExportJson(path, root, Path.GetDirectoryName(path));
+                await editor!.ExportJson(path, root, Path.GetDirectoryName(path));
                 Object.DestroyImmediate(exporter);
             }
             catch (System.Exception e)

@@ -2,6 +2,7 @@ using ALVERIX.SolvaZo.Builder.Components;
 using ALVERIX.SolvaZo.Builder.Model;
 using ALVERIX.SolvaZo.UI;
 using System.IO;
+using System.Threading.Tasks;
 using HEOExporter;
 using HEOExporter.HEO;
 using ALVERIX.SolvaZo.Core;using UnityEditor;
@@ -20,15 +21,14 @@ namespace ALVERIX.SolvaZo.UI
     public static class ActivityTypeExporterHelper
     {
         /// <summary>
-        /// Every step except the field step finishes before it returns. The field step is async
-        /// void, so HEO conversion may still be running when this method returns, and exceptions it
-        /// throws cannot be caught here.
+        /// The field step is awaited, so every field has its file name and HEO file, and any
+        /// exception from its conversion reaches the caller, before the returned task ends.
         /// </summary>
-        public static void ExportHEO(VKCActivityExporter exporter, string path, string jsonName)
+        public static async Task ExportHEO(VKCActivityExporter exporter, string path, string jsonName)
         {
             exporter.ExportHEOAudio(path);
             exporter.ExportHEOBackgroundTexture(path);
-            exporter.ExportHEOField(path);
+            await exporter.ExportHEOField(path);
             exporter.ExportHEOParticle(path);
             exporter.ExportHEOPlane(path);
             exporter.ExportHEOObject(path);
@@ -74,10 +74,10 @@ namespace ALVERIX.SolvaZo.UI
         }
         
         /// <summary>
-        /// async void: callers cannot await completion, and the fields are converted one after
-        /// another inside this method.
+        /// The returned task ends once every field is converted; the fields are converted one
+        /// after another inside this method.
         /// </summary>
-        public static async void ExportHEOField(this VKCActivityExporter exporter, string path)
+        public static async Task ExportHEOField(this VKCActivityExporter exporter, string path)
         {
             var heoFields = exporter.GetComponentsInChildren<HEOField>();
             foreach (var heoField in heoFields)

@@ -9,6 +9,7 @@ using System;
 using System.Dynamic;
 using System.IO;
 using System.Reflection;
+using System.Threading.Tasks;
 using UnityEditor;
 using UnityEngine;
 
@@ -106,10 +107,10 @@ namespace ALVERIX.SolvaZo.UI
 				clickable.CollectClickables(false);
 		}
 
-		public void CopyFile(string jsonFile, string jsonName)
+		public Task CopyFile(string jsonFile, string jsonName)
 		{
 			var rootFolder = Path.GetDirectoryName(jsonFile);
-			ActivityTypeExporterHelper.ExportHEO(this, rootFolder, jsonName);
+			return ActivityTypeExporterHelper.ExportHEO(this, rootFolder, jsonName);
 		}
 		
 		private void PrepareItems(IDictionary<string, object> dic)

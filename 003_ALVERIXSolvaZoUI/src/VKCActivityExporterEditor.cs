@@ -4,6 +4,7 @@ using System.Dynamic;
 using System.IO;
 using System.Linq;
 using System.Text;
+using System.Threading.Tasks;
 using ALVERIX.SolvaZo.Builder.Components;
 using ALVERIX.SolvaZo.Core;
 using ALVERIX.SolvaZo.Pipeline;
@@ -73,12 +74,12 @@ namespace ALVERIX.SolvaZo.UI
 					}
 					AssetDatabase.Refresh();
 
-					ExportJson(savePathAtLast, parent);
+					_ = ExportJson(savePathAtLast, parent);
 				}
 			}
 		}
 
-		public void ExportJson(string path, string folderPath, string specifiedFolder = "")
+		public async Task ExportJson(string path, string folderPath, string specifiedFolder = "")
 		{
 			try {
 				var exporter = (VKCActivityExporter)serializedObject.targetObject;
@@ -91,7 +92,7 @@ namespace ALVERIX.SolvaZo.UI
 				var jsonPath = Path.Combine(root, fileName + ".json");
 				// Assets are copied before the JSON is written; the JSON must describe the object
 				// built by BuildBefore, which was called with the destination path.
-				exporter.CopyFile(jsonPath, fileName);
+				await exporter.CopyFile(jsonPath, fileName);
 				HEOJsonUtility.WriteJson(exportObj, jsonPath, false);
 				// With no folder given, output goes to folderPath/fileName, matching the folder
 				// created by the export button.
@@ -108,7 +109,7 @@ namespace ALVERIX.SolvaZo.UI
 				EditorUtility.DisplayDialog("Activity", str, "OK");
 			} catch (Exception e) {
 				Debug.LogError(e);
-				// Logged and rethrown so the failure reaches both the console and the caller.
+				// Logged and rethrown so the failure reaches both the console and the returned task.
 				throw;
 			}
 		}
