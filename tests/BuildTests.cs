@@ -16,14 +16,17 @@ namespace SolvaZo.Tests
         public void BuildOnlyWritesTheTemplateTheWorldJsonWithItsItemsAndTheFilesTheyName()
         {
             var project = Start.NewProject();
-            var output = Start.RunLoggedIn(project, "menu GameObject/Add Essential Objects", "select World", "menu GameObject/Cube",
-                "menu SolvaZo/Build Only", "quit");
+            var output = Start.RunLoggedIn(project, "menu GameObject/Add Essential Objects",
+                "select DalnevikCloudSettings/MyAvatarsSettings", "inspect", "click ReorderableList +", "click ReorderableList +",
+                "select World", "menu GameObject/Cube", "menu SolvaZo/Build Only", "quit");
             var release = Path.Combine(project, "release");
 
             Assert.Contains("dialog \"SolvaZo\": The build has finished.", output);
             Assert.True(File.Exists(Path.Combine(release, "main.html")));
             var world = JObject.Parse(File.ReadAllText(Path.Combine(release, "data", "scene", "world.json")));
             Assert.Equal("world", (string)world["worldname"]);
+            // Two unnamed motions of the own avatars share one name: the later one is exported.
+            Assert.Equal(new[] { "" }, ((JObject)world["myavatar"]["motions"]).Properties().Select(p => p.Name));
             var cube = (JObject)((JArray)world["items"]).First(i => (string)i["name"] == "VKC Cube");
             Assert.Equal("object", (string)cube["type"]);
             Assert.Equal("data/field/Cube/Cube.heo", (string)cube["filename"]);

@@ -40,8 +40,8 @@ namespace ALVERIX.SolvaZo.Builder.Components
         [JsonIgnore] [SerializeField] public ReorderableList reorderbleObject;
 
         /// <summary>
-        /// Unnamed motions map to the empty-string key, so only one unnamed motion may exist; a
-        /// second one, or any repeated name, makes Add throw during export.
+        /// Unnamed motions map to the empty-string key. A name that appears again, or a second
+        /// unnamed motion, replaces the earlier entry, so the last one with that name is exported.
         /// </summary>
         [JsonProperty("motions")]
         public Dictionary<string, MotionBlock> motionDic
@@ -53,11 +53,11 @@ namespace ALVERIX.SolvaZo.Builder.Components
                 {
                     if (string.IsNullOrEmpty(motions[i].motionName))
                     {
-                        d.Add(string.Empty, motions[i]);
+                        d[string.Empty] = motions[i];
                     }
                     else
                     {
-                        d.Add(motions[i].motionName, motions[i]);
+                        d[motions[i].motionName] = motions[i];
                     }
                 }
 

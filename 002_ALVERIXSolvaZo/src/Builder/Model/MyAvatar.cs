@@ -67,15 +67,15 @@ namespace ALVERIX.SolvaZo.Builder.Model
                 Dictionary<string, MotionBlock> dic = new Dictionary<string, MotionBlock>();
                 for (int i = 0; i < motions.Count; i++)
                 {
-                    // A null or empty name is stored under the empty key, so two unnamed motions,
-                    // or two with the same name, make Dictionary.Add throw and the export fails.
+                    // A null or empty name is stored under the empty key. Of two unnamed motions,
+                    // or two with the same name, the later one is exported.
                     if (string.IsNullOrEmpty(motions[i].motionName))
                     {
-                        dic.Add(string.Empty, motions[i]);
+                        dic[string.Empty] = motions[i];
                     }
                     else
                     {
-                        dic.Add(motions[i].motionName, motions[i]);
+                        dic[motions[i].motionName] = motions[i];
                     }
                 }
                 return dic;
