@@ -70,8 +70,8 @@ namespace ALVERIX.SolvaZo.Builder.Components
         const string _UPLOADING_FLAG = "_UPLOADING_FLAG";
 
         /// <summary>
-        /// Motions are exported as a name-keyed object. Two motions with the same name, or a null
-        /// name, make Dictionary.Add throw, so names must be unique and set.
+        /// Motions are exported as a name-keyed object. Of two motions with the same name the later
+        /// one is exported; a null name throws, so names must be set.
         /// </summary>
         [JsonPropertyAttribute("motions")]
         public Dictionary<string, MotionBlock> motionDic
@@ -81,7 +81,7 @@ namespace ALVERIX.SolvaZo.Builder.Components
                 var d = new Dictionary<string, MotionBlock>();
                 for (var i = 0; i < motions.Count; i++)
                 {
-                    d.Add(motions[i].motionName, motions[i]);
+                    d[motions[i].motionName] = motions[i];
                 }
 
                 return d;
@@ -112,8 +112,8 @@ namespace ALVERIX.SolvaZo.Builder.Components
                 // With no vrm assigned the asset path is empty, so the names become just
                 // "_png.hrm" and so on.
                 var originalVrmName = SystemPath.GetFileNameWithoutExtension(AssetDatabase.GetAssetPath(vrm)) ?? "";
-                // With isDirWorldName, all three paths point at the same "_png.hrm" file; the flat
-                // layout below uses distinct per-format suffixes.
+                // With isDirWorldName the three per-format files sit in the world-name folder;
+                // the flat layout below puts them straight in the avatar folder.
                 if (vc.isDirWorldName)
                 {
                     this.filename = null;
@@ -122,10 +122,10 @@ namespace ALVERIX.SolvaZo.Builder.Components
                         originalVrmName + "_png.hrm");
                     this.filename_astc = SystemPath.Combine(PathManager.GetAvaterFolderRelativePath,
                         worldname + "/" +
-                        originalVrmName + "_png.hrm");
+                        originalVrmName + "_astc.hrm");
                     this.filename_etc2 = SystemPath.Combine(PathManager.GetAvaterFolderRelativePath,
                         worldname + "/" +
-                        originalVrmName + "_png.hrm");
+                        originalVrmName + "_etc2.hrm");
                 }
                 else
                 {

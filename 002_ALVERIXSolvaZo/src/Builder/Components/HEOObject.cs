@@ -194,14 +194,12 @@ namespace ALVERIX.SolvaZo.Builder.Components
                 {
                     // NOTE: `WorldDir/public/WorldName_png.hrm`
                     @object.filename = null;
-                    // In this branch all three formats point to the same _png.hrm file, unlike the
-                    // branch without a world folder.
                     @object.filename_png =
                         Path.Combine(PathManager.GetAvaterFolderRelativePath, worldName + "/" + relName + "_png.hrm");
                     @object.filename_astc =
-                        Path.Combine(PathManager.GetAvaterFolderRelativePath, worldName + "/" + relName + "_png.hrm");
+                        Path.Combine(PathManager.GetAvaterFolderRelativePath, worldName + "/" + relName + "_astc.hrm");
                     @object.filename_etc2 =
-                        Path.Combine(PathManager.GetAvaterFolderRelativePath, worldName + "/" + relName + "_png.hrm");
+                        Path.Combine(PathManager.GetAvaterFolderRelativePath, worldName + "/" + relName + "_etc2.hrm");
                 }
                 else
                 {
