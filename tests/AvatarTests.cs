@@ -91,6 +91,19 @@ namespace SolvaZo.Tests
             Assert.Equal("gui/config/avatar/thumb.png", (string)avatar["thumbnail_url"]);
             var png = File.ReadAllBytes(thumbnail);
             Assert.Equal(new byte[] { 0, 0, 0, 4, 0, 0, 0, 2 }, png.Skip(16).Take(8));
+
+            // With the world name as folder and the converted VRM files, each format names its own file.
+            var inFolder = Start.NewProject();
+            Directory.CreateDirectory(Path.Combine(inFolder, "Library"));
+            File.WriteAllText(Path.Combine(inFolder, "Library", "PlayerPrefs.json"), "{\"VKETCLOUD_CUSTOM_VRM_FILES\": 1}");
+            using (var servers = new Servers(arguments: AvatarTypes))
+                Start.RunWith(inFolder, servers.Url, new[] { "menu GameObject/Add Essential Objects", "select DalnevikCloudSettings/BasicSettings", "inspect",
+                    "set Use World Name as Folder Name = true", "select DalnevikCloudSettings/AvatarSettings", "inspect",
+                    "answer " + Path.Combine(inFolder, "Assets", "mine.asset"), "click Create Avatar File", "set Avatar Files 0 = Assets/mine.asset",
+                    "menu SolvaZo/Build Only", "quit" }, "GateHost.dll");
+            avatar = JObject.Parse(File.ReadAllText(Path.Combine(inFolder, "release", "data", "scene", "world.json")))["avatars"][0];
+            Assert.Equal(new[] { "png", "astc", "etc2" }.Select(f => $"data/avatar/world/Vketchan_MToon_blendshape_{f}.hrm"),
+                new[] { "filename_png", "filename_astc", "filename_etc2" }.Select(k => (string)avatar[k]));
         }
 
         [Fact]
@@ -126,7 +139,7 @@ namespace SolvaZo.Tests
                 "\"m_Bones\":[{\"id\":2},{\"id\":3},{\"id\":4}],\"m_RootBone\":{\"id\":2}}}]}]}],\"objects\":[" +
                 "{\"embedded\":1,\"type\":\"UnityEngine.Avatar\",\"fields\":{\"m_IsHuman\":true,\"m_IsValid\":true,\"m_HumanDescription\":{\"human\":[" +
                 string.Join(",", new[] { "Hips", "Spine", "Head" }.Select(b => $"{{\"m_BoneName\":\"{b}\",\"m_HumanName\":\"{b}\"}}")) + "]}}}," +
-                $"{{\"embedded\":2,\"type\":\"UnityEngine.Mesh\",\"name\":\"BodyMesh\",\"fields\":{{\"m_Vertices\":[{V(1)},{V(1.5f)},{V(2)}],\"m_SubMeshes\":[{{\"indices\":[0,1,2]}}]," +
+                $"{{\"embedded\":2,\"type\":\"UnityEngine.Mesh\",\"name\":\"BodyMesh\",\"fields\":{{\"m_Vertices\":[{V(1)},{V(1.5f)},{V(2)}],\"m_SubMeshes\":[{{\"indices\":[0,1,2]}},{{\"indices\":[2,1,0]}}]," +
                 "\"m_BoneWeights\":[{\"m_Weight0\":1,\"m_BoneIndex0\":0},{\"m_Weight0\":1,\"m_BoneIndex0\":1},{\"m_Weight0\":1,\"m_BoneIndex0\":2}]," +
                 $"\"m_BindPoses\":[{identity},{identity},{identity}]}}}}," +
                 "{\"embedded\":3,\"type\":\"UnityEngine.Material\",\"name\":\"Skin\",\"fields\":{\"m_Shader\":\"Standard\"}}]}";
@@ -143,6 +156,8 @@ namespace SolvaZo.Tests
             Assert.Equal(new[] { "Hips", "Spine", "Head", "Body" }, json["nodes"].Select(n => (string)n["name"]));
             Assert.Equal(new[] { "hips:0", "spine:1", "head:2" }, json["extensions"]["VRM"]["humanoid"]["humanBones"].Select(b => $"{b["bone"]}:{b["node"]}"));
             Assert.Equal("BIN\0", Encoding.ASCII.GetString(bytes, 24 + BitConverter.ToInt32(bytes, 12), 4));
+            // The mesh has one more submesh than the renderer has materials: that one gets no material.
+            Assert.Equal(new[] { 0, -1 }, json["meshes"][0]["primitives"].Select(p => (int)p["material"]));
         }
     }
 }

@@ -82,8 +82,8 @@ namespace ALVERIX.SolvaZo.UI
 				chunk.name = mesh.name;
 				chunk.primitives = new List<MeshChunk.Primitives>();
 				
-				// Submesh i is paired with sharedMaterials[i], so the renderer needs at least as
-				// many materials as the mesh has submeshes.
+				// Submesh i is paired with sharedMaterials[i]; a submesh past the last material gets
+				// no material (-1).
 				for (int i = 0; i < sub; i++)
 				{
 					int[] triangles = mesh.GetIndices(i);
@@ -106,7 +106,7 @@ namespace ALVERIX.SolvaZo.UI
 							WEIGHTS_0 = accessorsManager.IndexOf(boneWeightsAccessorsGroup.AccessorsChunk),
 						},
 						indices = indicesAccessorsGroup.AccessorsIndex,
-						material = creator.FindMaterial(renderer.sharedMaterials[i]),
+						material = creator.FindMaterial(i < renderer.sharedMaterials.Length ? renderer.sharedMaterials[i] : null),
 						mode = 4,
 					});
 				}
