@@ -203,9 +203,8 @@ namespace ALVERIX.SolvaZo.Builder.Components
 
         public IAction clone()
         {
-            // nodename is copied first. The targetNode setter then overwrites it with the node's
-            // name when a node is set, or with "" when none is set.
-            EnableClickableNode tmp = new EnableClickableNode() { nodename = nodename, target = target, targetNode = targetNode };
+            // targetNode is copied first, so the nodename assigned after it is kept.
+            EnableClickableNode tmp = new EnableClickableNode() { target = target, targetNode = targetNode, nodename = nodename };
             return tmp;
         }
     }

@@ -199,9 +199,8 @@ namespace ALVERIX.SolvaZo.Builder.Components
 
         public IAction clone()
         {
-            // nodename is set first. It is then overwritten by the targetNode setter, which uses
-            // the node's name, or "" when there is no node.
-            EnableCollider tmp = new EnableCollider() { nodename = nodename, target = target, targetNode = targetNode };
+            // targetNode is copied first, so the nodename assigned after it is kept.
+            EnableCollider tmp = new EnableCollider() { target = target, targetNode = targetNode, nodename = nodename };
             return tmp;
         }
     }

@@ -89,9 +89,8 @@ namespace ALVERIX.SolvaZo.Builder.Components
         public IAction clone()
         {
             GTag clone = new GTag();
-            // The block is shared by reference, so edits to the clone's name or params also change
-            // this instance.
-            clone.gTagBlock = gTagBlock;
+            // The clone gets its own block and parameter list, so editing it leaves this one as is.
+            clone.gTagBlock = new GTagBlock { name = gTagBlock.name, @params = new List<string>(gTagBlock.@params) };
             return clone;
         }
     }

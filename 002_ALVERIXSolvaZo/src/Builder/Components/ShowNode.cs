@@ -191,16 +191,17 @@ namespace ALVERIX.SolvaZo.Builder.Components
 
         /// <summary>
         /// Assigning through the setters also copies the scene paths. The name and nodename values
-        /// are taken as they read at clone time.
+        /// are taken as they read at clone time; nodename is set after targetNode, whose setter
+        /// would otherwise overwrite it.
         /// </summary>
         public IAction clone()
         {
             var action = new ShowNode
             {
                 name = this.name,
-                nodename = this.nodename,
                 target = this.target,
                 targetNode = this.targetNode,
+                nodename = this.nodename,
                 targetNodeInString = targetNodeInString
             };
             return action;
