@@ -96,9 +96,10 @@ namespace ALVERIX.SolvaZo.UI
                 EditorUtility.SetDirty(HEOActionTrigger);
                 foreach (var HEOActionTriggerInstance in targets.OfType<HEOActionTrigger>())
                 {
-                    // This assigns the same list instance to every selected trigger, so they share
-                    // one list from then on.
-                    HEOActionTriggerInstance.actionTrigger.actions = HEOActionTrigger.actionTrigger.actions;
+                    // Every other selected trigger gets its own copy of the list and its actions,
+                    // so a later edit of one trigger leaves the others as they are.
+                    if (HEOActionTriggerInstance != HEOActionTrigger)
+                        HEOActionTriggerInstance.actionTrigger.actions = HEOActionTrigger.actionTrigger.actions.Select(action => action.clone()).ToList();
                     EditorUtility.SetDirty(HEOActionTriggerInstance);
                 }
             }

@@ -40,6 +40,7 @@ namespace ALVERIX.SolvaZo.UI
                 return;
             }
             HEOPlayer heoPlayer = (HEOPlayer)target;
+            var old = (heoPlayer.tpsRotateInEditor, heoPlayer.player.jump, heoPlayer.player.jumpvelocity, heoPlayer.player.crpmode, heoPlayer.player.movespeed, heoPlayer.player.movespeedupratio);
             EditorGUI.BeginChangeCheck();
             Undo.RecordObjects(targets, TranslationDatabase.GetTranslation("HEOPlayer_SetValue"));
             // Position and rotation are only shown here and cannot be edited.
@@ -65,16 +66,16 @@ namespace ALVERIX.SolvaZo.UI
             if (EditorGUI.EndChangeCheck())
             {
                 EditorUtility.SetDirty(heoPlayer);
-                // Every editable value is copied to all selected players, so a single edit
-                // overwrites all fields on each of them, including ones that were not touched.
+                // Only the values edited on the drawn player are copied to all selected players;
+                // their other fields keep their own values.
                 foreach (var item in targets.OfType<HEOPlayer>())
                 {
-                    item.tpsRotateInEditor = heoPlayer.tpsRotateInEditor;
-                    item.player.jump = heoPlayer.player.jump;
-                    item.player.jumpvelocity = heoPlayer.player.jumpvelocity;
-                    item.player.crpmode = heoPlayer.player.crpmode;
-                    item.player.movespeed = heoPlayer.player.movespeed;
-                    item.player.movespeedupratio = heoPlayer.player.movespeedupratio;
+                    if (heoPlayer.tpsRotateInEditor != old.tpsRotateInEditor) item.tpsRotateInEditor = heoPlayer.tpsRotateInEditor;
+                    if (heoPlayer.player.jump != old.jump) item.player.jump = heoPlayer.player.jump;
+                    if (heoPlayer.player.jumpvelocity != old.jumpvelocity) item.player.jumpvelocity = heoPlayer.player.jumpvelocity;
+                    if (heoPlayer.player.crpmode != old.crpmode) item.player.crpmode = heoPlayer.player.crpmode;
+                    if (heoPlayer.player.movespeed != old.movespeed) item.player.movespeed = heoPlayer.player.movespeed;
+                    if (heoPlayer.player.movespeedupratio != old.movespeedupratio) item.player.movespeedupratio = heoPlayer.player.movespeedupratio;
                     EditorUtility.SetDirty(item);
                 }
             }

@@ -1,3 +1,4 @@
+using System.Collections.Generic;
 using System.Linq;
 using ALVERIX.SolvaZo.Components;
 using ALVERIX.SolvaZo.Core;
@@ -89,14 +90,14 @@ namespace ALVERIX.SolvaZo.UI
             if (EditorGUI.EndChangeCheck())
             {
                 EditorUtility.SetDirty(_script);
-                // Copies the values from the first target to every selected target. StepUVList is
-                // assigned by reference, not element by element. Each target's scene preview then
-                // follows its own Show Preview.
+                // Copies the values from the first target to every selected target. Each gets its
+                // own copy of StepUVList. Each target's scene preview then follows its own Show
+                // Preview.
                 foreach (HEOUVScroller script in this.targets.OfType<HEOUVScroller>())
                 {
                     script.WaitTime = _script.WaitTime;
                     script.ScrollTime = _script.ScrollTime;
-                    script.StepUVList = _script.StepUVList;
+                    script.StepUVList = new List<Vector2>(_script.StepUVList);
                     EditorUtility.SetDirty(script);
                     if (script.ScenePreview) ((IScenePreviewHandler)script).CreateScenePreviewIfNeeded();
                     else ((IScenePreviewHandler)script).DestroyScenePreview();
