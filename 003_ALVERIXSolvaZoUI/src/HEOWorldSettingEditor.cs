@@ -151,6 +151,8 @@ namespace ALVERIX.SolvaZo.UI
                 return;
             }
             var worldSetting = target as HEOWorldSetting;
+            // Undo用
+            Undo.RecordObject(worldSetting, "Set value");
 
             EditorGUI.BeginChangeCheck();
 
@@ -189,8 +191,6 @@ namespace ALVERIX.SolvaZo.UI
             }
 
             Settingsvalidation(worldSetting);
-            // Undo用
-            Undo.RecordObject(worldSetting, "Set value");
             if (EditorGUI.EndChangeCheck()) EditorUtility.SetDirty(worldSetting);
         }
 

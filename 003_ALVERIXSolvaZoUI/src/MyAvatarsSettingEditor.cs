@@ -119,8 +119,8 @@ namespace ALVERIX.SolvaZo.UI
         private void ObjectOnAvatarDrawCallback(Rect rect, int index)
         {
             MyAvatarsSetting myAvatarsSetting = (MyAvatarsSetting)target;
-            // Undo.RecordObject below is called only after the fields have already written their
-            // new values.
+            // Recorded before the fields write their new values, so undo restores the old ones.
+            Undo.RecordObject(myAvatarsSetting, "Set value");
             EditorGUI.BeginChangeCheck();
             List<ObjectOnAvatar> objList = myAvatarsSetting.myavatar.objects;
 
@@ -200,7 +200,6 @@ namespace ALVERIX.SolvaZo.UI
                 SelectBoneWindow.Open(myAvatarsSetting, index);
             }
             //----------------//
-            Undo.RecordObject(myAvatarsSetting, "Set value");
             // The target is marked dirty only when a field in this row changed, so the direct list
             // edits get saved.
             if (EditorGUI.EndChangeCheck())
@@ -213,6 +212,7 @@ namespace ALVERIX.SolvaZo.UI
         private void MotionBlockDrawCallback(Rect rect,int index)
         {
             MyAvatarsSetting myAvatarsSetting = (MyAvatarsSetting)target;
+            Undo.RecordObject(myAvatarsSetting, "Set value");
             EditorGUI.BeginChangeCheck();
             List<MotionBlock> motionList = myAvatarsSetting.myavatar.motions;
  
@@ -262,7 +262,6 @@ namespace ALVERIX.SolvaZo.UI
             motionList[index].drawcircleshadow = EditorGUI.Toggle(drawcircle, TranslationDatabase.GetTranslation("HEOWorldSetting_Avatars_DrawCircleShadow"), motionList[index].drawcircleshadow);
             motionList[index].collisiondetection = EditorGUI.Toggle(collisiondetection, TranslationDatabase.GetTranslation("HEOWorldSetting_Avatars_CollisionDetection"), motionList[index].collisiondetection);
 
-            Undo.RecordObject(myAvatarsSetting, "Set value");
             if (EditorGUI.EndChangeCheck())
             {
                 serializedObject.ApplyModifiedProperties();
