@@ -394,14 +394,16 @@ namespace ALVERIX.SolvaZo.UI
         /// <summary>
         /// Writes each named child's world position and Euler angles into the parsed JSON, adding
         /// zeroed pos or rotate arrays where they are missing. Items whose name has no matching
-        /// child under the preview root are skipped. The changes stay in the in-memory JObject.
+        /// child under the preview root are skipped. The JSON asset is then written back and
+        /// reimported.
         /// </summary>
         public void OverideJson(HEOActivity activity)
         {
             if (activity.json == null) return;
             GameObject activityRoot = activity.PreviewObjectRoot;
 
-            var jarray = JObject.Parse(activity.json.text)["items"] as JArray;
+            var root = JObject.Parse(activity.json.text);
+            var jarray = root["items"] as JArray;
             if (jarray == null) return;
 
             for (int i = 0; i < jarray.Count; i++)
@@ -425,6 +427,10 @@ namespace ALVERIX.SolvaZo.UI
                     (jobject["rotate"] as JArray)[2] = (child.eulerAngles.z);
                 }
             }
+
+            var path = AssetDatabase.GetAssetPath(activity.json);
+            System.IO.File.WriteAllText(path, root.ToString());
+            AssetDatabase.ImportAsset(path);
         }
     }
 
