@@ -110,8 +110,6 @@ namespace ALVERIX.SolvaZo.UI
             }
             SerializedProperty mode = editor.serializedObject.FindProperty("AdvancedMode");
             bool result = mode.boolValue;
-            // Toolbar index 0 is basic and index 1 is advanced, matching the order of PopupWord.
-            mode.boolValue = GUILayout.Toolbar(mode.boolValue ? 1: 0, PopupWord, Styles, TabButtonSize) == 1 ? true : false;
             if (result != mode.boolValue)
             {
                 result = mode.boolValue;
