@@ -267,15 +267,9 @@ namespace ALVERIX.SolvaZo.UI
 
             if (SystemInfo.operatingSystemFamily == OperatingSystemFamily.MacOSX)
             {
-                // On macOS every process named Python is killed, including ones not started here.
-                Process[] AProcess = Process.GetProcessesByName("Python");
-                if (0 < AProcess.Length)
-                {
-                    foreach (Process p in AProcess)
-                    {
-                        p.Kill();
-                    }
-                }
+                // On macOS the process above is only the shell wrapper, so the servers started
+                // here are stopped by their ports; other Python processes are left alone.
+                ShutdownAllServers();
             }
         }
 
