@@ -11,8 +11,7 @@ namespace ALVERIX.SolvaZo.Core
         public bool IsFailed { get; private set; }
 
         /// <summary>
-        /// On failure, handlers receive null instead of the handle. They must read state from the
-        /// handle they subscribed to.
+        /// Handlers receive the handle on success and on failure alike.
         /// </summary>
         public event Action<ProvideHandle<T>> Completed;
 
@@ -31,7 +30,7 @@ namespace ALVERIX.SolvaZo.Core
             OperationException = exception;
             IsCompleted        = true;
             IsFailed           = true;
-            Completed?.Invoke(null);
+            Completed?.Invoke(this);
         }
     }
 }
