@@ -98,6 +98,7 @@ namespace ALVERIX.SolvaZo.Core.AssetImport.UI.ViewModels
         private CancellationTokenSource _searchCancellationTokenSource;
         private CancellationTokenSource _importCancellationTokenSource;
         private bool _disposed;
+        private bool _reloadRequested;
         
         /// <summary>
         /// Available asset types for filtering
@@ -202,7 +203,7 @@ namespace ALVERIX.SolvaZo.Core.AssetImport.UI.ViewModels
                     OnPropertyChanged(nameof(SelectedAssetType));
                     // The type filter is stored before the page reset, so a load started by the
                     // CurrentPage setter already uses the new filter. The call below then either
-                    // loads or returns at the IsLoading guard.
+                    // loads or asks at the IsLoading guard for one more load.
                     CurrentPage = 1; // Reset to first page
                     _ = LoadAssetsAsync();
                 }
@@ -405,10 +406,15 @@ namespace ALVERIX.SolvaZo.Core.AssetImport.UI.ViewModels
         /// <returns>Task representing the async operation</returns>
         public async Task LoadAssetsAsync()
         {
-            // A call made while a load is in flight is dropped, not queued. IsLoading is set
-            // before the first await, so a second call from the same synchronous chain returns
-            // here at once.
-            if (IsLoading) return;
+            // A call made while a load is in flight asks for one more load, which starts when the
+            // current one ends, so the list ends up matching the latest page, sort and filter.
+            // IsLoading is set before the first await, so a second call from the same synchronous
+            // chain returns here at once.
+            if (IsLoading)
+            {
+                _reloadRequested = true;
+                return;
+            }
 
             try
             {
@@ -419,6 +425,7 @@ namespace ALVERIX.SolvaZo.Core.AssetImport.UI.ViewModels
                 {
                     Page = CurrentPage,
                     PerPage = ItemsPerPage,
+                    Search = SearchQuery,
                     AssetType = SelectedAssetType,
                     Sort = SortBy,
                     Order = SortOrder
@@ -450,6 +457,11 @@ namespace ALVERIX.SolvaZo.Core.AssetImport.UI.ViewModels
             finally
             {
                 IsLoading = false;
+                if (_reloadRequested)
+                {
+                    _reloadRequested = false;
+                    _ = LoadAssetsAsync();
+                }
             }
         }
 
@@ -597,8 +609,8 @@ namespace ALVERIX.SolvaZo.Core.AssetImport.UI.ViewModels
                 // OperationCanceledException handler below absorbs.
                 await Task.Delay(_debounceDelayMs, _searchCancellationTokenSource.Token);
                 // If the page changes, the CurrentPage setter has already started a load with the
-                // new query, and the next call returns at the IsLoading guard. If the page was
-                // already 1, the next call is the one that loads.
+                // new query, and the next call asks at the IsLoading guard for one more load. If
+                // the page was already 1, the next call is the one that loads.
                 CurrentPage = 1; // Reset to first page for new search
                 await LoadAssetsAsync();
             }
