@@ -52,6 +52,8 @@ namespace SolvaZo.Tests
             };
             // By default nothing listens there: no fixed server is called.
             psi.Environment["SOLVAZO_SERVERS"] = servers;
+            // The code keeps fixed temp file names; runs side by side each get their own temp folder.
+            psi.Environment["TMPDIR"] = NewProject();
             return Process.Start(psi);
         }
     }
