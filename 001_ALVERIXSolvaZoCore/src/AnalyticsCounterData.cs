@@ -98,10 +98,10 @@ namespace ALVERIX.SolvaZo.Core
         [AnalyticsLoad]
         public static async void CountDownAssetsSize()
         {
-            await Task.Run(() =>
-            {
-                ReleaseFolderSize();
-            });
+            // Only the folder walk runs on a worker; the consent check and the save touch the
+            // editor's state and run back on its thread.
+            string stat = await GetReleaseFolderSizeAsync();
+            FirebaseDatabaseHelper.SetValueAsync(AnalyticsManager.BasePath + "/" + "ReleaseFolderSize", stat);
         }
 
         public static void ReleaseFolderSize()
