@@ -62,10 +62,15 @@ namespace SolvaZo.Tests
         public void TheRunServerPageListsARunningServerWhoseLinkHasAQRCodeThatDecodesBackToIt()
         {
             using var editor = Start.Begin(Start.NewProject(), host: "GateHost.dll");
-            foreach (var c in new[] { "menu GameObject/Add Essential Objects", "menu SolvaZo/Build Only", "answer ok", "menu SolvaZo/Launch Local Server", "menu #s", "click Run Server" })
+            foreach (var c in new[] { "menu GameObject/Add Essential Objects", "menu SolvaZo/Build Only", "answer ok", "menu SolvaZo/Launch Local Server" })
                 editor.StandardInput.WriteLine(c);
             editor.StandardInput.Flush();
             string line, port = null;
+            // The page is opened once the server listens; before that, the page drops it as stopped.
+            while ((line = editor.StandardOutput.ReadLine()) != null && !line.StartsWith("Serving HTTP on ")) { }
+            editor.StandardInput.WriteLine("menu #s");
+            editor.StandardInput.WriteLine("click Run Server");
+            editor.StandardInput.Flush();
             while (port == null && (line = editor.StandardOutput.ReadLine()) != null)
                 port = Regex.Match(line, @"^    foldout ""Port: (\d+)"" = False").Groups[1].Value is var p && p != "" ? p : null;
             Assert.NotNull(port);
